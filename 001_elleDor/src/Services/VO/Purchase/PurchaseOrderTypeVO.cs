@@ -1,0 +1,26 @@
+namespace elleDor.Services.VO.Purchase
+{
+  /// <summary>
+  /// Purchase order type settings, field for field the same as the sales order type. Fincancials is
+  /// used under that name.
+  /// </summary>
+  public class PurchaseOrderTypeVO : BaseVO
+  {
+    public int OrderType { get; set; }
+    public int StateInput { get; set; }
+    public int StateOutput { get; set; }
+    public int Fincancials { get; set; }
+    public int WarehouseStock { get; set; }
+    public int PlanningOperation { get; set; }
+
+    public bool CreateInDialog { get; set; }
+    public bool InitialOrder { get; set; }
+    public bool ShowPrices { get; set; }
+
+    public string NumberRange { get; set; }
+    public string TypeInitials { get; set; }
+    public string TypeDesc { get; set; }
+    public string TypePrintDesc { get; set; }
+    public PurchaseOrderTypeVO() : base() { }
+  }
+}

@@ -1,0 +1,9 @@
+using Infrastructure;
+using Xamarin.Forms;
+
+namespace elleDor.UX.Commissioning
+{
+	public partial class CommissioningOrderPage : BaseContentPage
+	{
+	}
+}

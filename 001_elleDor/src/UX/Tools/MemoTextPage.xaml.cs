@@ -1,0 +1,81 @@
+using elleDor.Classes.Tools;
+using elleDor.Common;
+using elleDor.Interfaces;
+using elleDor.UX.Infrastructure;
+using elleDor.UX.Lists;
+using elleDor.Views.Infrastructure;
+using elleDor.Views.Tools;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
+using Command = elleDor.Views.Infrastructure.Command;
+
+using elleDor.Resources;
+
+namespace elleDor.UX.Tools
+{
+    public partial class MemoTextPage : BaseContentPage
+    {
+        public string Text { get; set; }
+
+        private MemoTextView vm;
+
+        //for the ResultWaiter:
+        private TaskCompletionSource<bool> _taskCompletionSource;
+        private bool _result;
+        /// <summary>
+        /// Starts with no result, so closing the page by any other route than the two buttons
+        /// completes WaitForResult with false.
+        /// </summary>
+        public MemoTextPage(string text, string headerTextDesc = "Memotext")
+        {
+            InitializeComponent();
+
+            TitleText.Text = headerTextDesc;
+            MemoEditor.Text = text;
+
+            //for the ResultWaiter:
+            _result = false;
+            _taskCompletionSource = new TaskCompletionSource<bool>();
+
+            BindingContext = vm = new MemoTextView(this.Get<IApp>(), this.Get<IPageInteractionContext>());
+        }
+
+        void CancelClickedHandler(object sender, EventArgs e)
+        {
+            CloseWithResult(false);
+        }
+
+        void ConfirmedClickedHandler(object sender, EventArgs e)
+        {
+            CloseWithResult(true);
+        }
+        /// <summary>
+        /// The result is stored before the pop, because the waiting task is only completed in
+        /// OnDisappearing.
+        /// </summary>
+        private void CloseWithResult(bool result)
+        {
+            _result = result;
+
+            this.Get<IPageInteractionContext>().Navigation.PopModalAsync(false);
+        }
+        // for the ResultWaiter:
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // SetResult throws if called twice, so this assumes the page disappears only once per
+            // instance.
+            _taskCompletionSource.SetResult(_result);
+        }
+        /// <summary>
+        /// Callers await this after pushing the page modally; it completes when the page
+        /// disappears, with true for save and false otherwise.
+        /// </summary>
+        public Task<bool> WaitForResult()
+        {
+            return _taskCompletionSource.Task;
+        }
+    }
+}
