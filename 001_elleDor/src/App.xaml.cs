@@ -1,5 +1,5 @@
 using elleDor.Common.Infrastructure;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

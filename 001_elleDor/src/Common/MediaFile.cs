@@ -1,4 +1,3 @@
-using Plugin.Media.Abstractions;
 using System.IO;
 
 namespace elleDor.Common

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -56,6 +57,15 @@ namespace elleDor.Classes.Tools
         }
 
         public static string gsFormatNumber(this decimal d, int decimals) => DataTypeFunctions.gsFormatNumber(d, decimals);
+
+        public static int CInt(this object value) => DataTypeFunctions.CInt(value);
+        public static string CStr(this object value) => DataTypeFunctions.CStr(value);
+        public static decimal CDec(this string value, CultureInfo cultureInfo) => DataTypeFunctions.CDec(value, cultureInfo);
+        public static decimal IncrementNumber(this string value, int decimals = 0, bool decrease = false) => DataTypeFunctions.IncrementNumber(value, decimals, decrease);
+        public static string GetHexString(this Color color) => DataTypeFunctions.GetHexString(color);
+        public static string gsConvertHTML2Plain(this string sHtml) => StringFunctions.gsConvertHTML2Plain(sHtml);
+        public static void SetButtonHightlighted(this Button button, bool value, double opa = 0.5) => FrontendFunctions.SetButtonHightlighted(button, value, opa);
+        public static void Vibrate(this int duration) => CommonFunctions.Vibrate(duration);
 
         public static string ToHexString(this Color color)
         {

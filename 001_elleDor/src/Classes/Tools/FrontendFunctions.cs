@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.UX.Tools.MessageBoxes;
 using elleDor.Views;
 using Xamarin.Forms;

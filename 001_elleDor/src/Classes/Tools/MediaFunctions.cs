@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static elleDor.Infrastructure.BaseContentPage;
 using Permission = Plugin.Permissions.Abstractions.Permission;
 
 namespace elleDor.Classes.Tools
@@ -65,7 +64,7 @@ namespace elleDor.Classes.Tools
                 if (cameraStatus == PermissionStatus.Granted && storageStatus == PermissionStatus.Granted)
                 {
 
-                    MediaFile photo = await PhotoManager.TakeEntityPhoto(Entityname, EntityDataID, referenceEntityName, referenceEntityDataID);
+                    Plugin.Media.Abstractions.MediaFile photo = await PhotoManager.TakeEntityPhoto(Entityname, EntityDataID, referenceEntityName, referenceEntityDataID);
                     // A null photo means capture produced nothing, so no success message is shown.
                     if (photo == null) return;
 

@@ -1,4 +1,4 @@
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

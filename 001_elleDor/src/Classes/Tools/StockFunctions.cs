@@ -1,6 +1,5 @@
 using elleDor.Common;
-using elleDor.Extensions;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

@@ -131,7 +131,7 @@ namespace elleDor.Classes.Tools
             // Every case reads commands[1], so a command with no semicolon throws
             // IndexOutOfRangeException. Unlike the methods above, this method has no catch, so
             // server errors reach the caller as exceptions.
-            var commands = taskCommand.Split(";");
+            var commands = taskCommand.Split(';');
 
             // Case names must match the server's entity names exactly, since the comparison is
             // case-sensitive.

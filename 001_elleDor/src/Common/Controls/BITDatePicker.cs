@@ -1,13 +1,13 @@
 using Xamarin.Forms;
 
-namespace elleDor.Common.Controls
+namespace Infrastructure
 {
 	/// <summary>
 	/// A plain subclass of DatePicker, so platform renderers can target it on its own.
 	/// </summary>
-	public class BITDatePicker : DatePicker
+	public class elleDorDatePicker : DatePicker
 	{
-		public BITDatePicker()
+		public elleDorDatePicker()
 		{
 		}
 	}

@@ -1,7 +1,5 @@
-using elleDor.Services.Mobile.Views.Commissioning;
 using elleDor.Services.VO.Commissioning;
 using elleDor.Views.Commissioning;
-using elleDor.UX.Commissioning.Controls;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -13,7 +11,7 @@ using elleDor.Classes.Tools;
 namespace elleDor.UX.Commissioning
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CommissioningOrderPage : elleDor.Infrastructure.BaseContentPage
+    public partial class CommissioningOrderPage : Infrastructure.BaseContentPage
     {
         CommissioningOrderViewModel vm;
         public CommissioningOrderPage(CommissionOrderVO co)
@@ -26,7 +24,7 @@ namespace elleDor.UX.Commissioning
             this.BindingContext = vm = new CommissioningOrderViewModel(Get<elleDor.Interfaces.IApp>(), Get<Infrastructure.IPageInteractionContext>(), co);
             // The empty action is a placeholder, since the command set on the next line runs on
             // tap.
-            ToolbarItem tbiAddNew = new ToolbarItem(Resources.jalmerexRES.Action, "newitem.png", () => { }, ToolbarItemOrder.Primary, 0);
+            ToolbarItem tbiAddNew = new ToolbarItem(elleDor.Resources.jalmerexRES.Action, "newitem.png", () => { }, ToolbarItemOrder.Primary, 0);
             tbiAddNew.Command = vm.AddNewProductCommand;
             // Only inbound order types offer adding a new product. Every other type gets no add
             // button.
@@ -42,11 +40,11 @@ namespace elleDor.UX.Commissioning
             // Scanning is left out when the settings hide it or when running on Windows.
             if (!App.Current.Settings.HideBarcode && !CommonFunctions.IsWindows())
             {
-                ToolbarItem tbiOpenCamera = new ToolbarItem(Resources.jalmerexRES.Barcode, "barcode.png", () => { }, ToolbarItemOrder.Primary, 0);
+                ToolbarItem tbiOpenCamera = new ToolbarItem(elleDor.Resources.jalmerexRES.Barcode, "barcode.png", () => { }, ToolbarItemOrder.Primary, 0);
                 tbiOpenCamera.Command = vm.ScanBarCode;
                 ToolbarItems.Add(tbiOpenCamera);
             }
-            ToolbarItem tbiOptions = new ToolbarItem(Resources.jalmerexRES.Options, "options.png", () => { }, ToolbarItemOrder.Primary, 0);
+            ToolbarItem tbiOptions = new ToolbarItem(elleDor.Resources.jalmerexRES.Options, "options.png", () => { }, ToolbarItemOrder.Primary, 0);
             tbiOptions.Command = vm.ActionMenuCommand;
             ToolbarItems.Add(tbiOptions);
         }

@@ -12,9 +12,6 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 
 using elleDor.Classes.Tools;
-using elleDor.Classes.Settings.Mobile;
-using elleDor.Classes.Settings;
-using elleDor.Classes.Settings.Tools;
 
 namespace elleDor.UX.Commissioning
 {

@@ -2,16 +2,11 @@ using System;
 using System.Threading.Tasks;
 using Infrastructure;
 using elleDor.Classes.Tools;
-using elleDor.Classes.Tools.Barcode;
 using elleDor.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using elleDor.Services.VO.Commissioning;
 using elleDor.Resources;
-using elleDor.UX.Actions.Commissioning;
-using elleDor.UX.TabbedPages;
-using elleDor.Services.VO.Manufacturing;
-using elleDor.UX.References.PickingList;
 
 namespace elleDor.UX.Commissioning
 {

@@ -6,7 +6,6 @@ using elleDor.Services.Results.Commissioning;
 using elleDor.Services.VO.Commissioning;
 using elleDor.Views;
 using Infrastructure;
-using Plugin.Connectivity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

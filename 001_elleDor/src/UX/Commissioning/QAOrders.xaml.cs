@@ -1,6 +1,5 @@
 using System;
 using elleDor.Classes.Tools;
-using elleDor.Conditions;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Views.Commissioning;

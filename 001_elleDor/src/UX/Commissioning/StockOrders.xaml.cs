@@ -1,5 +1,5 @@
 using elleDor.Resources;
-using elleDor.UX.Infrastructure;
+using Infrastructure;
 using elleDor.UX.Inventory;
 using elleDor.UX.Stock;
 using Xamarin.Forms;

@@ -4,9 +4,6 @@ using elleDor.Resources;
 using Infrastructure;
 using elleDor.Views.Devices;
 using elleDor.Classes.Tools;
-using elleDor.Classes.Res;
-using elleDor.Classes.Res.Extensions;
-using elleDor.Constants;
 using elleDor.Interfaces;
 using elleDor.Services.VO.Devices;
 

@@ -1,8 +1,7 @@
 using elleDor.Classes.Tools;
 using elleDor.UX.Support;
 using elleDor.Services.VO.Devices;
-using elleDor.UX.Infrastructure;
-using elleDor.UX.WorkOrders;
+using Infrastructure;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

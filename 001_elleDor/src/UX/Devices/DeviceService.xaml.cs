@@ -19,7 +19,7 @@ namespace elleDor.UX.Devices
         /// </summary>
         public DeviceServicePage(Services.VO.Devices.DeviceVO dev, Services.VO.Devices.DeviceServiceVO service)
         {
-            Title = dev.DeviceNumber + " - " + Resources.jalmerexRES.New;
+            Title = dev.DeviceNumber + " - " + elleDor.Resources.jalmerexRES.New;
             if(service != null)
             {
                 Title = dev.DeviceNumber + " - " + service.Description;

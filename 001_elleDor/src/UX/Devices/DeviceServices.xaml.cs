@@ -2,8 +2,6 @@ using elleDor.Views.Devices;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Classes;
-using elleDor.UX.General;
-using elleDor.UX.General.ManageTrade;
 using Infrastructure;
 using System;
 using System.Threading.Tasks;
@@ -19,14 +17,14 @@ namespace elleDor.UX.Devices
         private DeviceServicesViewModel vm;
         public DeviceServicesPage(DeviceVO dev)
         {
-            if (CommonFunctions.IsWindows()) Title = Resources.jalmerexRES.Maintenance;
+            if (CommonFunctions.IsWindows()) Title = elleDor.Resources.jalmerexRES.Maintenance;
             IconImageSource = "service.png";
 
             InitializeComponent();
             BindingContext = vm = new DeviceServicesViewModel(Get<IApp>(), Get<IPageInteractionContext>(), dev);
             // The empty action is a placeholder; the command set next drives the button, so vm
             // must already exist.
-            var toolbarItem = new ToolbarItem(Resources.jalmerexRES.New, "newitem.png", () => { }, ToolbarItemOrder.Default, 0);
+            var toolbarItem = new ToolbarItem(elleDor.Resources.jalmerexRES.New, "newitem.png", () => { }, ToolbarItemOrder.Default, 0);
             toolbarItem.Command = vm.NewDeviceServiceCommand;
             ToolbarItems.Add(toolbarItem);
         }

@@ -5,11 +5,10 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
 using elleDor.Resources;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Interfaces;
 using elleDor.Views.Devices;
 using elleDor.Services.VO.Devices;
-using Infrastructure;
 
 namespace elleDor.UX.Devices
 {

@@ -1,33 +1,19 @@
 using Xamarin.Forms;
-using elleDor.Classes.Basic;
+using Xamarin.Forms.Xaml;
 using elleDor.Services.Results.Tools.Products;
 using elleDor.Services.VO.Inventory;
 using Infrastructure;
 using elleDor.Classes.Tools;
 using elleDor.Views.Inventory;
-using elleDor.Controls;
 using elleDor;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
-using elleDor.Services.VO.Product;
-using elleDor.Controls.Buttons;
 using elleDor.Services.Results.Inventory;
 
 using static elleDor.Resources.jalmerexRES;
 using System.Linq;
 using System.Threading.Tasks;
 
-using elleDor.Models.Inventory;
-using elleDor.Views.Component;
-using elleDor.Models.Tools;
-using elleDor.Models.Tools.Product;
-using elleDor.Services.VO.Main;
-using elleDor.Services.Results.Tools.TAD;
-using elleDor.Services.Results.Tools.Location;
-using elleDor.Services.Results.Properties.Search;
 using Xamarin.Essentials;
-using elleDor.Services.Results.Components;
-using MoreLinq;
 
 namespace elleDor.UX.Inventory
 {

@@ -1,20 +1,15 @@
 using elleDor.Classes.Tools;
-using elleDor.Services.Service;
 using elleDor.Views.Inventory;
 using elleDor.Services.VO.Tools;
 using Infrastructure;
 using elleDor.Interfaces;
 using Xamarin.Forms.Xaml;
 using elleDor.Services.VO.Tools.Products;
-using ZXing.Net.Mobile.Forms;
-using ZXing;
 using System;
 using Xamarin.Essentials;
 using elleDor.UX.Tools.Products;
 using elleDor.Services.VO.Inventory;
-using elleDor.Services.VO.Orders;
 using elleDor.UX.Tools.Documents;
-using elleDor.UX.Tools.Sales.Orders;
 
 namespace elleDor.UX.Inventory
 {

@@ -5,11 +5,9 @@ namespace elleDor.UX.PPS
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using elleDor.Classes.Tools;
-    using elleDor.Classes.Tools.Json;
     using elleDor.Interfaces;
     using elleDor.Resources;
     using elleDor.Services;
-    using elleDor.Services.Base;
     using elleDor.Services.VO.PPS;
     using elleDor.Views;
     using elleDor.Views.PPS;

@@ -1,4 +1,4 @@
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Services.VO.PPS;
 using elleDor.Views.PPS;
 using Xamarin.Forms.Xaml;
@@ -18,7 +18,7 @@ namespace elleDor.UX.PPS
 
             // The XAML binds through _ppsorder, so the view model must expose a public property
             // with that name.
-            BindingContext = _viewModel = new PPSOrderDetailsViewModel(Get<elleDor.Interfaces.IApp>(), Get<elleDor.Infrastructure.IPageInteractionContext>(), pps);
+            BindingContext = _viewModel = new PPSOrderDetailsViewModel(Get<elleDor.Interfaces.IApp>(), Get<Infrastructure.IPageInteractionContext>(), pps);
 
             this.InitializeComponent();
         }

@@ -3,9 +3,7 @@ using Xamarin.Forms.Xaml;
 
 using Infrastructure;
 
-using elleDor.ProxyService;
 using elleDor.Resources;
-using elleDor.UX.Purchase.PurchaseOrder;
 
 namespace elleDor.UX.Purchase
 {

@@ -1,8 +1,6 @@
 using System;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Interfaces;
-using elleDor.Services.ES.Contacts;
-using elleDor.Services.ES.Purchase;
 using elleDor.Views.Purchase;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace elleDor.UX.Purchase
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseOrderPage
         : Infrastructure.BaseContentPage
     {

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Infrastructure;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Services.VO.Sales;
-using Plugin.Geolocator.Abstractions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,7 +7,7 @@ using Xamarin.Forms.Xaml;
 namespace elleDor.UX.Sales
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class SalesOrderDetails : elleDor.Infrastructure.BaseContentPage
+	public partial class SalesOrderDetails : Infrastructure.BaseContentPage
 	{
 		#region Properties
 

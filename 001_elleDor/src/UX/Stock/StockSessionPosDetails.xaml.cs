@@ -2,7 +2,7 @@ using elleDor.Services;
 using elleDor.Services.VO.Stock;
 using elleDor.UX.Tools.Documents;
 using elleDor.UX.Tools.Products;
-using elleDor.UX.Infrastructure;
+using Infrastructure;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -34,7 +34,7 @@ namespace elleDor.UX.Support
             if (Classes.Tools.CommonFunctions.IsWindows())
             {
                 //build for windows
-                Title = Resources.jalmerexRES.SupportCase;
+                Title = elleDor.Resources.jalmerexRES.SupportCase;
 
             }
             IconImageSource = "support.png";
@@ -46,14 +46,14 @@ namespace elleDor.UX.Support
             BindingContext = vm = new Views.Support.SupportCaseBaseDataViewModel(Get<Interfaces.IApp>(), Get<Infrastructure.IPageInteractionContext>(), scase);
 
             //Add Toolbar
-            var _toolbarphotoitem = new ToolbarItem(Resources.jalmerexRES.Photo, "camera.png", () => { }, ToolbarItemOrder.Primary, 0);
+            var _toolbarphotoitem = new ToolbarItem(elleDor.Resources.jalmerexRES.Photo, "camera.png", () => { }, ToolbarItemOrder.Primary, 0);
             // The empty action given to the constructor does nothing; the view model's command
             // does the work.
             _toolbarphotoitem.Command = vm.TakePhotoCommand;
             ToolbarItems.Add(_toolbarphotoitem);
 
             //Add Toolbar
-            var _toolbaritem = new ToolbarItem(Resources.jalmerexRES.Options, "options.png", () => { }, ToolbarItemOrder.Primary, 0);
+            var _toolbaritem = new ToolbarItem(elleDor.Resources.jalmerexRES.Options, "options.png", () => { }, ToolbarItemOrder.Primary, 0);
             _toolbaritem.Command = vm.ActionMenuCommand;
             ToolbarItems.Add(_toolbaritem);
 

@@ -16,7 +16,7 @@ namespace elleDor.UX.Support
         public SupportCaseBookings(SupportCaseVO scase)
         {
             if(elleDor.Classes.Tools.CommonFunctions.IsWindows())
-                Title = Resources.jalmerexRES.Report;
+                Title = elleDor.Resources.jalmerexRES.Report;
 
             IconImageSource = "stocksale.png";
             InitializeComponent ();
@@ -26,9 +26,9 @@ namespace elleDor.UX.Support
             // The order of these entries must match the index switch in OnPickerChanged, which
             // turns position 0, 1, 2 into invoice types 11, 3 and 8.
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
-            lst.Add(Resources.jalmerexRES.Service);
-            lst.Add(Resources.jalmerexRES.CustomerService);
-            lst.Add(Resources.jalmerexRES.CustomerServiceNoInvoice);
+            lst.Add(elleDor.Resources.jalmerexRES.Service);
+            lst.Add(elleDor.Resources.jalmerexRES.CustomerService);
+            lst.Add(elleDor.Resources.jalmerexRES.CustomerServiceNoInvoice);
             cboInvoiceType.ItemsSource = lst;
 
         }

@@ -12,9 +12,7 @@ using elleDor.Services.VO;
 using elleDor.Services.VO.Tools;
 using elleDor.Views;
 using Xamarin.Forms;
-using elleDor.Classes.Reports;
 using elleDor.Resources;
-using elleDor.Services.Results.CommonTables;
 
 namespace elleDor.UX.Tools;
 

@@ -6,7 +6,6 @@ using elleDor.Resources;
 using Infrastructure;
 
 using elleDor.Interfaces;
-using elleDor.UX.Custom;
 using elleDor.Views.Tools.EmployeeTimes;
 using elleDor.Services.VO.Tools;
 

@@ -1,21 +1,12 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using elleDor.Services.VO.Operation;
-using elleDor.Services.VO.Product;
-using elleDor.Services.VO.User;
-using elleDor.Services.VO.Basic;
 using elleDor.Services.VO.Tools;
 using elleDor.Views.Tools.MaterialBookings;
 using elleDor.Resources;
 using elleDor.Services;
-using elleDor.Services.Devices;
-using elleDor.Services.Plugins;
-using elleDor.Services.Basic;
 using Infrastructure;
-using elleDor.Services.Tools;
 using elleDor.Interfaces;
-using elleDor.Services.VO.User.Login;
 
 namespace elleDor.UX.Tools
 {

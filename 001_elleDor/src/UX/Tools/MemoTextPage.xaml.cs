@@ -1,15 +1,12 @@
 using elleDor.Classes.Tools;
 using elleDor.Common;
 using elleDor.Interfaces;
-using elleDor.UX.Infrastructure;
-using elleDor.UX.Lists;
-using elleDor.Views.Infrastructure;
+using Infrastructure;
 using elleDor.Views.Tools;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
-using Command = elleDor.Views.Infrastructure.Command;
 
 using elleDor.Resources;
 
@@ -49,6 +46,7 @@ namespace elleDor.UX.Tools
 
         void ConfirmedClickedHandler(object sender, EventArgs e)
         {
+            Text = MemoEditor.Text;
             CloseWithResult(true);
         }
         /// <summary>

@@ -1,13 +1,12 @@
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using elleDor.Classes.Tools;
-using elleDor.UX.Infrastructure;
+using Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using elleDor.UX.Lists;
 using Newtonsoft.Json;
 using System.IO;
 using System.Text.RegularExpressions;

@@ -7,7 +7,7 @@ using elleDor.Views.Tools;
 using elleDor.Interfaces;
 using elleDor.Classes.Tools;
 using elleDor.Classes;
-using elleDor.UX.Infrastructure;
+using Infrastructure;
 
 
 namespace elleDor.UX.Tools

@@ -114,7 +114,7 @@ namespace elleDor.Views.Commissioning {
         #endregion
 
         #region events
-        public async override void CurrentPageOnAppearing(object sender, EventArgs eventArgs)
+        protected async override void CurrentPageOnAppearing(object sender, EventArgs eventArgs)
         {
             // Coming back from a warehouse search writes the chosen ID and description into the
             // field named by the element that started the search, then saves it without closing

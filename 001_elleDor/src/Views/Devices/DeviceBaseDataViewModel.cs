@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using elleDor.Annotations;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using elleDor.Annotations;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;

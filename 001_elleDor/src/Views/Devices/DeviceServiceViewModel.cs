@@ -1,12 +1,10 @@
 using elleDor.Classes.Tools;
-using elleDor.Controls;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;
 using elleDor.Services.Results;
 using elleDor.Services.Results.Devices;
 using elleDor.Services.VO.Devices;
-using elleDor.UX.Maps;
 using elleDor.UX.Support;
 using Infrastructure;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using elleDor.Annotations;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;

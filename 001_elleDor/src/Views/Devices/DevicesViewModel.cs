@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using elleDor.Annotations;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;

@@ -17,8 +17,6 @@ using elleDor.Services.VO;
 using elleDor.Services.Results;
 using elleDor.UX.Inventory;
 using System.Net.Http.Headers;
-using Plugin.Media.Abstractions;
-using Plugin.Media;
 using Newtonsoft.Json;
 using elleDor.Resources;
 

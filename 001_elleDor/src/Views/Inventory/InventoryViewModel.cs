@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;
-using ZXing.Net.Mobile.Forms;
 using elleDor.Classes.Tools;
 using elleDor.Services.Results;
 using elleDor.Services.VO;

@@ -18,18 +18,12 @@ using elleDor.UX.Commissioning;
 using elleDor.UX.Tools.Documents;
 using Infrastructure;
 using Xamarin.Forms;
-using elleDor.UX.Profile;
-using elleDor.Classes.Notifications;
-using elleDor.Services.VO.HR.Subscription;
-using elleDor.Services.Results.HR;
 using elleDor.UX.Tools;
 using elleDor.UX.Tools.Tasks;
 using elleDor.UX;
 using elleDor.Services.Results.Tools.Products;
 using elleDor.UX.Tools.Products;
-using elleDor.Views.DatabaseLookup;
 using elleDor.Services.VO.Stock;
-using elleDor.UX.Quality;
 using elleDor.Services.VO.Commissioning;
 using elleDor.UX.Stock;
 

@@ -5,7 +5,6 @@ using elleDor.Interfaces;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Microsoft.Extensions.DependencyInjection;
 using System.Windows.Input;
 using elleDor.Classes.Tools;
 using Infrastructure;

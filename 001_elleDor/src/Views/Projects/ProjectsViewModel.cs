@@ -11,7 +11,6 @@ using elleDor.Services.VO.Projects;
 using elleDor.Services.VO.Support;
 using elleDor.Services.VO.Tools;
 using elleDor.UX.Projects;
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -14,7 +14,6 @@ using elleDor.UX.Sales;
 using elleDor.UX.Tools;
 using elleDor.UX.Tools.Documents;
 using Infrastructure;
-using Plugin.Media;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -11,11 +11,9 @@ using elleDor.Classes.Tools;
 using elleDor.Services;
 using elleDor.Services.VO.Stock;
 using elleDor.Services.VO.Tools;
-using elleDor.Services.VO.Base;
 using elleDor.Services.Results.Stock;
 using elleDor.Services.Results.Tools;
 using elleDor.Services.Results.Tools.Products;
-using elleDor.Service;
 using elleDor.Resources;
 
 namespace elleDor.Views.Stock
@@ -126,7 +124,7 @@ namespace elleDor.Views.Stock
         public ICommand SelectSourceWarehouseCommand { get; }
         public ICommand SelectTargetWarehouseCommand { get; }
 
-        public StockSessionViewModel(IApp app, Service.Infrastructure.IPageInteractionContext context, StockSessionVO stock)
+        public StockSessionViewModel(IApp app, Infrastructure.IPageInteractionContext context, StockSessionVO stock)
             : base(app, context)
         {
 
@@ -136,21 +134,21 @@ namespace elleDor.Views.Stock
 
             this.WebServiceClient = App.Services.GetService<IWebServiceClient>();
             
-            SearchCommand = new Service.Infrastructure.AsyncCommand(LoadSearchData);
-            ScanBarCode = new Service.Infrastructure.AsyncCommand(this.ScanBarCodeTask);
+            SearchCommand = new Infrastructure.AsyncCommand(LoadSearchData);
+            ScanBarCode = new Infrastructure.AsyncCommand(this.ScanBarCodeTask);
 
-            SaveStockSessionPosCommand = new Service.Infrastructure.AsyncCommand(DoSaveStockSessionPos);
-            DeleteStockSessionPosCommand = new Service.Infrastructure.AsyncCommand(DeleteStockSessionPos);
-            OpenVariantsCommand = new Service.Infrastructure.AsyncCommand(OpenVariants);
-            ChangeUnitCommand = new Service.Infrastructure.AsyncCommand(ChangeUnit);
-            InfoCommand = new Service.Infrastructure.AsyncCommand(OpenStockSessionPosDetails);
+            SaveStockSessionPosCommand = new Infrastructure.AsyncCommand(DoSaveStockSessionPos);
+            DeleteStockSessionPosCommand = new Infrastructure.AsyncCommand(DeleteStockSessionPos);
+            OpenVariantsCommand = new Infrastructure.AsyncCommand(OpenVariants);
+            ChangeUnitCommand = new Infrastructure.AsyncCommand(ChangeUnit);
+            InfoCommand = new Infrastructure.AsyncCommand(OpenStockSessionPosDetails);
 
-            ProcessStockSessionCommand = new Service.Infrastructure.AsyncCommand(SaveStockSession);
-            DeleteStockSessionCommand = new Service.Infrastructure.AsyncCommand(DeleteStockSession);
-            AddProductCommand = new Service.Infrastructure.AsyncCommand(AddProduct);
+            ProcessStockSessionCommand = new Infrastructure.AsyncCommand(SaveStockSession);
+            DeleteStockSessionCommand = new Infrastructure.AsyncCommand(DeleteStockSession);
+            AddProductCommand = new Infrastructure.AsyncCommand(AddProduct);
 
-            SelectSourceWarehouseCommand = new Service.Infrastructure.AsyncCommand(SelectSourceWarehouseList);
-            SelectTargetWarehouseCommand = new Service.Infrastructure.AsyncCommand(SelectTargetWarehouseList);
+            SelectSourceWarehouseCommand = new Infrastructure.AsyncCommand(SelectSourceWarehouseList);
+            SelectTargetWarehouseCommand = new Infrastructure.AsyncCommand(SelectTargetWarehouseList);
 
             // Sorting Parameters
             sortTarget = "StockSessionPos";
@@ -357,22 +355,22 @@ namespace elleDor.Views.Stock
         private async Task ChangeUnit()
         {
             Picker cboProductUnits = await GetProductUnitPicker("cboProductUnits", _stockpos.Unit, _stockpos.ProductID);
-            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosWhichUnit, jalmerexRES.StockSessionPosWhichUnitTitle, 0, new Service.Infrastructure.AsyncCommand(DoChangeUnit), null, jalmerexRES.Change, jalmerexRES.Cancel, cboProductUnits);
+            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosWhichUnit, jalmerexRES.StockSessionPosWhichUnitTitle, 0, new Infrastructure.AsyncCommand(DoChangeUnit), null, jalmerexRES.Change, jalmerexRES.Cancel, cboProductUnits);
         }
 
         public async Task SaveStockSession()
         {
-            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosReallyProcess, jalmerexRES.StockSession, 0, new Service.Infrastructure.AsyncCommand(DoSaveStockSession));
+            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosReallyProcess, jalmerexRES.StockSession, 0, new Infrastructure.AsyncCommand(DoSaveStockSession));
         }
 
         public async Task DeleteStockSession()
         {
-            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosReallyDelete, jalmerexRES.StockSession, 0, new Service.Infrastructure.AsyncCommand(DoDeleteStockSession), null, jalmerexRES.Delete, jalmerexRES.Cancel );
+            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosReallyDelete, jalmerexRES.StockSession, 0, new Infrastructure.AsyncCommand(DoDeleteStockSession), null, jalmerexRES.Delete, jalmerexRES.Cancel );
         }
 
         public async Task DeleteStockSessionPos()
         {
-            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosDeletePos, jalmerexRES.StockSessionPos, 0, new Service.Infrastructure.AsyncCommand(DoDeleteStockSessionPos), null, jalmerexRES.Delete, jalmerexRES.Cancel);
+            await this._CommonFunctions.ShowConfirmMessage(jalmerexRES.StockSessionPosDeletePos, jalmerexRES.StockSessionPos, 0, new Infrastructure.AsyncCommand(DoDeleteStockSessionPos), null, jalmerexRES.Delete, jalmerexRES.Cancel);
         }
 
         public async Task AddProduct()
@@ -382,7 +380,7 @@ namespace elleDor.Views.Stock
                 { jalmerexRES.StockSessionAddProductRemove, ((int)StockSessionPosVO.MovementTypes.OutgoingMovement).ToString() },
                 { jalmerexRES.StockSessionAddProductChange, ((int)StockSessionPosVO.MovementTypes.TransferMovement).ToString() },
         };
-            await _CommonFunctions.ShowListMessage(jalmerexRES.StockSessionAddProduct, jalmerexRES.StockSessionPosMovementType, actions, new Service.Infrastructure.AsyncCommand( DoAddProduct));
+            await _CommonFunctions.ShowListMessage(jalmerexRES.StockSessionAddProduct, jalmerexRES.StockSessionPosMovementType, actions, new Infrastructure.AsyncCommand( DoAddProduct));
         }
         /// <summary>
         /// sender is the movement-type value from the AddProduct list. CurrPosID is reset to 0

@@ -10,7 +10,6 @@ using elleDor.Services;
 using elleDor.Services.VO.Tools;
 using elleDor.Services.Results.Tools;
 using elleDor.Resources;
-using elleDor.Services.VO.Base;
 using elleDor.UX.Base;
 using Infrastructure;
 

@@ -1,6 +1,5 @@
 using elleDor.Interfaces;
 using elleDor.Resources;
-using elleDor.Services.Results.Base;
 using elleDor.Common.Infrastructure;
 using System;
 using Xamarin.Forms;
@@ -10,7 +9,6 @@ using System.Windows.Input;
 using System.Resources;
 using elleDor.Services.VO.Tools;
 using elleDor.Services.Results.Tools;
-using elleDor.Services.Various;
 using Infrastructure;
 
 namespace elleDor.Views.Tools

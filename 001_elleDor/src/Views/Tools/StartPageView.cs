@@ -1,6 +1,5 @@
 using elleDor.Interfaces;
 using elleDor.Resources;
-using elleDor.Services.Results.Base;
 using elleDor.Common.Infrastructure;
 using System;
 using Xamarin.Forms;
@@ -14,7 +13,6 @@ using elleDor.Services;
 using elleDor.Services.Results;
 using elleDor.Services.Results.Tools;
 using elleDor.Services.VO.Tools;
-using elleDor.Services.VO.Warehouses;
 using elleDor.Classes.Tools;
 using Infrastructure;
 

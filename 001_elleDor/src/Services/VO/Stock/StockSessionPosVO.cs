@@ -1,4 +1,3 @@
-using elleDor.Services.Results.Common;
 using elleDor.Services.Results.Tools.Products;
 using elleDor.Classes.Tools;
 

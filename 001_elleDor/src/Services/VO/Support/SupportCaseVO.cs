@@ -2,12 +2,8 @@ using System;
 using System.Threading.Tasks;
 using elleDor.Common;
 using elleDor.Classes.Tools;
-using elleDor.Cloud;
-using elleDor.Cloud.VO;
 using elleDor.Interfaces;
 using elleDor.Services.Results.Support;
-using elleDor.Services.Results.Common;
-using elleDor.Parameter;
 
 
 namespace elleDor.Services.VO.Support

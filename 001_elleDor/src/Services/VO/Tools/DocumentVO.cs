@@ -1,6 +1,5 @@
 using System;
 using elleDor.Common;
-using elleDor.Cloud.VO;
 using elleDor.Classes.Tools;
 
 namespace elleDor.Services.VO.Tools

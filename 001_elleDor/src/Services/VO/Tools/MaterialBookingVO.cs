@@ -1,10 +1,6 @@
 using System;
-using elleDor.Cloud;
-using elleDor.Services.Results.Common;
 using elleDor.Interfaces;
-using elleDor.Services.Results.Project;
 using elleDor.Common;
-using elleDor.Cloud.VO;
 using elleDor.Classes.Tools;
 
 namespace elleDor.Services.VO.Tools

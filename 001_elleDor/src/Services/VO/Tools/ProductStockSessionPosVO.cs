@@ -1,6 +1,5 @@
 using System;
 
-using elleDor.Services.Results.Common;
 using elleDor.Classes.Tools;
 
 namespace elleDor.Services.VO.Tools

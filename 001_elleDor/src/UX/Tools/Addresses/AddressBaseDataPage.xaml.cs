@@ -3,18 +3,7 @@ using Xamarin.Forms.Xaml;
 
 using elleDor.Services.VO.Tools.Addresses;
 using elleDor.Views.Tools.Addresses;
-using elleDor.Common.Classes.Doc;
-using elleDor.Views.MainMenu;
-using elleDor.Classes.MainMenu;
-using elleDor.Classes.Tools.Document;
 using elleDor.Classes.Tools;
-using elleDor.Classes.Helper;
-using elleDor.Data.Tools.Addresses;
-using elleDor.Data;
-using elleDor.Classes.Language;
-using elleDor.Extensions;
-using elleDor.Common.Classes.Data;
-using elleDor.Classes.Replication;
 
 namespace elleDor.UX.Tools.Addresses
 {
@@ -46,13 +35,13 @@ namespace elleDor.UX.Tools.Addresses
 
 
             // The action passed here is empty; the tap is handled by the Command set below.
-            ToolbarItem addToolbarItem = new ToolbarItem(Resources.jalmerexRES.Photo, "camera.png", () =>
+            ToolbarItem addToolbarItem = new ToolbarItem(elleDor.Resources.jalmerexRES.Photo, "camera.png", () =>
             {
             });
             addToolbarItem.Command = vm.TakePhotoCommand;
             ToolbarItems.Add(addToolbarItem);
 
-            addToolbarItem = new ToolbarItem(Resources.jalmerexRES.Options, "options.png", () =>
+            addToolbarItem = new ToolbarItem(elleDor.Resources.jalmerexRES.Options, "options.png", () =>
             {
             });
             addToolbarItem.Command = vm.ActionMenuCommand;

@@ -1,6 +1,6 @@
 using System;
 using elleDor.Common;
-using elleDor.UX.Infrastructure;
+using Infrastructure;
 using Xamarin.Forms;
 
 namespace elleDor.UX.Tools.Debug

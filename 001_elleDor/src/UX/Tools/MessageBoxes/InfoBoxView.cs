@@ -5,6 +5,29 @@ namespace elleDor.UX.Tools.MessageBoxes
 {
     public class InfoBoxView : OverlayContentView
     {
+        /// <summary>
+        /// The entry and the picker are optional; their values are stored as application
+        /// properties from the start, so the OK command reads them even when left unchanged.
+        /// Without a cancel text only OK is offered.
+        /// </summary>
+        public InfoBoxView(string message, string title, string okText, string cancelText = null, Entry entry = null, Picker picker = null)
+            : base(false, ColorConstants.GreenOpa(0.25))
+        {
+            if (entry != null)
+            {
+                entry.TextChanged += OnEntryTextChanged;
+                OnEntryTextChanged(entry, null);
+            }
+            if (picker != null)
+            {
+                picker.SelectedIndexChanged += OnComboBoxIndexChanged;
+                OnComboBoxIndexChanged(picker, null);
+            }
+            BuildContent(title, message, picker, entry, ButtonRow(
+                cancelText == null ? null : ResultButton(cancelText, false, OnCancelButtonClicked),
+                ResultButton(okText, true, OnOKButtonClicked)));
+        }
+
         void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
             Entry _Entry= sender as Entry;

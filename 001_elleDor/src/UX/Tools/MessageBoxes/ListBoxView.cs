@@ -1,10 +1,31 @@
 using System;
+using System.Collections.Generic;
+using elleDor.Resources;
 using Xamarin.Forms;
 using elleDor.Classes.Tools;
 namespace elleDor.UX.Tools.MessageBoxes
 {
     public class ListBoxView : OverlayContentView
     {
+        /// <summary>
+        /// One button per entry, showing the key; the chosen entry's value becomes
+        /// SelectedListItem. A long list can be scrolled.
+        /// </summary>
+        public ListBoxView(string title, string message, Dictionary<string, string> items, bool scrollList = false)
+        {
+            textAndButtonStack = new StackLayout();
+            foreach (var item in items)
+            {
+                var button = ResultButton(item.Key, true, (s, e) => SelectedListItem = item.Value);
+                button.Clicked += OnOKButtonClicked;
+                textAndButtonStack.Children.Add(button);
+            }
+            View list = textAndButtonStack;
+            if (scrollList)
+                list = new ScrollView { Content = textAndButtonStack, HeightRequest = 300 };
+            BuildContent(title, message, GetSpacer(), list, ButtonRow(ResultButton(jalmerexRES.Cancel, false, OnCancelButtonClicked)));
+        }
+
         public string SelectedListItem;
 
         public StackLayout textAndButtonStack;

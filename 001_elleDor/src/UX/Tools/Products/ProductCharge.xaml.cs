@@ -1,6 +1,5 @@
 using System;
 using elleDor.Services.VO;
-using ZXing.Aztec.Internal;
 using Xamarin.Forms;
 using elleDor.Services.VO.Tools.Products;
 using elleDor.Views;

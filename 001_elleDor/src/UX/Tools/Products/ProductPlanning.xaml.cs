@@ -1,4 +1,4 @@
-using elleDor.Enums.ProductPlanning;
+using static elleDor.Enums.ProductPlanning;
 using Xamarin.Forms;
 
 namespace elleDor.UX.Tools.Products

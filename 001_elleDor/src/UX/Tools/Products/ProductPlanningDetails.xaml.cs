@@ -1,7 +1,7 @@
 using elleDor.Views.Tools.Products;
 using elleDor.Services.VO.Tools;
 using elleDor.UX.Tools;
-using elleDor.Enums.ProductPlanning;
+using static elleDor.Enums.ProductPlanning;
 using Xamarin.Forms;
 using elleDor.Services.VO;
 using elleDor.Classes.Tools;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Infrastructure;
-using Infrastructure.Async;
 
 using elleDor.Interfaces;
 using elleDor.Views.Tools.Products;

@@ -33,7 +33,7 @@ namespace elleDor.UX.Tools.Products
             if (!App.Current.Settings.HideBarcode && !CommonFunctions.IsWindows())
             {
                 ToolbarItems.Add(
-                    new ToolbarItem(Resources.jalmerexRES.Barcode, "barcode.png", () =>
+                    new ToolbarItem(elleDor.Resources.jalmerexRES.Barcode, "barcode.png", () =>
                     {
                     }, ToolbarItemOrder.Default, 0) { Command = vm.ScanBarCode }
                 );

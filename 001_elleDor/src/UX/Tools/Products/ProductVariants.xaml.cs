@@ -27,7 +27,7 @@ namespace elleDor.UX.Tools.Products
                 if (!CommonFunctions.IsWindows())
                 {
                     // The empty action is unused; the scan runs through Command.
-                    this.ToolbarItems.Add(new ToolbarItem(Resources.jalmerexRES.Barcode, "barcode.png", () => { }, ToolbarItemOrder.Default, 0) { Command = vm.ScanBarCode });
+                    this.ToolbarItems.Add(new ToolbarItem(elleDor.Resources.jalmerexRES.Barcode, "barcode.png", () => { }, ToolbarItemOrder.Default, 0) { Command = vm.ScanBarCode });
                 }
 
             // The selection from the calling page is kept as the result until the page closes, so

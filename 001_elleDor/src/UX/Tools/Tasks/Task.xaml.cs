@@ -14,7 +14,7 @@ namespace elleDor.UX.Tools.Tasks
             Title = task.TaskDesc;
 
             // Casts throw if a key is missing from app resources or not a Color.
-            SelectedTabColor = (Color)Application.Current.Resources["    ColorLightBlue"];
+            SelectedTabColor = (Color)Application.Current.Resources["ColorLightBlue"];
             BarBackgroundColor = (Color)Application.Current.Resources["SecondaryBackgroundColor"];
             BarTextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
 

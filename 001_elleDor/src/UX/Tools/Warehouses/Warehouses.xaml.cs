@@ -10,7 +10,6 @@ using Infrastructure;
 
 namespace elleDor.UX.Tools.Warehouses
 {
-    [XamlFilePath("UX\\Tools\\Warehouses\\Warehouses.xaml")]
     public partial class WarehousesPage : BaseContentPage
     {
         private WarehousesViewModel vm;

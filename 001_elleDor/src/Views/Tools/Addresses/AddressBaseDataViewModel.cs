@@ -12,7 +12,6 @@ using elleDor.Classes.Tools;
 using elleDor.Resources;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Hud;
 using Infrastructure;
 
 namespace elleDor.Views.Tools.Addresses

@@ -5,7 +5,6 @@ using elleDor.Services;
 using elleDor.Services.Results.Tools.Addresses;
 using elleDor.Services.VO.Tools.Addresses;
 using elleDor.UX.Tools.Addresses;
-using Hud;
 using Xamarin.Forms;
 using elleDor.Classes.Tools;
 using elleDor.Resources;

@@ -6,8 +6,6 @@ using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;
-using elleDor.Services.Entities;
-using elleDor.Services.Round;
 using elleDor.Services.Results;
 using elleDor.Services.Results.Tools;
 using elleDor.Services.VO.Tools;

@@ -5,17 +5,14 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using elleDor.Classes.Tools;
 using elleDor.Interfaces;
-using elleDor.Infrastructure;
+using Infrastructure;
 using elleDor.Resources;
 using elleDor.Services;
-using elleDor.Services.Entities;
-using elleDor.Services.Round;
 using elleDor.Services.Results;
 using elleDor.Services.Results.Tools;
 using elleDor.Services.VO.Tools;
 using elleDor.UX.Tools;
 using elleDor.UX.Tools.Products;
-using Infrastructure;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 

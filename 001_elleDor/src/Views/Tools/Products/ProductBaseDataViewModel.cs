@@ -12,8 +12,6 @@ using elleDor.Services.VO.Stock;
 using elleDor.Services.VO.Tools;
 using System.Threading.Tasks;
 using elleDor.Resources;
-using elleDor.UX.Tools.Purchase;
-using elleDor.UX.Tools.Sales;
 using Infrastructure;
 using Xamarin.Forms;
 

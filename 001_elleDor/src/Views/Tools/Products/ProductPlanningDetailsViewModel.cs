@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using elleDor.Classes.Tools;
-using elleDor.Enums.ProductPlanning;
+using static elleDor.Enums.ProductPlanning;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

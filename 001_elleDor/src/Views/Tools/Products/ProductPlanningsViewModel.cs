@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using elleDor.Classes.Tools;
-using elleDor.Controls.Tools;
 using elleDor.Enums;
 using elleDor.Interfaces;
 using elleDor.Resources;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using elleDor.Classes.Tools;
-using elleDor.Controls.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

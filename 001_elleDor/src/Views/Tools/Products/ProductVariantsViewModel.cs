@@ -11,7 +11,6 @@ using elleDor.Services.VO.Tools.Products;
 using elleDor.Services.VO;
 using elleDor.Services.Results.Tools.Products;
 using elleDor.Interfaces;
-using elleDor.Services.Requests.Tools;
 
 namespace elleDor.Views.Tools.Products
 {

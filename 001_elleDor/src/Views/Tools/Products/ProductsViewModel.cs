@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using elleDor.Classes.Tools;
-using elleDor.Controls.Tools;
 using elleDor.Interfaces;
 using elleDor.Resources;
 using elleDor.Services;

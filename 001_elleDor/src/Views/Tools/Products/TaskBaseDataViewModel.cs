@@ -10,7 +10,6 @@ using elleDor.Services.VO.Tools;
 using elleDor.Classes.Tools;
 using elleDor.Resources;
 using elleDor.Interfaces;
-using elleDor.Services.Requests.Tools;
 
 namespace elleDor.Views.Tools.Products
 {
