@@ -120,8 +120,8 @@ namespace elleDor.UX.Inventory
 
         private void UpdateOpenQuantity(decimal NewQuantity)
         {
-            // The text is bound to CurrInventoryPosQuantity_DataEntry, so this also updates the
-            // view model.
+            // The view model reads the quantity from this text (CBalanceCount), so this also
+            // updates the view model.
             txtQuantity.Text = DataTypeFunctions.gsFormatNumber(NewQuantity, vm._invpos.BaseDecimals);
         }
 

@@ -72,6 +72,15 @@ namespace elleDor.UX.Stock
             UpdateOpenQuantity(vm._stockpos.Quantity);
         }
 
+        /// <summary>
+        /// The warehouse entries show the position's warehouses; only a text the user changed
+        /// from them needs a lookup.
+        /// </summary>
+        private bool isDirtyEntry(string text)
+        {
+            return text != vm._stockpos.SourceWarehouseDesc && text != vm._stockpos.TargetWarehouseDesc;
+        }
+
         private async void SelectSourceWarehouse(object sender, EventArgs e)
         {
             if (!isDirtyEntry(((Entry)sender).Text))

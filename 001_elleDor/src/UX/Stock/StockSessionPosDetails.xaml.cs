@@ -28,7 +28,7 @@ namespace elleDor.UX.Stock
 
             // Batches use the source warehouse and counted quantity; no variant is passed, unlike
             // the stock and planning tabs.
-            this.Children.Add(new ProductChargesPage(stock.ProductID, 0, stock.SourceWarehouseID, stock.Quantity));
+            this.Children.Add(new ProductChargesPage(stock.ProductID, 0, stock.SourceWarehouseID, stock.Quantity, stock.Charges));
 
             this.Children.Add(new ProductPlanning(stock.ProductID, stock.VariantID));
 

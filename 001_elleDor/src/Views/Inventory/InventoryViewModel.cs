@@ -214,7 +214,7 @@ namespace elleDor.Views.Inventory
                         break;
                     case "NewTask":
                         // A null task means creation did not happen, so the task is not opened.
-                        TaskVO newtask = await _TaskFunctions.TaskCreate("", _withModule:"Inventories", _withRecordID:_inv.InventoryID);
+                        TaskVO newtask = await _TaskFunctions.TaskCreate("", entity:"Inventories", entityDataID:_inv.InventoryID);
                         if (newtask == null) return;
 
                         await _TaskFunctions.OpenTask(newtask);
@@ -304,7 +304,7 @@ namespace elleDor.Views.Inventory
 
         /// <summary>
         /// resetCount false saves the entered quantity, true resets the position's count; both send
-        /// the quantity field and the selected variants.
+        /// the quantity field, the selected variants and the selected serial numbers.
         /// </summary>
         private async Task DoConfirmBalanceCount(bool resetCount)
         {
@@ -314,7 +314,7 @@ namespace elleDor.Views.Inventory
 
                 IsProgressActive = true;
 
-                ServiceResult<elleDor.Services.Results.StringResult> responseresult = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetInventoryPosBalanceCount(_invpos.PosID, CBalanceCount, resetCount, _invpos.SelectedVariants));
+                ServiceResult<elleDor.Services.Results.StringResult> responseresult = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetInventoryPosBalanceCount(_invpos.PosID, CBalanceCount, resetCount, _invpos.SelectedVariants, _invpos.SerialNumbers?.selectedSerialNumbersString()));
 
                 if (!String.IsNullOrEmpty(responseresult.ErrorMessage))
                 {

@@ -9,6 +9,19 @@ namespace elleDor.Services.VO.Stock
     /// </summary>
     public class StockSessionPosVO : BaseVO
     {
+        /// <summary>
+        /// Movement types of a position as the server numbers them (sent as int in MovementType):
+        /// 1 out of the source warehouse, 3 into the target warehouse, 4 from source to target,
+        /// 2 from source to a target the position cannot change.
+        /// </summary>
+        public enum MovementTypes
+        {
+            OutgoingMovement = 1,
+            StockCheckMovement = 2,
+            IncomingMovement = 3,
+            TransferMovement = 4
+        }
+
         public int PosID { get; set; }
         public int SessionID { get; set; }
         public int ProductID { get; set; }
