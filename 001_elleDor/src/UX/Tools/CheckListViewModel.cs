@@ -581,7 +581,7 @@ public class CheckListViewModel : BaseViewModel
         CurrentSelectedStepPos.StopWatchActive = !CurrentSelectedStepPos.StopWatchActive;
         await timeFunctions.SetEmployeeTime("esbCheckListStepPos",
             DataTypeFunctions.CStr(CurrentSelectedStepPos.CheckListStepPosID),
-            CurrentSelectedStepPos.StopWatchActive, _entityName: _entityName, _entityDataID: _entityDataID);
+            CurrentSelectedStepPos.StopWatchActive, referenceEntityName: _entityName, referenceEntityDataID: _entityDataID);
 
         RefreshButtonState();
 

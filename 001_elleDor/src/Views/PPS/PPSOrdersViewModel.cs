@@ -53,7 +53,7 @@ namespace elleDor.Views.PPS
 				{ jalmerexRES.PPSSortStartDate, nameof(PPSOrderVO.StartDate) },
 				{ jalmerexRES.PPSSortEndDate, nameof(PPSOrderVO.EndDate) },
 				{ jalmerexRES.PPSSortPPSOrderNumber, nameof(PPSOrderVO.PPSOrderNumber) },
-				{ jalmerexRES.PPSSortProductNumber, nameof(PPSOrderVO.ProductNumber) }
+				{ jalmerexRES.PPSSortProductNumber, nameof(PPSOrderVO.ComponentNumber) }
 			};
 
 			filterTarget = nameof(PPSOrders);

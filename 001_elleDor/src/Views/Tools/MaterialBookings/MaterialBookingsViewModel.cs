@@ -210,12 +210,12 @@ namespace elleDor.Views.Tools.MaterialBookings
             // Only when the permission is missing is the clause cleared, so the product picker
             // shows all products instead of stock products only.
             string matclause = "p.IsStock=-1";
-            if (!App.Current.Settings.HasPermission("esbSupport_AppAddOnlyStockMaterial")) matclause = "";
+            if (!App.Settings.HasPermission("esbSupport_AppAddOnlyStockMaterial")) matclause = "";
                 
             // The new booking page is built up front with the current record attached and handed
             // to the product picker, which shows it after a product is chosen; the last argument
             // is true when the auto-close permission is missing.
-            ProductsPage page = new ProductsPage((BaseContentPage)new  MaterialBookingPage(new MaterialBookingVO() { EntityName = EntityName, EntityDataID = EntityDataID }), Context.CurrentPage, "", matclause, (!App.Current.Settings.HasPermission("esbMatBook_AutoCloseOnAddNewMaterial")));
+            ProductsPage page = new ProductsPage((BaseContentPage)new  MaterialBookingPage(new MaterialBookingVO() { EntityName = EntityName, EntityDataID = EntityDataID }), Context.CurrentPage, "", matclause, (!App.Settings.HasPermission("esbMatBook_AutoCloseOnAddNewMaterial")));
             await Context.Navigation.PushAsync(page, true);
         }
 
