@@ -108,6 +108,12 @@ namespace elleDor.UX.Tools.Products
             }
         }
 
+        private void CheckBox_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            // A checkbox change goes to the selection handler, which takes its item from the row.
+            CollectionView_ItemSelected(sender, null);
+        }
+
         private void DoSetCharge()
         {            
             DoSetCharge(vm.CurrCharge);

@@ -84,6 +84,12 @@ namespace elleDor.UX.Tools.Products
             }
         }
 
+        private void CheckBox_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            // A checkbox change goes to the tap handler, which takes its item from the cell.
+            ListViewItemTappedHandler(sender, null);
+        }
+
         private void ListViewItemAppearingHandler(object sender, ItemVisibilityEventArgs e)
         {
             if (sender is ListView)
@@ -97,7 +103,7 @@ namespace elleDor.UX.Tools.Products
             }
         }
 
-        private void ListViewItemSelected(object sender, ItemTappedEventArgs e)
+        private void ListViewItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
         }
 

@@ -58,7 +58,8 @@ namespace elleDor.Views.Tools.Products
             {
                 if (CommonFunctions.IsInternetConnected())
                 {
-                    var runResult = await WebServiceClient.ExecuteRequestForResult<ProductPlanningList>(WebServiceRequest.GetProductPlanning(ProductID, VariantID));
+                    // The overview shows all planning types per date, so no type and no detail rows.
+                    var runResult = await WebServiceClient.ExecuteRequestForResult<ProductPlanningList>(WebServiceRequest.GetProductPlanning(ProductID, VariantID, Enums.ProductPlanning.PlanningTypes.None, false));
 
                     if (runResult.ResultCode != 0)
                         throw new Exception(runResult.ErrorMessage);

@@ -179,6 +179,14 @@ namespace elleDor.Views.Tools.Products
             await LoadData(false);
         }
 
+        /// <summary>
+        /// Runs a new search for the text in the search entry, which is bound to SearchText.
+        /// </summary>
+        public async void DoSearch()
+        {
+            await LoadSearchData();
+        }
+
 
         public async Task LoadData(bool forceReload = false)
         {

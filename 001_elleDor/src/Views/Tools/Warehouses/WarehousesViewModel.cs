@@ -29,6 +29,11 @@ namespace elleDor.Views.Tools.Warehouses
         private int _productID;
         private bool _hasProductID;
         private WarehousesList _wares;
+        // Search state of the page that opened this list: its serialised record, its context
+        // name and the field the warehouse is looked up for.
+        public string pageParamsXML;
+        public string searchContext;
+        public string currentSearchContextElement;
         #endregion Fields
 
         #region Properties
@@ -37,6 +42,15 @@ namespace elleDor.Views.Tools.Warehouses
             get { return _wares; }
             set { SetValue(ref _wares, value); }
         }
+
+        /// <summary>
+        /// The opening page's search state sent to the server as AddParams; empty when the page
+        /// set no search context.
+        /// </summary>
+        private string currentPageParams => searchContext.IsNoE() ? "" :
+            "<SearchContext>" + searchContext + "</SearchContext>" +
+            "<SearchContextElement>" + currentSearchContextElement + "</SearchContextElement>" +
+            "<PageParams>" + pageParamsXML + "</PageParams>";
         #endregion Properties
 
         #region Lifecycle
