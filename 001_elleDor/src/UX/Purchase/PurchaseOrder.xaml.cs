@@ -1,15 +1,110 @@
+using System.Linq;
+using System.Threading.Tasks;
+
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 using Infrastructure;
 
+using elleDor.Classes.Tools;
+using elleDor.Interfaces;
 using elleDor.Resources;
+using elleDor.Services.VO.Purchase;
+using elleDor.Views.Purchase;
 
 namespace elleDor.UX.Purchase
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseOrderPage : BaseContentPage
     {
+        private PurchaseOrderViewModel vm;
+
+        private Label lblPriority;
+        private Entry txtSearch;
+        private Button cmdListViewSearch;
+        private Button cmdListViewFilter;
+        private Button cmdListViewSort;
+        private ProgressBar esbAsyncLoadingBar;
+        private CollectionView lstPurchaseOrderPos;
+        private Button cmdDecQuantity;
+        private Entry txtQuantity;
+        private Button cmdIncQuantity;
+        private Button cmdDelete;
+        private Button cmdInfo;
+        private Button cmdPhoto;
+        private Button cmdConfirm;
+
+        public PurchaseOrderPage(PurchaseOrderVO purchase)
+        {
+            Title = purchase.OrderNumber;
+            InitializeComponent();
+
+            // The page is built in code, so the names the view models look up with FindByName
+            // are registered here, as a XAML page would do.
+            INameScope nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName(nameof(lblPriority), lblPriority);
+            nameScope.RegisterName(nameof(txtSearch), txtSearch);
+            nameScope.RegisterName(nameof(cmdListViewSearch), cmdListViewSearch);
+            nameScope.RegisterName(nameof(cmdListViewFilter), cmdListViewFilter);
+            nameScope.RegisterName(nameof(cmdListViewSort), cmdListViewSort);
+            nameScope.RegisterName(nameof(esbAsyncLoadingBar), esbAsyncLoadingBar);
+            nameScope.RegisterName(nameof(lstPurchaseOrderPos), lstPurchaseOrderPos);
+            nameScope.RegisterName(nameof(cmdDecQuantity), cmdDecQuantity);
+            nameScope.RegisterName(nameof(txtQuantity), txtQuantity);
+            nameScope.RegisterName(nameof(cmdIncQuantity), cmdIncQuantity);
+            nameScope.RegisterName(nameof(cmdDelete), cmdDelete);
+            nameScope.RegisterName(nameof(cmdInfo), cmdInfo);
+            nameScope.RegisterName(nameof(cmdPhoto), cmdPhoto);
+            nameScope.RegisterName(nameof(cmdConfirm), cmdConfirm);
+
+            // The view model must exist before the toolbar items below, because they take their
+            // commands from it.
+            BindingContext = vm = new PurchaseOrderViewModel(Get<IApp>(), Get<IPageInteractionContext>(), purchase);
+
+            if (!App.Current.Settings.HideBarcode && !CommonFunctions.IsWindows())
+            {
+                ToolbarItems.Add(new ToolbarItem(jalmerexRES.Barcode, "barcode.png", () => { }) { Command = vm.ScanBarCode });
+            }
+
+            ToolbarItems.Add(new ToolbarItem(jalmerexRES.Options, "options.png", () => { }) { Command = vm.ActionMenuCommand });
+        }
+
+        void CollectionView_ItemSelected(object sender, SelectionChangedEventArgs e)
+        {
+            if (sender is CollectionView && vm != null)
+            {
+                var posVO = (PurchaseOrderPosVO)e.CurrentSelection.FirstOrDefault();
+                if (posVO == null) return;
+
+                // The position is stored before RefreshButtonState, which shows its quantity and
+                // enables the buttons for it.
+                vm.CurrPurchaseOrderPosID = posVO.OrderPosID;
+                vm._PurchaseOrderPos = posVO;
+                vm.RefreshButtonState();
+            }
+        }
+
+        void CollectionView_Scrolled(object sender, ItemsViewScrolledEventArgs e)
+        {
+            OnCollectionViewScrolled(sender, e);
+        }
+
+        public override async Task<bool> OnCurrentScroll(int LastVisibleItemIndex)
+        {
+            if (vm.PurchaseOrderPos == null) return false;
+
+            if (vm.PurchaseOrderPos.ItemIsLast(vm.PurchaseOrderPos[LastVisibleItemIndex]))
+            {
+                await vm.LoadMoreData();
+
+                return true;
+            }
+
+            return false;
+        }
+
         /// <summary>
         /// Builds the page in code; grid and template bindings resolve against the page's
         /// BindingContext.
@@ -230,6 +325,7 @@ namespace elleDor.UX.Purchase
 
             lstPurchaseOrderPos = new CollectionView();
             lstPurchaseOrderPos.SetBinding(ItemsView.ItemsSourceProperty, "PurchaseOrderPos");
+            lstPurchaseOrderPos.SelectionMode = SelectionMode.Single;
             lstPurchaseOrderPos.SelectionChanged += CollectionView_ItemSelected;
             lstPurchaseOrderPos.Scrolled += CollectionView_Scrolled;
             var positionTemplate = new PositionTemplate { root = this };

@@ -25,6 +25,8 @@ namespace elleDor.UX.Purchase
             IconImageSource = "info.png";
             InitializeComponent();
             BindingContext = vm = new PurchaseOrderDetailsViewModel(Get<IApp>(), Get<IPageInteractionContext>(), Purchase);
+            // Binding the stored texts raised OnEntryDirty; only the user's typing should count.
+            entrydirty = false;
             inload = false;
         }
 
@@ -77,6 +79,7 @@ namespace elleDor.UX.Purchase
                 {
                     // Only the supplier date picker triggers a save.
                     case "cboSupplierDate":
+                        vm._Purchaseorder.SupplierDate = picker.Date;
                         await vm.Save();
                         break;
                 }

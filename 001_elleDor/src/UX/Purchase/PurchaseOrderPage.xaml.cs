@@ -9,6 +9,9 @@ namespace elleDor.UX.Purchase
     {
         private sealed partial class PositionTemplate
         {
+            // The page the template belongs to; set when the page builds its list.
+            internal PurchaseOrderPage root;
+
             /// <summary>
             /// Builds one order-line cell: row 0 holds six fields, rows 1 and 2 hold the two name
             /// lines across all six columns, row 3 holds the separator.

@@ -23,6 +23,7 @@ namespace elleDor.Views.Purchase
             _Purchaseorder = Purchaseorder;
 
             Initialize(context.CurrentPage);
+            RefreshButtonState();
         }
 
         public async Task Save()

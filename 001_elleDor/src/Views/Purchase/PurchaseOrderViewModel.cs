@@ -134,7 +134,7 @@ namespace elleDor.Views.Purchase
                 {jalmerexRES.PurchasePosSortName1, "Name1"}
             };
 
-            filterTarget = "SalesOrderPos";
+            filterTarget = "PurchaseOrderPos";
             filterTypes = new Dictionary<string, string>{
                {jalmerexRES.PurchasePosFilterAllPositions, "AllPositions"},
                {jalmerexRES.PurchasePosFilterOpenPositions, "OpenPositions"}
