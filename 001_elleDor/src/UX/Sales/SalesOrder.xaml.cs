@@ -1,5 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using elleDor.Classes.Tools;
+using elleDor.Resources;
+using elleDor.Services.VO.Sales;
+using elleDor.Views.Sales;
 using Infrastructure;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -10,11 +15,28 @@ namespace elleDor.UX.Sales
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesOrderPage : BaseContentPage
     {
+        public SalesOrderViewModel ViewModel { get; }
+
         #region Constructor
         public SalesOrderPage()
         {
             InitializeComponent();
 
+        }
+
+        public SalesOrderPage(SalesOrderVO order) : this()
+        {
+            Title = order.OrderNumber;
+
+            // The view model must exist before the toolbar items below, because they take their
+            // commands from it.
+            BindingContext = ViewModel = new SalesOrderViewModel(Get<Interfaces.IApp>(), Get<IPageInteractionContext>(), order);
+
+            // only show if barcode is not hidden and not win (desktop)
+            if (!App.Current.Settings.HideBarcode && !CommonFunctions.IsWindows())
+                ToolbarItems.Add(new ToolbarItem(jalmerexRES.Barcode, "barcode.png", () => { }) { Command = ViewModel.ScanBarCode });
+
+            ToolbarItems.Add(new ToolbarItem(jalmerexRES.Options, "options.png", () => { }) { Command = ViewModel.ActionMenuCommand });
         }
 
         protected async override void OnAppearing()
@@ -48,7 +70,7 @@ namespace elleDor.UX.Sales
                     cmdPhoto.BackgroundColor = ViewModel.ActivePos == null ? ColorPalette.ButtonDisabled : ColorPalette.ButtonPrimary;
                     cmdPhoto.TextColor = ViewModel.ActivePos == null ? ColorPalette.TextLight : ColorPalette.TextDark;
                     // The photo label is re-set from the resources on every CanExecute change.
-                    cmdPhoto.Text = App.JalmerexRES.Photo;
+                    cmdPhoto.Text = jalmerexRES.Photo;
                 };
                 ViewModel.PosDetailsCommand.CanExecuteChanged += (object sender, EventArgs e) =>
                 {
@@ -66,9 +88,9 @@ namespace elleDor.UX.Sales
                 // changes leave it as bound.
                 ViewModel.SalesOrder.PropertyChanged += (object sender, System.ComponentModel.PropertyChangedEventArgs e) =>
                 {
-                    if(e.PropertyName ==nameof(ViewModel.SalesOrder.SalesOrderState) ||
-                           e.PropertyName ==nameof(ViewModel.SalesOrder.Processed))
-                        lblPriority.BackgroundColor = ViewModel.SalesOrder.OrderStateColor;
+                    if(e.PropertyName ==nameof(ViewModel.SalesOrder.OrderState) ||
+                           e.PropertyName ==nameof(ViewModel.SalesOrder.Completed))
+                        lblPriority.BackgroundColor = Color.FromHex(ViewModel.SalesOrder.OrderStateColor);
                 };        
 
             }
@@ -84,7 +106,7 @@ namespace elleDor.UX.Sales
                     LongPressedEffect.SetDuration(lblPriority, 600); // Longpress in ms = 0.6 sec
                     LongPressedEffect.SetCommand(lblPriority, new Command(() =>
                     {
-                        ViewModel.PrefezrenceButtonAsyncCommand.Execute(null); 
+                        ViewModel.OpenSalesOrderDetailsCommand.Execute(null); 
                     }));
                 }
 
@@ -109,6 +131,59 @@ namespace elleDor.UX.Sales
                 ViewModel.DisappearingCommand.Execute(null);     
             base.OnDisappearing();
         }
+        #endregion
+
+        #region CollectionView Methods
+
+        /// <summary>
+        /// The selected line becomes the active one: it is marked in the list and its quantity and
+        /// the button states are shown.
+        /// </summary>
+        void CollectionView_ItemSelected(object sender, SelectionChangedEventArgs e)
+        {
+            if (ViewModel == null)
+                return;
+
+            foreach (SalesOrderPosVO pos in e.PreviousSelection)
+                pos.IsSelected = false;
+
+            var posVO = (SalesOrderPosVO)e.CurrentSelection.FirstOrDefault();
+            if (posVO == null)
+                return;
+
+            posVO.IsSelected = true;
+            ViewModel.CurrSalesOrderPosID = posVO.OrderPosID;
+            ViewModel._SalesOrderPos = posVO;
+            ViewModel.RefreshButtonState();
+        }
+
+        void CollectionView_Scrolled(object sender, ItemsViewScrolledEventArgs e)
+        {
+            OnCollectionViewScrolled(sender, e);
+        }
+
+        /// <summary>
+        /// Swipe delete: deletes the selected line, as the delete button does.
+        /// </summary>
+        void ClickDelete(object sender, EventArgs e)
+        {
+            ViewModel.DeletePositionCommand.Execute(((SwipeItem)sender).CommandParameter);
+        }
+
+        public override async Task<bool> OnCurrentScroll(int LastVisibleItemIndex)
+        {
+            if (ViewModel.SalesOrderPos == null)
+                return false;
+
+            if (ViewModel.SalesOrderPos.ItemIsLast(ViewModel.SalesOrderPos[LastVisibleItemIndex]))
+            {
+                await ViewModel.LoadMoreData();
+                return true;
+            }
+
+            return false;
+        }
+
         #endregion
     }
 }

@@ -77,6 +77,7 @@ namespace elleDor.UX.Sales
 				switch (entry.AutomationId)
 				{
 					case "cboReferenceDate":
+						vm._Salesorder.ReferenceDate = entry.Date;
 						await vm.Save();
 						break;
 				}

@@ -58,6 +58,10 @@ namespace elleDor.Views.Sales
         public int CurrSalesOrderPosID { set; get; }
         public int LastSalesOrderPosID { set; get; }
         public SalesOrderPosVO _SalesOrderPos { set; get; } = null;
+        /// <summary>
+        /// The selected line, under the name the page uses.
+        /// </summary>
+        public SalesOrderPosVO ActivePos => _SalesOrderPos;
 
         public SalesOrderPosList SalesOrderPos
         {
@@ -114,6 +118,12 @@ namespace elleDor.Views.Sales
         public ICommand OpenSalesOrderTasksCommand { get; }
         public ICommand IncQuantityCommand { get; }
         public ICommand DecQuantityCommand { get; }
+        /// <summary>
+        /// Run by the page when it appears or disappears; they do what the page's Appearing and
+        /// Disappearing events do.
+        /// </summary>
+        public ICommand AppearingCommand { get; }
+        public ICommand DisappearingCommand { get; }
 
         public Dictionary<string, string> bdeUsers;
         public bool multiUser = true;
@@ -132,6 +142,10 @@ namespace elleDor.Views.Sales
             DecQuantityCommand = new Command(DecQuantity);
             ConfirmPositionCommand = new AsyncCommand(ConfirmSalesOrderPos);
             DeletePositionCommand = new AsyncCommand(DeleteSalesOrderPos);
+            PosDetailsCommand = new AsyncCommand(PosDetails);
+            OpenSalesOrderDetailsCommand = new AsyncCommand(OpenSalesOrderDetails);
+            AppearingCommand = new Command(() => CurrentPageOnAppearing(CurrentPage, System.EventArgs.Empty));
+            DisappearingCommand = new Command(() => CurrentPageOnDisappearing(CurrentPage, System.EventArgs.Empty));
 
             Initialize(context.CurrentPage);
 
@@ -397,6 +411,24 @@ namespace elleDor.Views.Sales
         private async Task OpenDocuments()
         {
             await Context.Navigation.PushAsync(new EntityDocuments("SalesOrders", SalesOrder.OrderID));
+        }
+
+        /// <summary>
+        /// Opens the product of the selected line.
+        /// </summary>
+        private async Task PosDetails()
+        {
+            try
+            {
+                if (_SalesOrderPos == null)
+                    return;
+
+                await _TaskFunctions.OpenTaskCommand("Products;" + _SalesOrderPos.ProductID);
+            }
+            catch (System.Exception ex)
+            {
+                await _CommonFunctions.ShowErrorMessage(ex.Message);
+            }
         }
 
         private async Task OpenSalesOrderDetails()

@@ -1,5 +1,6 @@
 using System;
 using elleDor.Classes.Tools;
+using elleDor.Resources;
 
 namespace elleDor.Services.VO.Sales
 {
@@ -60,6 +61,31 @@ namespace elleDor.Services.VO.Sales
     public bool PosCompleted { get; set; }
     public bool PosCompleted1 { get; set; }
     public bool PosDeleted { get; set; }
+
+    /// <summary>
+    /// A line is processed once either completion flag is set; it can then no longer be changed
+    /// or deleted.
+    /// </summary>
+    public bool Processed => PosCompleted || PosCompleted1;
+    /// <summary>
+    /// Caption of the confirm button while this line is the active one.
+    /// </summary>
+    public string ConfirmPositionText => jalmerexRES.Pos + " " + PosNumber;
+    /// <summary>
+    /// Glyph code of the line's status icon: E147 (success) when processed, E187 (warning) while
+    /// flagged for deletion, otherwise E237 (idle).
+    /// </summary>
+    public string SalesOrderPosSucessFlag => Processed ? "E147" : PosDeleted ? "E187" : "E237";
+
+    private bool _isSelected;
+    /// <summary>
+    /// UI selection state only: true while the line is the selected one in the list.
+    /// </summary>
+    public bool IsSelected
+    {
+      get { return _isSelected; }
+      set { _isSelected = value; NotifyPropertyChanged(); }
+    }
     
     public SalesOrderPosVO() : base() { }
   }
