@@ -266,6 +266,8 @@ namespace AndroidHost
             switch (Find(parts[0]))
             {
                 case CollectionView list:
+                    if (list.SelectionMode == SelectionMode.None)
+                        throw new InvalidOperationException(parts[0] + " cannot be selected");
                     list.SelectedItem = PageText.Rows(list).ElementAt(index).BindingContext;
                     break;
                 case ListView list:
