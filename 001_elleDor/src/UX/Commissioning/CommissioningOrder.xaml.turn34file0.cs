@@ -11,7 +11,7 @@ namespace elleDor.UX.Commissioning
         /// lines, search bar, list header, the star-sized position list and the command bar. Column
         /// spans must stay within the five columns.
         /// </summary>
-        private void InitializeComponent()
+        private void InitializeLayout()
         {
             var root = new Grid
             {
@@ -115,6 +115,7 @@ namespace elleDor.UX.Commissioning
             cmdStart = CommandButton("StartEmployeeTimeCommand", "StartButton");
             Place(buttonGrid, cmdStart, 0, 4);
 
+            RegisterNames();
             Content = root;
         }
 

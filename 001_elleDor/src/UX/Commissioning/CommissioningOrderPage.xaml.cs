@@ -19,6 +19,7 @@ namespace elleDor.UX.Commissioning
             this.Title = co.CommissioningOrderNumber + " - " + co.CommissioningTypeDesc;
 
             InitializeComponent();
+            InitializeLayout();
             // The view model must exist before the toolbar items are built, because their commands
             // come from it.
             this.BindingContext = vm = new CommissioningOrderViewModel(Get<elleDor.Interfaces.IApp>(), Get<Infrastructure.IPageInteractionContext>(), co);

@@ -6,6 +6,7 @@ using elleDor.Classes.Tools;
 using elleDor.Interfaces;
 using elleDor.UX.Tools.Products;
 using elleDor.UX.Tools.Documents;
+using elleDor.Enums;
 
 namespace elleDor.UX.Commissioning
 {
@@ -28,7 +29,7 @@ namespace elleDor.UX.Commissioning
             // The serial number and batch tabs appear only when the product uses them. Stock and
             // documents tabs are always added, and tabs show in the order they are added.
             if (pos.HasSerialNumbers)
-                this.Children.Add(new ProductSerialNumbersPage(pos.ProductID, pos.VariantID, (int)EntityType.CommissioningOrderPos, pos.CommissioningOrderPosID, pos.SerialNumbers, pageParent, pageParent, pos.CommissioningType == (int)CommissioningType.StockRemoval));
+                this.Children.Add(new ProductSerialNumbersPage(pos.ProductID, pos.VariantID, (int)EntityType.CommissioningOrderPos, pos.CommissioningOrderPosID, pos.SerialNumbers, pageParent, pageParent, pos.CommissioningType == (int)CommissionOrderVO.CommissioningTypes.StockRemoval));
 
             if (pos.HasCharges)
                 this.Children.Add(new ProductChargesPage(pos.ProductID, pos.VariantID, 0, pos.Quantity, pos.Charges, (Infrastructure.BaseContentPage)pageParent, (Infrastructure.BaseContentPage)pageParent, pos.Unit, "esbCommissioningOrderPos", pos.CommissioningOrderPosID, false));

@@ -33,7 +33,7 @@ namespace elleDor.UX.Commissioning
             BindingContext = vm = new CommissioningOrdersViewModel(
                 Get<IApp>(),
                 Get<IPageInteractionContext>(),
-                usedForSelection: true);
+                autoClose: true);
             // The toolbar items take their commands from vm, so they can only be added after vm is
             // created above.
             ToolbarItems.Add(new ToolbarItem(jalmerexRES.Action, "newitem.png", () => { }) { Command = vm.ActionMenuCommand });

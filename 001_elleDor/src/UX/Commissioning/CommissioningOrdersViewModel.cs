@@ -137,7 +137,7 @@ namespace elleDor.UX.Commissioning
                     if (commissionOption == "WarehouseStockTargetStocks")
                     {
                         await this.GetEntityValue("Warehouses", "WarehouseStockTargetStockID", null, "",
-                        StockFunctions.GetWarehouseClause("w.WarehouseID IN (SELECT x.WarehouseID FROM tdStockTargetStocks x)"),
+                        StockFunctions.GetWarehouseClause("w.WarehouseID IN (SELECT x.WarehouseID FROM tdStockTargetStocks x)", 0, 0, ""),
                         true);
 
                         this.IsProgressActive = false;

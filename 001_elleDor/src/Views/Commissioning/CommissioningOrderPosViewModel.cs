@@ -239,7 +239,7 @@ namespace elleDor.Views.Commissioning {
         public async Task SelectTransferWarehouseList()
         {
             Context.CurrentPage.CurrentSearchContextElement = "txtTransferWarehouse";
-            await GetEntityValue("Warehouses", "txtTransferWarehouse", (Entry)Context.CurrentPage.FindByName("txtTransferWarehouse"), "", StockFunctions.GetWarehouseClause(ProductID: 0), true, 0);
+            await GetEntityValue("Warehouses", "txtTransferWarehouse", (Entry)Context.CurrentPage.FindByName("txtTransferWarehouse"), "", StockFunctions.GetWarehouseClause("", 0, 0, ""), true, 0);
         }
         public async Task SelectTargetWarehouseDeviceList()
         {
@@ -249,7 +249,7 @@ namespace elleDor.Views.Commissioning {
         public async Task SelectTargetWarehouseList()
         {
             Context.CurrentPage.CurrentSearchContextElement = "txtTargetWarehouse";
-            await GetEntityValue("Warehouses", "txtTargetWarehouse", (Entry)Context.CurrentPage.FindByName("txtTargetWarehouse"), "", StockFunctions.GetWarehouseClause(ProductID: 0), true, 0);
+            await GetEntityValue("Warehouses", "txtTargetWarehouse", (Entry)Context.CurrentPage.FindByName("txtTargetWarehouse"), "", StockFunctions.GetWarehouseClause("", 0, 0, ""), true, 0);
         }
 
         public async Task SelectSourceWarehouse()
@@ -275,7 +275,7 @@ namespace elleDor.Views.Commissioning {
                 _commpos.TransferWarehouseID = 0;
                 return;
             }
-            await GetEntityValue("Warehouses", "txtTransferWarehouse", txtText, txtText.Text, StockFunctions.GetWarehouseClause(WarehouseText: txtText.Text));
+            await GetEntityValue("Warehouses", "txtTransferWarehouse", txtText, txtText.Text, StockFunctions.GetWarehouseClause("", 0, 0, txtText.Text));
         }
         public async Task SelectTargetWarehouseDevice()
         {
@@ -297,7 +297,7 @@ namespace elleDor.Views.Commissioning {
                 _commpos.DestinationWarehouseID = 0;
                 return;
             }
-            await GetEntityValue("Warehouses", "txtTargetWarehouse", txtText, txtText.Text, StockFunctions.GetWarehouseClause(WarehouseText: txtText.Text));
+            await GetEntityValue("Warehouses", "txtTargetWarehouse", txtText, txtText.Text, StockFunctions.GetWarehouseClause("", 0, 0, txtText.Text));
         }
 
         private async Task ChangeUnit()

@@ -5,6 +5,7 @@ using elleDor.Services;
 using elleDor.Services.Results.Commissioning;
 using elleDor.Services.Results.Tools;
 using elleDor.Services.VO.Commissioning;
+using elleDor.Services.VO.Tools;
 using elleDor.UX.Tools;
 using Infrastructure;
 using System;

@@ -313,6 +313,14 @@ namespace elleDor.Services.VO.Commissioning
             lPPSOrderCommissions = 6,
             lPPSOrderCommissionCleanUps = 7,
             lTargetStocks = 8,
+
+            // Other names for the same numbers: the order type that only takes stock out, and the
+            // inbound types to which new products may be added.
+            StockRemoval = lSalesOrders,
+            Goods_In = lPurchaseOrders,
+            Rework_In = lProductionOrderFeedbacks,
+            Repair_In = lPPSOrders,
+            Returns_In = lPPSOrderCommissions,
         }
 
     }
