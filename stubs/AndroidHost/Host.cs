@@ -195,7 +195,11 @@ namespace AndroidHost
         /// </summary>
         public Element Find(string nameOrText)
         {
-            var all = VisiblePages().Where(p => p is ContentPage).SelectMany(p => PageText.Elements(p)).ToList();
+            var pages = VisiblePages().Where(p => p is ContentPage).ToList();
+            var all = pages.SelectMany(p => PageText.Elements(p)).ToList();
+            if (nameOrText.StartsWith("#") && int.TryParse(nameOrText.Substring(1), out var index))
+                return pages.Select(p => PageText.Elements(p).ElementAtOrDefault(index)).LastOrDefault(e => e != null)
+                    ?? throw new InvalidOperationException("no element " + nameOrText);
             return all.LastOrDefault(e => e.StyleId == nameOrText)
                 ?? all.LastOrDefault(e => e is Button b && b.Text == nameOrText || e is Cell c && PageText.Texts(c).Contains(nameOrText)
                     || e is View v && v.GestureRecognizers.Count > 0 && PageText.Texts(v).Contains(nameOrText))
@@ -244,7 +248,7 @@ namespace AndroidHost
                 return;
             }
             var picker = (Picker)element;
-            var items = (picker.ItemsSource ?? picker.Items).Cast<object>().ToList();
+            var items = (picker.ItemsSource ?? (System.Collections.IList)picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
         }

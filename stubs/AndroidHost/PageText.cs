@@ -34,7 +34,6 @@ namespace AndroidHost
                 case ContentPage page: return Single(page.Content);
                 case ScrollView scroll: return Single(scroll.Content);
                 case ContentView view: return Single(view.Content);
-                case RefreshView refresh: return Single(refresh.Content);
                 case Layout<View> layout: return layout.Children;
                 case CollectionView list: return Rows(list);
                 case ListView list: return list.TemplatedItems.Cast<Cell>().Select(c => c is ViewCell vc ? (Element)vc.View : c);
@@ -86,7 +85,7 @@ namespace AndroidHost
             if (element is CollectionView list)
             {
                 var rows = Rows(list).ToList();
-                sb.AppendLine(Indent(depth) + "list " + Name(list) + ": " + rows.Count + " items" + Selected(list.SelectedItem, rows));
+                sb.AppendLine(Indent(depth) + "list" + Name(list) + ": " + rows.Count + " items" + Selected(list.SelectedItem, rows));
                 for (int i = 0; i < rows.Count; i++)
                     sb.AppendLine(Indent(depth + 1) + "[" + i + "] " + string.Join(" | ", Texts(rows[i])));
                 return;
@@ -94,7 +93,7 @@ namespace AndroidHost
             if (element is ListView listView)
             {
                 var cells = listView.TemplatedItems.Cast<Cell>().ToList();
-                sb.AppendLine(Indent(depth) + "list " + Name(listView) + ": " + cells.Count + " items");
+                sb.AppendLine(Indent(depth) + "list" + Name(listView) + ": " + cells.Count + " items");
                 for (int i = 0; i < cells.Count; i++)
                     sb.AppendLine(Indent(depth + 1) + "[" + i + "] " + string.Join(" | ", Texts(cells[i])));
                 return;
@@ -114,36 +113,50 @@ namespace AndroidHost
 
         private static string Indent(int depth) => new string(' ', depth * 2);
 
-        private static string Name(Element e) => string.IsNullOrEmpty(e.StyleId) ? "" : e.StyleId;
+        /// <summary>
+        /// " x:Name", or for an unnamed input " #n", its place among the page's elements, which
+        /// commands accept instead of a name.
+        /// </summary>
+        private static string Name(Element e)
+        {
+            if (!string.IsNullOrEmpty(e.StyleId))
+                return " " + e.StyleId;
+            return e is InputView || e is Picker || e is CheckBox || e is Switch || e is DatePicker || e is TimePicker ? " #" + Index(e) : "";
+        }
+
+        public static int Index(Element e)
+        {
+            var page = e;
+            while (page.Parent != null && !(page is Page))
+                page = page.Parent;
+            return Elements(page).ToList().IndexOf(e);
+        }
 
         private static string Describe(Element e)
         {
             var disabled = e is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "";
             switch (e)
             {
-                case Label label: return Texts(label).Any() ? "label " + Name(label) + ": " + string.Join("", Texts(label)) : null;
-                case Button button: return "button " + Name(button) + ": " + button.Text + disabled;
-                case ImageButton button: return "button " + Name(button) + disabled;
-                case Entry entry: return "entry " + Name(entry) + ": " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.Text) + disabled;
-                case Editor editor: return "editor " + Name(editor) + ": " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text) + disabled;
-                case Picker picker: return "picker " + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", (picker.ItemsSource ?? picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
-                case DatePicker date: return "date " + Name(date) + ": " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + disabled;
-                case TimePicker time: return "time " + Name(time) + ": " + time.Time + disabled;
-                case Switch toggle: return "switch " + Name(toggle) + ": " + (toggle.IsToggled ? "on" : "off") + disabled;
-                case CheckBox check: return "check " + Name(check) + ": " + (check.IsChecked ? "[x]" : "[ ]") + disabled;
-                case Image image: return string.IsNullOrEmpty(image.StyleId) ? null : "image " + Name(image);
+                case Label label: return Texts(label).Any() ? "label" + Name(label) + ": " + string.Join("", Texts(label)) : null;
+                case Button button: return "button" + Name(button) + ": " + button.Text + disabled;
+                case ImageButton button: return "button" + Name(button) + disabled;
+                case Entry entry: return "entry" + Name(entry) + ": " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.Text) + disabled;
+                case Editor editor: return "editor" + Name(editor) + ": " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text) + disabled;
+                case Picker picker: return "picker" + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", (picker.ItemsSource ?? (IList)picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
+                case DatePicker date: return "date" + Name(date) + ": " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + disabled;
+                case TimePicker time: return "time" + Name(time) + ": " + time.Time + disabled;
+                case Switch toggle: return "switch" + Name(toggle) + ": " + (toggle.IsToggled ? "on" : "off") + disabled;
+                case CheckBox check: return "check" + Name(check) + ": " + (check.IsChecked ? "[x]" : "[ ]") + disabled;
+                case Image image: return string.IsNullOrEmpty(image.StyleId) ? null : "image" + Name(image);
                 case Cell cell: return "cell: " + string.Join(" | ", Texts(cell));
-                case SkiaSharp.Views.Forms.SKCanvasView canvas: return "canvas " + Name(canvas);
+                case SkiaSharp.Views.Forms.SKCanvasView canvas: return "canvas" + Name(canvas);
                 case Page _:
                 case Layout _:
-                case ContentView _:
-                case ScrollView _:
                 case BoxView _:
                 case ProgressBar _:
                 case TableView _:
-                case RefreshView _:
                     return null;
-                default: return string.IsNullOrEmpty(e.StyleId) ? null : e.GetType().Name.ToLowerInvariant() + " " + Name(e);
+                default: return string.IsNullOrEmpty(e.StyleId) ? null : e.GetType().Name.ToLowerInvariant() + Name(e);
             }
         }
 
