@@ -14,8 +14,9 @@ namespace elleDor.Classes.Tools
 {
     /// <summary>
     /// Platform checks, vibration, app-wide values, barcode scanning and the message boxes. A box
-    /// is laid over the page of the given context, or else over the page the user sees, and each
-    /// Show method returns once the box is closed (by a button, or after the given milliseconds).
+    /// is laid over the page of the given context, or else over the page the user sees. Each Show
+    /// method returns once the box is shown; a button closes it (or the given milliseconds do),
+    /// and OK or Yes runs the box's command.
     /// </summary>
     public class CommonFunctions
     {
@@ -86,18 +87,17 @@ namespace elleDor.Classes.Tools
 
         public async Task ShowErrorMessage(string message, string title = null, int duration = 0, ICommand command = null)
         {
-            await ShowBox(new ErrorBoxView(message, title ?? jalmerexRES.Error), duration);
-            await Run(command);
+            await ShowBox(new ErrorBoxView(message, title ?? jalmerexRES.Error), duration, ok => Run(command));
         }
 
         public async Task ShowInfoMessage(string message, string title = null, int duration = 0)
         {
-            await ShowBox(new InfoBoxView(message, title, jalmerexRES.OK), duration);
+            await ShowBox(new InfoBoxView(message, title, jalmerexRES.OK), duration, null);
         }
 
         public async Task ShowWarnMessage(string message, string title = null)
         {
-            await ShowBox(new WarningBoxView(message, title), 0);
+            await ShowBox(new WarningBoxView(message, title), 0, null);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace elleDor.Classes.Tools
             string confirmYesMessage = null, string confirmNoMessage = null, Picker picker = null)
         {
             var box = new InfoBoxView(message, title, confirmYesMessage ?? jalmerexRES.Yes, confirmNoMessage ?? jalmerexRES.No, null, picker);
-            await Run(await ShowBox(box, duration) ? command : cancelCommand);
+            await ShowBox(box, duration, yes => Run(yes ? command : cancelCommand));
         }
 
         /// <summary>
@@ -119,13 +119,13 @@ namespace elleDor.Classes.Tools
         {
             var entry = new Entry { StyleId = "InfoViewEntry", Placeholder = placeholder, Text = entryText, Keyboard = numeric ? Keyboard.Numeric : Keyboard.Default };
             var box = new InfoBoxView(message, title, jalmerexRES.OK, jalmerexRES.Cancel, entry, picker);
-            await Run(await ShowBox(box, duration) ? command : cancelCommand);
+            await ShowBox(box, duration, ok => Run(ok ? command : cancelCommand));
         }
 
         public async Task ShowInfoWithPicker(string message, string title, int duration, ICommand command, ICommand cancelCommand, Picker picker)
         {
             var box = new InfoBoxView(message, title, jalmerexRES.OK, jalmerexRES.Cancel, null, picker);
-            await Run(await ShowBox(box, duration) ? command : cancelCommand);
+            await ShowBox(box, duration, ok => Run(ok ? command : cancelCommand));
         }
 
         /// <summary>
@@ -134,8 +134,7 @@ namespace elleDor.Classes.Tools
         public async Task ShowListMessage(string title, string message, Dictionary<string, string> items, ICommand command, bool scrollList = false)
         {
             var box = new ListBoxView(title, message, items, scrollList);
-            if (await ShowBox(box, 0))
-                await Run(command, box.SelectedListItem);
+            await ShowBox(box, 0, ok => ok ? Run(command, box.SelectedListItem) : Task.CompletedTask);
         }
 
         /// <summary>
@@ -148,20 +147,28 @@ namespace elleDor.Classes.Tools
                 box = new ErrorBoxView(message, title);
             else if (type == "warn")
                 box = new WarningBoxView(message, title);
-            if (await ShowBox(box, duration))
-                await Run(command);
+            await ShowBox(box, duration, ok => ok ? Run(command) : Task.CompletedTask);
         }
 
-        private async Task<bool> ShowBox(OverlayContentView box, int duration)
+        private async Task ShowBox(OverlayContentView box, int duration, Func<bool, Task> closed)
         {
             var page = _context?.CurrentPage ?? VisiblePage();
             if (page == null)
-                return false;
+                return;
             page.AddView(box);
             await box.ShowView(box.BackgroundColor);
             if (duration > 0)
                 Device.StartTimer(TimeSpan.FromMilliseconds(duration), () => { box.HideView(); return false; });
-            return await box.Closed;
+            if (closed != null)
+                WhenClosed(box, closed);
+        }
+
+        /// <summary>
+        /// Gives closed the result of the box once it is closed (true for OK or Yes).
+        /// </summary>
+        private static async void WhenClosed(OverlayContentView box, Func<bool, Task> closed)
+        {
+            await closed(await box.Closed);
         }
 
         private static async Task Run(ICommand command, object parameter = null)
