@@ -197,13 +197,28 @@ namespace AndroidHost
         {
             var pages = VisiblePages().Where(p => p is ContentPage).ToList();
             var all = pages.SelectMany(p => PageText.Elements(p)).ToList();
-            if (nameOrText.StartsWith("#") && int.TryParse(nameOrText.Substring(1), out var index))
-                return pages.Select(p => PageText.Elements(p).ElementAtOrDefault(index)).LastOrDefault(e => e != null)
-                    ?? throw new InvalidOperationException("no element " + nameOrText);
             return all.LastOrDefault(e => e.StyleId == nameOrText)
                 ?? all.LastOrDefault(e => e is Button b && b.Text == nameOrText || e is Cell c && PageText.Texts(c).Contains(nameOrText)
                     || e is View v && v.GestureRecognizers.Count > 0 && PageText.Texts(v).Contains(nameOrText))
+                ?? InputBesideLabel(all, nameOrText)
                 ?? throw new InvalidOperationException("no element " + nameOrText);
+        }
+
+        /// <summary>
+        /// An unnamed input is found by the label shown beside it: in the same grid row, else the
+        /// nearest input.
+        /// </summary>
+        private static Element InputBesideLabel(List<Element> all, string text)
+        {
+            var label = all.FindLastIndex(e => e is Label l && PageText.Texts(l).Contains(text));
+            if (label < 0)
+                return null;
+            var inputs = all.Select((e, i) => (e, i)).Where(x => PageText.IsInput(x.e)).ToList();
+            var row = inputs.FirstOrDefault(x => x.e.Parent == all[label].Parent && x.e.Parent is Grid
+                && Grid.GetRow((BindableObject)x.e) == Grid.GetRow(all[label]));
+            if (row.e != null)
+                return row.e;
+            return inputs.OrderBy(x => Math.Abs(x.i - label)).Select(x => x.e).FirstOrDefault();
         }
 
         private void Tap(string nameOrText)

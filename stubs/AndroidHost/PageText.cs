@@ -113,24 +113,9 @@ namespace AndroidHost
 
         private static string Indent(int depth) => new string(' ', depth * 2);
 
-        /// <summary>
-        /// " x:Name", or for an unnamed input " #n", its place among the page's elements, which
-        /// commands accept instead of a name.
-        /// </summary>
-        private static string Name(Element e)
-        {
-            if (!string.IsNullOrEmpty(e.StyleId))
-                return " " + e.StyleId;
-            return e is InputView || e is Picker || e is CheckBox || e is Switch || e is DatePicker || e is TimePicker ? " #" + Index(e) : "";
-        }
+        private static string Name(Element e) => string.IsNullOrEmpty(e.StyleId) ? "" : " " + e.StyleId;
 
-        public static int Index(Element e)
-        {
-            var page = e;
-            while (page.Parent != null && !(page is Page))
-                page = page.Parent;
-            return Elements(page).ToList().IndexOf(e);
-        }
+        public static bool IsInput(Element e) => e is InputView || e is Picker || e is CheckBox || e is Switch || e is DatePicker || e is TimePicker;
 
         private static string Describe(Element e)
         {
