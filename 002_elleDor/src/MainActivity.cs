@@ -27,7 +27,7 @@ public class MainActivity : FormsAppCompatActivity
 
 
         base.OnCreate(bundle);
-
+        Xamarin.Essentials.Platform.Init(this, bundle);
 
         // Forms must be initialised before LoadApplication or any other Xamarin.Forms use.
         Forms.Init(this, bundle);

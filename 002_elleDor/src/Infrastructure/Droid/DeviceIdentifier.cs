@@ -9,6 +9,8 @@ using Android.Runtime;
 using Android.Telephony;
 using Android.Util;
 using Java.Interop;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Infrastructure.Droid.DeviceIdentifier))]
 namespace Infrastructure.Droid
 {
 	/// <summary>

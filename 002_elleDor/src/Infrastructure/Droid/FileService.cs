@@ -7,6 +7,8 @@ using IOPath = System.IO.Path;
 using Environment = System.Environment;
 using File = System.IO.File;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Infrastructure.Droid.FileService))]
+
 
 namespace Infrastructure.Droid
 {

@@ -9,6 +9,8 @@ using AndroidX.Core.Content;
 using Xamarin.Forms;
 using Environment = System.Environment;
 
+[assembly: Dependency(typeof(elleDor.Android.FileService))]
+
 
 
 namespace elleDor.Android

@@ -1,4 +1,6 @@
-using elleDor.Infrastructure;
+using Infrastructure;
+
+[assembly: Xamarin.Forms.Dependency(typeof(elleDor.Droid.Services.PlatformSpecificImplementation))]
 
 namespace elleDor.Droid.Services
 {

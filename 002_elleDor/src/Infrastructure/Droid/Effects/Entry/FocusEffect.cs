@@ -2,6 +2,11 @@ using Android.Views.InputMethods;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+// The shared RoutingEffects resolve "Infrastructure.Effects.Entry.FocusEffect" and
+// "Infrastructure.Effects.Entry.SearchEffect": group name plus export name.
+[assembly: ResolutionGroupName("Infrastructure")]
+[assembly: ExportEffect(typeof(Infrastructure.Droid.Effects.Entry.FocusEffect), "Effects.Entry.FocusEffect")]
+
 namespace Infrastructure.Droid.Effects.Entry
 {
     /// <summary>

@@ -7,6 +7,8 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Infrastructure.Droid.Effects.Entry.SearchEffect), "Effects.Entry.SearchEffect")]
+
 namespace Infrastructure.Droid.Effects.Entry
 {
     /// <summary>
