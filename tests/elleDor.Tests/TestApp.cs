@@ -75,6 +75,20 @@ namespace elleDor.Tests
         }
 
         /// <summary>
+        /// Grants add-in modules ("Support;DevManag") and editions ("WWS8") in the test's own call,
+        /// as a licence from the server would, and rebuilds the main page so the menu shows them.
+        /// </summary>
+        public string License(string modules, string editions = null)
+        {
+            var settings = Host.App.Settings;
+            settings.AddInModulesString = string.Join(";", Array.ConvertAll(modules.Split(';'), m => m + "#=#-1"));
+            if (editions != null)
+                settings.EditionsString = string.Join("|", Array.ConvertAll(editions.Split(';'), e => e + ";1"));
+            Host.App.MainPage = new elleDor.Common.Infrastructure.MainMasterDetailPage();
+            return Do("show");
+        }
+
+        /// <summary>
         /// Runs the user's commands one after the other; Output is what the device shows last.
         /// </summary>
         public string Do(params string[] commands)
