@@ -1,0 +1,84 @@
+using System.Linq;
+using elleDor.Classes.Tools;
+using elleDor.Views;
+using Xamarin.Forms;
+using ErpServer;
+using Xunit;
+
+namespace elleDor.Tests
+{
+    /// <summary>
+    /// What every list shares (BaseViewModel): paging, search, sort and filter, the action menu.
+    /// </summary>
+    public class ListFunctionTests
+    {
+        private static BaseViewModel ViewModel(TestApp app) => (BaseViewModel)app.Host.VisiblePages().Last().BindingContext;
+
+        [Fact]
+        public void PagingAppendsTheNextPageAndStopsAtTheTotal()
+        {
+            using var app = new TestApp();
+            var requests = 0;
+            app.Server.RequestLogged += line => requests += line.Contains(" Addresses") ? 1 : 0;
+            app.Do("menu", "tap Adressen");
+            Assert.Contains("list lstAddresses: 50 items", app.Output);
+            app.Do("scroll lstAddresses");
+            Assert.Contains("list lstAddresses: 64 items", app.Output);
+            Assert.Equal(2, ViewModel(app).currentPage);
+            var asked = requests;
+            app.Do("scroll lstAddresses");
+            Assert.Contains("list lstAddresses: 64 items", app.Output);
+            Assert.Equal(asked, requests);
+        }
+
+        [Fact]
+        public void SearchStartsAgainAtPageOne()
+        {
+            using var app = new TestApp();
+            app.Do("menu", "tap Adressen", "scroll lstAddresses", "type txtSearch Klein", "enter txtSearch");
+            Assert.Equal(1, ViewModel(app).currentPage);
+            Assert.Contains("list lstAddresses: 2 items", app.Output);
+            Assert.Contains("KLEIN-HEIZ", app.Output);
+
+            app.Do("type txtSearch gibtesnicht", "tap cmdListViewSearch");
+            Assert.Contains("list lstAddresses: 0 items", app.Output);
+        }
+
+        [Fact]
+        public void SortAndFilterAreStoredAndMarkTheirButtons()
+        {
+            using var app = new TestApp();
+            app.Do("menu", "tap Adressen");
+            var sort = (Button)app.Host.Find("cmdListViewSort");
+            var filter = (Button)app.Host.Find("cmdListViewFilter");
+            var marked = ColorConstants.Green.ToOpacity(0.5);
+            Assert.NotEqual(marked, sort.BackgroundColor);
+
+            app.Do("tap cmdListViewSort", "tap Ort");
+            Assert.Equal(marked, sort.BackgroundColor);
+            Assert.NotEqual(marked, filter.BackgroundColor);
+            Assert.Contains("[0] K10008 | WAGNER-SAN", app.Output);
+
+            app.Do("tap cmdListViewFilter", "tap Kunden");
+            Assert.Equal(marked, filter.BackgroundColor);
+            Assert.DoesNotContain("L70005", app.Output);
+        }
+
+        [Fact]
+        public void ActionMenuOffersWhatTheLicencesAllowAndRunsTheChoice()
+        {
+            using var app = new TestApp();
+            app.Do("menu", "tap Adressen", "select lstAddresses 0", "toolbar Optionen");
+            Assert.Contains("button: Neue Aufgabe", app.Output);
+            Assert.DoesNotContain("Etikett drucken", app.Output);
+            app.Do("tap Abbrechen", "back");
+
+            app.License("Label");
+            app.Do("menu", "tap Adressen", "select lstAddresses 0", "toolbar Optionen");
+            Assert.Contains("button: Etikett drucken", app.Output);
+            app.Do("tap Neue Aufgabe");
+            Assert.Contains("(TaskBaseData", app.Output);
+            Assert.Contains(app.Server.Data["Tasks"].Rows, t => t.S("TaskCommand") == "Addresses;1");
+        }
+    }
+}
