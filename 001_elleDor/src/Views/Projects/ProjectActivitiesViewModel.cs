@@ -303,11 +303,12 @@ namespace elleDor.Views.Projects
                 {
                     return;
                 }
+                // The reload brings the activity back with the CaseID of the new case.
+                await LoadData();
             }
 
             var page = new SupportCaseVO();
-            // Loads the case with the CaseID held in _act; the activity list is not reloaded after
-            // a case is created.
+            // Loads the case with the CaseID held in _act.
             page = await page.Load(WebServiceClient, _act.CaseID);
             await Context.Navigation.PushAsync(new SupportCasePage(page,false));
         }
