@@ -270,6 +270,7 @@ namespace elleDor.Views.Tools.MaterialBookings
                     if (matv != null)
                     {
                         _mat = matv;
+                        OnPropertyChanged(nameof(_mat));
 
                         ((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text = _mat.Quantity.ToString();
                         ((Page)Context.CurrentPage).Title = _mat.ProductMatchCode;
