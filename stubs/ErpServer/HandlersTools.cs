@@ -637,7 +637,7 @@ public sealed partial class Erp
         {
             booking = Need("MaterialBooking", id, "Material booking");
             if (booking.B("Processed")) throw new ErpError($"Material booking {id} is already booked.");
-            ApplyData(t, booking, data, only: new[] { "Quantity", "StockUnit", "SourceWarehouseID", "TargetWarehouseID", "Memo", "Date",
+            ApplyData(t, booking, data, only: new[] { "Quantity", "StockUnit", "SourceWarehouseID", "TargetWarehouseID", "Memo", "Date", "Description",
                                                       "StockMovementTypeID", "StockMovementAdd", "StockMovementRemove", "VariantID" });
         }
         bool add = booking.B("StockMovementAdd");
