@@ -44,6 +44,8 @@ namespace AndroidHost
         /// </summary>
         public string Start()
         {
+            // The device is set to German, the app's own language.
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
             SynchronizationContext.SetSynchronizationContext(_queue);
             _queue.Error = ex => _output.WriteLine("error: " + (ex.InnerException ?? ex).Message);
             Device.PlatformServices = new HostPlatformServices(_queue);

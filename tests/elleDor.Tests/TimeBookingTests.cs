@@ -44,7 +44,7 @@ namespace elleDor.Tests
 
             app.Do("menu", "tap Projekte", "select lstProjects 0", "tab EmployeeTimesPage");
             Assert.Contains("list lstEmployeeTimes: 3 items", app.Output);
-            Assert.Contains("Sabine Schmidt | 8.00 | Std | PR-00001 Montage Verteilung EG | Montage", app.Output);
+            Assert.Contains("Sabine Schmidt | 8,00 | Std | PR-00001 Montage Verteilung EG | Montage", app.Output);
             Assert.Contains("button cmdAdd: Neu", app.Output);
         }
 
