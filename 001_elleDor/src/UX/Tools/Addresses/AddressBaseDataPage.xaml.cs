@@ -48,6 +48,7 @@ namespace elleDor.UX.Tools.Addresses
             ToolbarItems.Add(addToolbarItem);
 
             InitializeComponent();
+            lstContacts.ItemTemplate = new DataTemplate(new ContactItemTemplate().LoadDataTemplate);
         }
 
         private async void CollectionView_ItemSelected(object sender, SelectionChangedEventArgs e)

@@ -173,9 +173,10 @@ namespace elleDor.Views.Tools.Documents
                         {
                             stream.CopyTo(memoryStream);
 
-                            // After the upload, the current page is loaded again and appended to
-                            // the list as it stands, without a reset to page one.
+                            // After the upload, the list is loaded again from page one.
                             await oDoc.SaveDocument(EntityName, EntityDataID, "", 0, result.FileName, memoryStream.ToArray());
+                            currentPage = 1;
+                            Documents = new DocumentsList();
                             await LoadData(true);
                         }
                     }
