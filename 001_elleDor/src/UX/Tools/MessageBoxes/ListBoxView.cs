@@ -16,7 +16,14 @@ namespace elleDor.UX.Tools.MessageBoxes
             textAndButtonStack = new StackLayout();
             foreach (var item in items)
             {
-                var button = ResultButton(item.Key, true, (s, e) => SelectedListItem = item.Value);
+                // "Empty" is a separator; in "Action;green" the colour after ";" is no part of the choice.
+                if (item.Value == "Empty")
+                {
+                    textAndButtonStack.Children.Add(GetSpacer());
+                    continue;
+                }
+                var value = item.Value.Split(';')[0];
+                var button = ResultButton(item.Key, true, (s, e) => SelectedListItem = value);
                 button.Clicked += OnOKButtonClicked;
                 textAndButtonStack.Children.Add(button);
             }
