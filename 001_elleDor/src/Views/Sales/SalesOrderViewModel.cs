@@ -119,8 +119,9 @@ namespace elleDor.Views.Sales
         public ICommand IncQuantityCommand { get; }
         public ICommand DecQuantityCommand { get; }
         /// <summary>
-        /// Run by the page when it appears or disappears; they do what the page's Appearing and
-        /// Disappearing events do.
+        /// Run by the page when it appears or disappears. The page's Appearing and Disappearing
+        /// events already reach the hooks below (Initialize), so these add nothing; running the
+        /// hooks here too would load twice and release the locks twice.
         /// </summary>
         public ICommand AppearingCommand { get; }
         public ICommand DisappearingCommand { get; }
@@ -144,8 +145,8 @@ namespace elleDor.Views.Sales
             DeletePositionCommand = new AsyncCommand(DeleteSalesOrderPos);
             PosDetailsCommand = new AsyncCommand(PosDetails);
             OpenSalesOrderDetailsCommand = new AsyncCommand(OpenSalesOrderDetails);
-            AppearingCommand = new Command(() => CurrentPageOnAppearing(CurrentPage, System.EventArgs.Empty));
-            DisappearingCommand = new Command(() => CurrentPageOnDisappearing(CurrentPage, System.EventArgs.Empty));
+            AppearingCommand = new Command(() => { });
+            DisappearingCommand = new Command(() => { });
 
             Initialize(context.CurrentPage);
 
