@@ -41,23 +41,28 @@ namespace elleDor.UX.Purchase
             InitializeComponent();
 
             // The page is built in code, so the names the view models look up with FindByName
-            // are registered here, as a XAML page would do.
+            // are registered here, and given as StyleId, as a XAML page would do.
             INameScope nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
-            nameScope.RegisterName(nameof(lblPriority), lblPriority);
-            nameScope.RegisterName(nameof(txtSearch), txtSearch);
-            nameScope.RegisterName(nameof(cmdListViewSearch), cmdListViewSearch);
-            nameScope.RegisterName(nameof(cmdListViewFilter), cmdListViewFilter);
-            nameScope.RegisterName(nameof(cmdListViewSort), cmdListViewSort);
-            nameScope.RegisterName(nameof(esbAsyncLoadingBar), esbAsyncLoadingBar);
-            nameScope.RegisterName(nameof(lstPurchaseOrderPos), lstPurchaseOrderPos);
-            nameScope.RegisterName(nameof(cmdDecQuantity), cmdDecQuantity);
-            nameScope.RegisterName(nameof(txtQuantity), txtQuantity);
-            nameScope.RegisterName(nameof(cmdIncQuantity), cmdIncQuantity);
-            nameScope.RegisterName(nameof(cmdDelete), cmdDelete);
-            nameScope.RegisterName(nameof(cmdInfo), cmdInfo);
-            nameScope.RegisterName(nameof(cmdPhoto), cmdPhoto);
-            nameScope.RegisterName(nameof(cmdConfirm), cmdConfirm);
+            void Register(string name, Element element)
+            {
+                nameScope.RegisterName(name, element);
+                element.StyleId = name;
+            }
+            Register(nameof(lblPriority), lblPriority);
+            Register(nameof(txtSearch), txtSearch);
+            Register(nameof(cmdListViewSearch), cmdListViewSearch);
+            Register(nameof(cmdListViewFilter), cmdListViewFilter);
+            Register(nameof(cmdListViewSort), cmdListViewSort);
+            Register(nameof(esbAsyncLoadingBar), esbAsyncLoadingBar);
+            Register(nameof(lstPurchaseOrderPos), lstPurchaseOrderPos);
+            Register(nameof(cmdDecQuantity), cmdDecQuantity);
+            Register(nameof(txtQuantity), txtQuantity);
+            Register(nameof(cmdIncQuantity), cmdIncQuantity);
+            Register(nameof(cmdDelete), cmdDelete);
+            Register(nameof(cmdInfo), cmdInfo);
+            Register(nameof(cmdPhoto), cmdPhoto);
+            Register(nameof(cmdConfirm), cmdConfirm);
 
             // The view model must exist before the toolbar items below, because they take their
             // commands from it.
