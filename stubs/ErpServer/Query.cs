@@ -85,8 +85,7 @@ public sealed partial class Erp
         ["SalesOrderPos"] = new() { Table = "SalesOrderPos", View = "SalesOrderPos", Params = new[] { ("SalesOrderID", "OrderID") } },
         ["SalesOrderTypes"] = new() { Table = "SalesOrderTypes", Where = (c, r) => c.I("OrderType") == 0 || r.I("OrderType") != c.I("OrderType") },
         ["PurchaseOrders"] = new() { Table = "PurchaseOrders", View = "PurchaseOrders", Params = new[] { ("PurchaseOrderID", "OrderID") }, Decorate = (c, r) => DecorateOrder(c, r, Purchase) },
-        // The app's purchase order page files its position filter under "SalesOrderPos" (filterTarget).
-        ["PurchaseOrderPos"] = new() { Table = "PurchaseOrderPos", View = "PurchaseOrderPos", FilterView = "SalesOrderPos", Params = new[] { ("PurchaseOrderID", "OrderID") } },
+        ["PurchaseOrderPos"] = new() { Table = "PurchaseOrderPos", View = "PurchaseOrderPos", Params = new[] { ("PurchaseOrderID", "OrderID") } },
         ["PurchaseOrderTypes"] = new() { Table = "PurchaseOrderTypes", Where = (c, r) => c.I("OrderType") == 0 || r.I("OrderType") != c.I("OrderType") },
 
         ["PPSOrders"] = new() { Table = "PPSOrders", View = "PPSOrders", Params = new[] { ("PPSOrderID", "PPSOrderID") } },
