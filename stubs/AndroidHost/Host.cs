@@ -30,12 +30,9 @@ namespace AndroidHost
         /// </summary>
         public Host(string position = null)
         {
-            if (position != null)
-            {
-                var parts = position.Split(',');
-                Plugin.Geolocator.CrossGeolocator.Position = new Plugin.Geolocator.Abstractions.Position(
-                    double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
-            }
+            var parts = position?.Split(',');
+            Plugin.Geolocator.CrossGeolocator.Position = parts == null ? null : new Plugin.Geolocator.Abstractions.Position(
+                double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
             Plugin.Media.CrossMedia.PicturesFolder = HostFolders.Pictures;
         }
 
@@ -351,20 +348,27 @@ namespace AndroidHost
 
         /// <summary>
         /// A finger down at the first point, moved through the others and lifted at the last, on
-        /// the view that carries a touch effect.
+        /// the view that carries a touch effect. Its page is laid out on the screen first, as a
+        /// phone shows it, so the points are in the view's units.
         /// </summary>
         private void Draw(string argument)
         {
             var points = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(','))
                 .Select(p => new Point(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture))).ToList();
-            var view = VisiblePages().SelectMany(p => PageText.Elements(p)).OfType<View>().FirstOrDefault(v => v.Effects.OfType<TouchEffect>().Any())
+            var page = VisiblePages().OfType<ContentPage>().LastOrDefault(p => PageText.Elements(p).OfType<View>().Any(v => v.Effects.OfType<TouchEffect>().Any()))
                 ?? throw new InvalidOperationException("nothing to draw on");
-            var effect = view.Effects.OfType<TouchEffect>().First();
-            for (int i = 0; i < points.Count; i++)
+            var view = PageText.Elements(page).OfType<View>().First(v => v.Effects.OfType<TouchEffect>().Any());
+            if (view.Width <= 0)
             {
-                var type = i == 0 ? TouchActionType.Pressed : i == points.Count - 1 ? TouchActionType.Released : TouchActionType.Moved;
-                effect.OnTouchAction(view, new TouchActionEventArgs(1, type, points[i]));
+                foreach (var element in PageText.Elements(page).OfType<VisualElement>())
+                    element.IsPlatformEnabled = true;
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             }
+            var effect = view.Effects.OfType<TouchEffect>().First();
+            effect.OnTouchAction(view, new TouchActionEventArgs(1, TouchActionType.Pressed, points[0]));
+            foreach (var point in points.Skip(1))
+                effect.OnTouchAction(view, new TouchActionEventArgs(1, TouchActionType.Moved, point));
+            effect.OnTouchAction(view, new TouchActionEventArgs(1, TouchActionType.Released, points.Last()));
         }
     }
 }
