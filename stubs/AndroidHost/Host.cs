@@ -87,6 +87,7 @@ namespace AndroidHost
                     case "select": return Run(() => Select(argument));
                     case "scroll": return Run(() => Scroll(argument));
                     case "toolbar": return Run(() => ToolbarItem(argument));
+                    case "tab": return Run(() => Tab(argument));
                     case "menu": return Run(() => ((FlyoutPage)App.MainPage).IsPresented = true);
                     case "back": return Run(Back);
                     case "answer": return Run(() => Answer(argument));
@@ -177,6 +178,9 @@ namespace AndroidHost
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
+            var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault();
+            if (tabs != null)
+                text += "tabs: " + string.Join(" | ", tabs.Children.Select(t => (t == tabs.CurrentPage ? "*" : "") + (string.IsNullOrEmpty(t.Title) ? t.GetType().Name : t.Title))) + Environment.NewLine;
             if (_alert != null)
                 text += "alert: " + _alert.Title + ": " + _alert.Message + " [" + _alert.Accept + " / " + _alert.Cancel + "]" + Environment.NewLine;
             if (_actionSheet != null)
@@ -308,6 +312,12 @@ namespace AndroidHost
             var item = VisiblePages().SelectMany(p => p.ToolbarItems).LastOrDefault(t => t.Text == text)
                 ?? throw new InvalidOperationException("no toolbar item " + text);
             ((IMenuItemController)item).Activate();
+        }
+
+        private void Tab(string title)
+        {
+            var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault() ?? throw new InvalidOperationException("no tabs");
+            tabs.CurrentPage = tabs.Children.LastOrDefault(t => t.Title == title || t.GetType().Name == title) ?? throw new InvalidOperationException("no tab " + title);
         }
 
         private async void Back()
