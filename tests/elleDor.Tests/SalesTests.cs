@@ -130,9 +130,7 @@ namespace elleDor.Tests
             OpenOrder(app, 1);
             var output = app.Do("toolbar Optionen", "tap Unterschrift", "type InfoViewEntry Hans Müller", "tap OK");
             Assert.Contains("== Hans Müller (SignaturePage)", output);
-            // Saved without a stroke: in the host a drawn stroke lands at negative pixels (the pad is
-            // not laid out) and its image cannot be rendered when the order is processed.
-            app.Do("toolbar Speichern", "toolbar Optionen", "tap Buchen");
+            app.Do("draw 10,10 50,50 90,20", "toolbar Speichern", "toolbar Optionen", "tap Buchen");
             Assert.Equal("Hans Müller", Order(app, 2, "esbSignatureName"));
             Assert.Equal("1", Order(app, 2, "OrderState"));
             Assert.Contains(app.Server.Data["EntityDocuments"].Rows, d => d.S("DocumentPath") == "Unterschrift AB-00002.png" && d.S("EntityName") == "SalesOrders");
