@@ -90,6 +90,7 @@ namespace AndroidHost
                     case "select": return Run(() => Select(argument));
                     case "scroll": return Run(() => Scroll(argument));
                     case "toolbar": return Run(() => ToolbarItem(argument));
+                    case "tab": return Run(() => SelectTab(argument));
                     case "menu": return Run(() => ((FlyoutPage)App.MainPage).IsPresented = true);
                     case "back": return Run(Back);
                     case "answer": return Run(() => Answer(argument));
@@ -177,6 +178,8 @@ namespace AndroidHost
             var text = "";
             foreach (var page in VisiblePages().Where(p => p is ContentPage))
                 text += PageText.Show(page);
+            foreach (var tabs in VisiblePages().OfType<TabbedPage>())
+                text += "tabs: " + string.Join(" | ", tabs.Children.Select(p => p.Title ?? p.GetType().Name)) + Environment.NewLine;
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
@@ -197,7 +200,7 @@ namespace AndroidHost
         {
             var pages = VisiblePages().Where(p => p is ContentPage).ToList();
             var all = pages.SelectMany(p => PageText.Elements(p)).ToList();
-            return all.LastOrDefault(e => e.StyleId == nameOrText)
+            return all.LastOrDefault(e => e.StyleId == nameOrText || e.AutomationId == nameOrText)
                 ?? all.LastOrDefault(e => e is Button b && b.Text == nameOrText || e is Cell c && PageText.Texts(c).Contains(nameOrText)
                     || e is View v && v.GestureRecognizers.Count > 0 && PageText.Texts(v).Contains(nameOrText))
                 ?? InputBesideLabel(all, nameOrText)
@@ -311,6 +314,16 @@ namespace AndroidHost
             var item = VisiblePages().SelectMany(p => p.ToolbarItems).LastOrDefault(t => t.Text == text)
                 ?? throw new InvalidOperationException("no toolbar item " + text);
             ((IMenuItemController)item).Activate();
+        }
+
+        /// <summary>
+        /// Chooses a tab of the innermost tab page by its title (its page type when it has none)
+        /// or its number.
+        /// </summary>
+        private void SelectTab(string titleOrIndex)
+        {
+            var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault() ?? throw new InvalidOperationException("no tabs");
+            tabs.CurrentPage = tabs.Children.FirstOrDefault(p => (p.Title ?? p.GetType().Name) == titleOrIndex) ?? tabs.Children[int.Parse(titleOrIndex)];
         }
 
         private async void Back()

@@ -113,7 +113,7 @@ namespace AndroidHost
 
         private static string Indent(int depth) => new string(' ', depth * 2);
 
-        private static string Name(Element e) => string.IsNullOrEmpty(e.StyleId) ? "" : " " + e.StyleId;
+        private static string Name(Element e) => !string.IsNullOrEmpty(e.StyleId) ? " " + e.StyleId : string.IsNullOrEmpty(e.AutomationId) ? "" : " " + e.AutomationId;
 
         public static bool IsInput(Element e) => e is InputView || e is Picker || e is CheckBox || e is Switch || e is DatePicker || e is TimePicker;
 

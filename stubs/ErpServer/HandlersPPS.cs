@@ -27,7 +27,7 @@ public sealed partial class Erp
         var unit = product.S("ProductionUnit").Length > 0 ? product.S("ProductionUnit") : product.S("BaseUnit");
         var t = Db["PPSOrders"];
         var order = t.Insert(t.NewRow()
-            .Set("DescriptionText", product.S("Name1")).Set("ProductID", product.I("ProductID")).Set("ProductNumber", product.S("ProductNumber")).Set("VariantID", variantId)
+            .Set("DescriptionText", product.S("Name1")).Set("ProductID", product.I("ProductID")).Set("ProductNumber", product.S("ProductNumber")).Set("ComponentNumber", product.S("ProductNumber")).Set("VariantID", variantId)
             .Set("ProductName1", product.S("Name1")).Set("ProductName2", product.S("Name2"))
             .Set("VariantDesc", variantId > 0 ? Db["ProductVariants"].Find(variantId)?.S("VariantDesc") ?? "" : "")
             .Set("OrderQuantity", qty).Set("OrderUnit", unit).Set("BaseDecimals", product.I("BaseDecimals"))

@@ -233,7 +233,8 @@ namespace elleDor.Views
                 return;
             await _CommonFunctions.ShowListMessage(actionTitle, actionTitleMessage, actionTypes, new AsyncCommand(async action =>
             {
-                actionLastSelected = (string)action;
+                // A value may carry a colour for its button after ';' ("PPSBlock;red"); the key is the part before it.
+                actionLastSelected = ((string)action).Split(';')[0];
                 returnFromAction = true;
                 await OnViewModelActionChanged(actionLastSelected);
             }));

@@ -73,7 +73,7 @@ namespace elleDor.UX.PPS
             }) { Command = new AsyncCommand(vm.ConfirmPPSOrder) });
 
             // Info
-            this.ToolbarItems.Add(new ToolbarItem(jalmerexRES.PPSSetState5, "info.png", () =>
+            this.ToolbarItems.Add(new ToolbarItem(jalmerexRES.Details, "info.png", () =>
             {
             }) { Command = new AsyncCommand(vm.OpenPPSOrderDetails) });
 
@@ -142,7 +142,7 @@ namespace elleDor.UX.PPS
                 NewQuantity = this.SelectedStock.Stock;
             }
 
-            txtQuantity.Text = DataTypeFunctions.CStr(NewQuantity);
+            txtQuantity.Text = NewQuantity.ToString(jalmerexRES.Culture);
             // Runs after the text changes so button states follow the shown quantity.
             vm.RefreshButtonState();
         }
@@ -154,7 +154,7 @@ namespace elleDor.UX.PPS
 
             // Steps by the position's decimal places, e.g. with one decimal 2.0 goes to 1.9. The
             // result is still capped by UpdateOpenQuantity.
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._PPSOrderPos.PosDecimals, true));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantityOpen, vm._PPSOrderPos.PosDecimals, true));
             CommonFunctions.Vibrate(0);
         }
 
@@ -162,7 +162,7 @@ namespace elleDor.UX.PPS
         {
             if (e == null) return;
 
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._PPSOrderPos.PosDecimals, false));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantityOpen, vm._PPSOrderPos.PosDecimals, false));
             CommonFunctions.Vibrate(0);
         }
     }
