@@ -266,7 +266,7 @@ namespace AndroidHost
                 return;
             }
             var picker = (Picker)element;
-            var items = (picker.ItemsSource ?? (System.Collections.IList)picker.Items).Cast<object>().ToList();
+            var items = ((System.Collections.IEnumerable)picker.ItemsSource ?? picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
         }

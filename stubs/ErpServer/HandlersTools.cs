@@ -179,7 +179,8 @@ public sealed partial class Erp
         var entity = c.Need("EntityName");
         var row = FindEntity(entity, c.I("RecordID"));
         var t = Db[EntityTables[entity.Trim()]];
-        var field = textType == "MemoText" ? (t.HasField("MemoText") ? "MemoText" : t.HasField("Memo") ? "Memo" : null) : t.FieldName(textType);
+        // A checklist position's memo is the value memo; its MemoText is the hint from the template.
+        var field = textType == "MemoText" ? (t.HasField("StepPosValueMemo") ? "StepPosValueMemo" : t.HasField("MemoText") ? "MemoText" : t.HasField("Memo") ? "Memo" : null) : t.FieldName(textType);
         if (field == null) throw new ErpError($"{entity} has no {textType}.");
         row.Set(field, c.S("MemoText"));
         return Reply.Text("");
