@@ -251,7 +251,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void LabelTaskAndPhoto()
+        public void LabelTaskPhotoAndItsUpload()
         {
             using var app = Production("AddPPS;Label");
             app.Do("select lstPPSOrders 0", "toolbar Optionen", "tap Etikett drucken", "type InfoViewEntry 2", "tap OK");
@@ -263,6 +263,10 @@ namespace elleDor.Tests
             app.Do("toolbar Optionen", "tap Neue Aufgabe");
             Assert.Contains("entry txtTaskDesc: Aufgabe zu FA-00001 Schaltschrank SK-100", app.Output);
             Assert.Contains(app.Server.Data["Tasks"].Rows, r => r.S("TaskDesc") == "Aufgabe zu FA-00001 Schaltschrank SK-100");
+
+            app.Do("back", "back", "toolbar Synchronisieren");
+            Assert.Contains("Die Fotos wurden erfolgreich synchronisiert.", app.Output);
+            Assert.Contains(app.Server.Data["EntityDocuments"].Rows, r => r.S("DocumentPath").StartsWith("PPSOrders_1_PPSOrderPositions_2_"));
         }
 
         [Fact]
