@@ -177,6 +177,8 @@ namespace AndroidHost
             var text = "";
             foreach (var page in VisiblePages().Where(p => p is ContentPage))
                 text += PageText.Show(page);
+            foreach (var tabs in VisiblePages().OfType<TabbedPage>())
+                text += "tabs: " + string.Join(" | ", tabs.Children.Select(p => p.Title ?? p.GetType().Name)) + Environment.NewLine;
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
@@ -200,7 +202,7 @@ namespace AndroidHost
         {
             var pages = VisiblePages().Where(p => p is ContentPage).ToList();
             var all = pages.SelectMany(p => PageText.Elements(p)).ToList();
-            return all.LastOrDefault(e => e.StyleId == nameOrText)
+            return all.LastOrDefault(e => e.StyleId == nameOrText || e.AutomationId == nameOrText)
                 ?? all.LastOrDefault(e => e is Button b && b.Text == nameOrText || e is Cell c && PageText.Texts(c).Contains(nameOrText)
                     || e is View v && v.GestureRecognizers.Count > 0 && PageText.Texts(v).Contains(nameOrText))
                 ?? InputBesideLabel(all, nameOrText)
@@ -266,7 +268,7 @@ namespace AndroidHost
                 return;
             }
             var picker = (Picker)element;
-            var items = (picker.ItemsSource ?? (System.Collections.IList)picker.Items).Cast<object>().ToList();
+            var items = ((System.Collections.IEnumerable)picker.ItemsSource ?? picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
         }
