@@ -177,8 +177,6 @@ namespace AndroidHost
             var text = "";
             foreach (var page in VisiblePages().Where(p => p is ContentPage))
                 text += PageText.Show(page);
-            foreach (var tabs in VisiblePages().OfType<TabbedPage>())
-                text += "tabs: " + string.Join(" | ", tabs.Children.Select(p => p.Title ?? p.GetType().Name)) + Environment.NewLine;
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;

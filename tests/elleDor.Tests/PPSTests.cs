@@ -169,7 +169,7 @@ namespace elleDor.Tests
             using var app = Production();
             app.Do("select lstPPSOrders 1", "select lstPPSOrderPos 1", "tap cmdInfo");
             Assert.Contains("WLP-24-A17", app.Output);
-            Assert.Contains("tabs: ProductChargesPage | ProductStock |", app.Output);
+            Assert.Contains("tabs: *ProductChargesPage | ProductStock |", app.Output);
 
             app.Do("tab ProductStock");
             Assert.Contains("list lstProductStock: 3 items", app.Output);
