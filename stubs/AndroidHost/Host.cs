@@ -18,6 +18,8 @@ namespace AndroidHost
     {
         private readonly UiQueue _queue = new UiQueue();
         private readonly HashSet<Page> _shown = new HashSet<Page>();
+        // As on the device, a page being popped disappears while it is still on the stack.
+        private readonly HashSet<NavigationPage> _hooked = new HashSet<NavigationPage>();
         private readonly StringWriter _output = new StringWriter();
         private AlertArguments _alert;
         private ActionSheetArguments _actionSheet;
@@ -90,6 +92,7 @@ namespace AndroidHost
                     case "select": return Run(() => Select(argument));
                     case "scroll": return Run(() => Scroll(argument));
                     case "toolbar": return Run(() => ToolbarItem(argument));
+                    case "tab": return Run(() => Tab(argument));
                     case "menu": return Run(() => ((FlyoutPage)App.MainPage).IsPresented = true);
                     case "back": return Run(Back);
                     case "answer": return Run(() => Answer(argument));
@@ -156,6 +159,8 @@ namespace AndroidHost
         private void UpdateAppearing()
         {
             var visible = VisiblePages();
+            foreach (var navigation in visible.OfType<NavigationPage>().Where(n => _hooked.Add(n)))
+                ((INavigationPageController)navigation).PopRequested += (sender, e) => { if (_shown.Remove(e.Page)) e.Page.SendDisappearing(); };
             foreach (var page in _shown.Where(p => !visible.Contains(p)).Reverse().ToList())
             {
                 _shown.Remove(page);
@@ -178,6 +183,8 @@ namespace AndroidHost
             foreach (var page in VisiblePages().Where(p => p is ContentPage))
                 text += PageText.Show(page);
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
+            foreach (var tabs in VisiblePages().OfType<TabbedPage>())
+                text += "tabs: " + string.Join(" | ", tabs.Children.Select(t => (t == tabs.CurrentPage ? "*" : "") + TabName(t))) + Environment.NewLine;
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
             if (_alert != null)
@@ -304,6 +311,19 @@ namespace AndroidHost
             var list = (CollectionView)Find(name);
             var last = PageText.Rows(list).Count() - 1;
             list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = Math.Max(0, last - 5), CenterItemIndex = Math.Max(0, last - 2), LastVisibleItemIndex = last, VerticalDelta = 100 });
+        }
+
+        /// <summary>
+        /// A tab is named by its title, or by its icon's file name when it shows only an icon.
+        /// </summary>
+        private static string TabName(Page page) => !string.IsNullOrEmpty(page.Title) ? page.Title
+            : page.IconImageSource is FileImageSource icon ? Path.GetFileNameWithoutExtension(icon.File) : page.GetType().Name;
+
+        private void Tab(string name)
+        {
+            var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault(t => t.Children.Any(c => TabName(c) == name))
+                ?? throw new InvalidOperationException("no tab " + name);
+            tabs.CurrentPage = tabs.Children.First(c => TabName(c) == name);
         }
 
         private void ToolbarItem(string text)

@@ -518,7 +518,7 @@ namespace elleDor.Views.Stock
                 cmdSelectTarget.IsVisible = inputTargetWarehouse.IsVisible;
                 ((Label)Context.CurrentPage.FindByName("lblSourceWarehouse")).IsVisible = inputSourceWarehouse.IsVisible;
                 ((Label)Context.CurrentPage.FindByName("lblTargetWarehouse")).IsVisible = inputTargetWarehouse.IsVisible;
-                ((Button)Context.CurrentPage.FindByName("cmdVariants")).IsVisible = (_stockpos.HasSerialNumbers || _stockpos.HasCharge);
+                ((Button)Context.CurrentPage.FindByName("cmdVariants")).IsVisible = (_stockpos.HasSerialNumbers || _stockpos.HasVariants || _stockpos.HasCharge);
             }
         }
 

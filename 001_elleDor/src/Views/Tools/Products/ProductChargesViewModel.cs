@@ -178,6 +178,10 @@ namespace elleDor.Views.Tools.Products
             // Setzen wir die gewählten Charge ins Application-Object, nur so kommen wir wieder zurück, da keine 
             // direkte Referenz auf die vorhergehende Page existiert.
             CommonFunctions.SetApplicationCurrentProperty("SelectedCharges", SelectedCharges);
+            // Pages that read the picker's result, or a calling page, get the charges as PageResult.
+            CurrentPage.PageResult = SelectedCharges;
+            if (CurrentPage._PageNavigateTo != null)
+                CurrentPage._PageNavigateTo.PageResult = SelectedCharges;
             await CloseCurrentPage();
         }
 
@@ -201,8 +205,9 @@ namespace elleDor.Views.Tools.Products
                         {
                             SelectedCount = SelectedCount + vo.Quantity;
                             // Unchecking lowers the count but leaves the charge in
-                            // SelectedCharges.
-                            SelectedCharges.Add(vo);
+                            // SelectedCharges, so checking it again does not add it twice.
+                            if (!SelectedCharges.Contains(vo))
+                                SelectedCharges.Add(vo);
                         }
                         else
                         {

@@ -150,7 +150,11 @@ namespace elleDor.Views.Tools.Products
                    null,
                    true);
 
-                // Returns true once the dialog is shown, whether or not the user goes on to save.
+                // The dialog waits for the user, so the buttons come back while it is open; the
+                // save itself shows its progress again. Returns true once the dialog is shown,
+                // whether or not the user goes on to save.
+                IsProgressActive = false;
+                RefreshButtonState(IsProgressActive);
                 return true;
 
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using elleDor.Classes.Tools;
@@ -128,9 +129,13 @@ namespace elleDor.Views.Tools.Products
 
         private async Task SetSerialNumbers()
         {
-            // The selection is stored under "SelectedSerials", and the appearing handler reads it
-            // back from there.
+            // The selection is stored under "SelectedSerials", where the calling page's appearing
+            // handler reads it; pages that read the picker's result, or a calling page, get it as
+            // PageResult.
             CommonFunctions.SetApplicationCurrentProperty("SelectedSerials", SelectedSerialNumbers);
+            CurrentPage.PageResult = SelectedSerialNumbers;
+            if (CurrentPage._PageNavigateTo != null)
+                CurrentPage._PageNavigateTo.PageResult = SelectedSerialNumbers;
             await CloseCurrentPage();
         }
 
@@ -159,10 +164,11 @@ namespace elleDor.Views.Tools.Products
                         ss.IsChecked = !ss.IsChecked;
                         if (ss.IsChecked)
                         {
-                            // A newly checked item is appended to SelectedSerialNumbers, even if
-                            // an entry with the same SerialID is already there.
+                            // A checked item is appended to SelectedSerialNumbers once; checking it
+                            // again after unchecking does not add it twice.
                             SelectedCount = SelectedCount + 1;
-                            SelectedSerialNumbers.Add(ss);
+                            if (!SelectedSerialNumbers.Contains(ss))
+                                SelectedSerialNumbers.Add(ss);
                         }
                         else
                         {
@@ -179,15 +185,19 @@ namespace elleDor.Views.Tools.Products
 
         protected override async void CurrentPageOnAppearing(object sender, EventArgs eventArgs)
         {
-            // A selection stored earlier takes the place of the current one, but only when it has
-            // the exact list type.
-            object obj = CommonFunctions.GetApplicationCurrentProperty("SelectedSerials");
+            // Serial numbers just created on the serial number page take the place of the current
+            // selection, checked, but only when they have the exact list type.
+            object obj = CommonFunctions.GetApplicationCurrentProperty("SelectedSerialNumbers");
             if (obj != null)
             {
                 if (obj.GetType() == typeof(ProductSerialNumbersList))
                 {
                     SelectedSerialNumbers = (ProductSerialNumbersList)obj;
+                    foreach (var sn in SelectedSerialNumbers)
+                        sn.IsChecked = true;
+                    SelectedCount = SelectedSerialNumbers.Count;
                 }
+                CommonFunctions.ResetApplicationCurrentProperty("SelectedSerialNumbers");
             }
             
             // Every appearance reloads from page 1, so returning from the edit page shows the
@@ -234,18 +244,15 @@ namespace elleDor.Views.Tools.Products
                     SetFilterSortColor(runResult.CurrentSetFilter, runResult.CurrentSetOrderBy);
                     foreach (ProductSerialNumberVO proj in runResult.ServiceMessage)
                     {
-                        SerialNumbers.Add(proj);
-                    }
-
-                    // The stored selection is applied again after each page so the matching loaded
-                    // items show as checked. Because each call toggles, this pass flips the
-                    // matches instead of setting them.
-                    if (SelectedSerialNumbers != null)
-                    {
-                        foreach (var ss in SelectedSerialNumbers)
+                        // A serial number chosen before shows as checked; the loaded item takes
+                        // its place in the selection.
+                        var chosen = SelectedSerialNumbers.FirstOrDefault(x => x.SerialID == proj.SerialID && x.IsChecked);
+                        if (chosen != null)
                         {
-                            SetSerialNumber(ss, true);
-                        }    
+                            proj.IsChecked = true;
+                            SelectedSerialNumbers[SelectedSerialNumbers.IndexOf(chosen)] = proj;
+                        }
+                        SerialNumbers.Add(proj);
                     }
                     
                     // This repeats the filter and sort colour update made earlier in the same
