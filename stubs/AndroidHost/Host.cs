@@ -18,6 +18,8 @@ namespace AndroidHost
     {
         private readonly UiQueue _queue = new UiQueue();
         private readonly HashSet<Page> _shown = new HashSet<Page>();
+        // As on the device, a page being popped disappears while it is still on the stack.
+        private readonly HashSet<NavigationPage> _hooked = new HashSet<NavigationPage>();
         private readonly StringWriter _output = new StringWriter();
         private AlertArguments _alert;
         private ActionSheetArguments _actionSheet;
@@ -156,6 +158,8 @@ namespace AndroidHost
         private void UpdateAppearing()
         {
             var visible = VisiblePages();
+            foreach (var navigation in visible.OfType<NavigationPage>().Where(n => _hooked.Add(n)))
+                ((INavigationPageController)navigation).PopRequested += (sender, e) => { if (_shown.Remove(e.Page)) e.Page.SendDisappearing(); };
             foreach (var page in _shown.Where(p => !visible.Contains(p)).Reverse().ToList())
             {
                 _shown.Remove(page);
@@ -309,6 +313,9 @@ namespace AndroidHost
             list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = Math.Max(0, last - 5), CenterItemIndex = Math.Max(0, last - 2), LastVisibleItemIndex = last, VerticalDelta = 100 });
         }
 
+        /// <summary>
+        /// A tab is named by its title, or by its icon's file name when it shows only an icon.
+        /// </summary>
         private void ToolbarItem(string text)
         {
             var item = VisiblePages().SelectMany(p => p.ToolbarItems).LastOrDefault(t => t.Text == text)
@@ -317,12 +324,14 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// Chooses a tab of the innermost tab page by its title, its page type or its number.
+        /// Chooses a tab of the innermost tab page by its title, its page type, its icon (e.g.
+        /// "stock") or its number.
         /// </summary>
         private void SelectTab(string titleOrIndex)
         {
             var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault() ?? throw new InvalidOperationException("no tabs");
-            tabs.CurrentPage = tabs.Children.FirstOrDefault(p => p.Title == titleOrIndex || p.GetType().Name == titleOrIndex) ?? tabs.Children[int.Parse(titleOrIndex)];
+            tabs.CurrentPage = tabs.Children.FirstOrDefault(p => p.Title == titleOrIndex || p.GetType().Name == titleOrIndex
+                || p.IconImageSource is FileImageSource icon && Path.GetFileNameWithoutExtension(icon.File) == titleOrIndex) ?? tabs.Children[int.Parse(titleOrIndex)];
         }
 
         private async void Back()
