@@ -64,7 +64,7 @@ namespace elleDor.Tests
             OpenProduct(app, 0);
             Assert.Contains("label: Kupferrohr 15 x 1 mm", app.Output);
             Assert.Contains("label: 258,00", app.Output);
-            Assert.Contains("tabs: *material | stock | dispo | overview", app.Output);
+            Assert.Contains("tabs: *ProductBaseData | ProductStock | ProductPlanning | EntityDocuments", app.Output);
             Assert.NotNull(((Image)app.Host.Find("imgMainPicture")).Source);
         }
 
