@@ -84,7 +84,7 @@ namespace AndroidHost
                     case "wait": return Run(() => { }, int.Parse(argument));
                     case "tap": return Run(() => Tap(argument));
                     case "type": return Run(() => TypeText(argument));
-                    case "enter": return Run(() => ((Entry)Find(argument)).SendCompleted());
+                    case "enter": return Run(() => { if (Find(argument) is Editor editor) editor.SendCompleted(); else ((Entry)Find(argument)).SendCompleted(); });
                     case "pick": return Run(() => Pick(argument));
                     case "toggle": return Run(() => Toggle(Find(argument)));
                     case "select": return Run(() => Select(argument));
@@ -95,6 +95,7 @@ namespace AndroidHost
                     case "answer": return Run(() => Answer(argument));
                     case "scan": return Run(() => { if (!ZXing.Mobile.MobileBarcodeScanner.SupplyCode(argument)) throw new InvalidOperationException("no scanner open"); });
                     case "draw": return Run(() => Draw(argument));
+                    case "tab": return Run(() => SelectTab(argument));
                     default: return "unknown command: " + command + Environment.NewLine;
                 }
             }
@@ -180,6 +181,9 @@ namespace AndroidHost
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
+            var tabbed = VisiblePages().OfType<TabbedPage>().LastOrDefault();
+            if (tabbed != null)
+                text += "tabs: " + string.Join(" | ", tabbed.Children.Select((c, i) => i + " " + (c.Title ?? c.GetType().Name))) + Environment.NewLine;
             if (_alert != null)
                 text += "alert: " + _alert.Title + ": " + _alert.Message + " [" + _alert.Accept + " / " + _alert.Cancel + "]" + Environment.NewLine;
             if (_actionSheet != null)
@@ -263,9 +267,12 @@ namespace AndroidHost
                 return;
             }
             var picker = (Picker)element;
-            var items = (picker.ItemsSource ?? (System.Collections.IList)picker.Items).Cast<object>().ToList();
+            var items = ((System.Collections.IEnumerable)picker.ItemsSource ?? picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
+            // The picker's dialog takes the focus while open and gives it back when closed.
+            ((IElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
+            ((IElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         private static void Toggle(Element element)
@@ -347,6 +354,15 @@ namespace AndroidHost
             }
             else if (!Xamarin.Essentials.FilePicker.SupplyPath(text))
                 throw new InvalidOperationException("nothing to answer");
+        }
+
+        /// <summary>
+        /// Shows the tab of the innermost tabbed page with this title or index.
+        /// </summary>
+        private void SelectTab(string titleOrIndex)
+        {
+            var tabs = VisiblePages().OfType<TabbedPage>().LastOrDefault() ?? throw new InvalidOperationException("no tabs");
+            tabs.CurrentPage = tabs.Children.FirstOrDefault(c => c.Title == titleOrIndex) ?? tabs.Children[int.Parse(titleOrIndex)];
         }
 
         /// <summary>

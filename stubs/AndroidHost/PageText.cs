@@ -127,7 +127,7 @@ namespace AndroidHost
                 case ImageButton button: return "button" + Name(button) + disabled;
                 case Entry entry: return "entry" + Name(entry) + ": " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.Text) + disabled;
                 case Editor editor: return "editor" + Name(editor) + ": " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text) + disabled;
-                case Picker picker: return "picker" + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", (picker.ItemsSource ?? (IList)picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
+                case Picker picker: return "picker" + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", ((IEnumerable)picker.ItemsSource ?? picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
                 case DatePicker date: return "date" + Name(date) + ": " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + disabled;
                 case TimePicker time: return "time" + Name(time) + ": " + time.Time + disabled;
                 case Switch toggle: return "switch" + Name(toggle) + ": " + (toggle.IsToggled ? "on" : "off") + disabled;
