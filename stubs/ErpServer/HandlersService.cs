@@ -136,13 +136,10 @@ public sealed partial class Erp
         if (existing.B("esbSupportFreeze")) throw new ErpError($"Support case {existing.S("CaseNumber")} is frozen.");
         var edited = existing.Copy();
         ApplyData(Db["SupportCases"], edited, data, only: SupportCaseEditable);
-        // A state given only as CaseState, a handler given only by name (UserName) count too.
-        if (data.I("CaseStateID") == existing.I("CaseStateID") && data.Element("CaseState") != null && data.I("CaseState") != existing.I("CaseState"))
+        // The app edits the state as CaseState and the handler as HandlingUser; it sends CaseStateID and
+        // UserName back as it loaded them.
+        if (data.Element("CaseState") != null)
             edited.Set("CaseStateID", data.I("CaseState"));
-        var name = data.S("UserName").Trim();
-        if (data.S("HandlingUser").Trim() == existing.S("HandlingUser") && name.Length > 0 && name != existing.S("UserName"))
-            edited.Set("HandlingUser", Db["DatabaseUsers"].Rows.FirstOrDefault(u => string.Equals(u.S("UserName"), name, StringComparison.OrdinalIgnoreCase))?.S("UserInitials")
-                                       ?? throw new ErpError($"Unknown user '{name}'."));
         RefreshSupportCase(edited);
         existing.ReplaceNodes(edited.Nodes());
         return Reply.Text(id, id);
