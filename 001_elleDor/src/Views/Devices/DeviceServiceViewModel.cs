@@ -244,11 +244,9 @@ namespace elleDor.Views.Devices
 					{
 						throw new Exception(sr.ErrorMessage);
 					}
-					// The lists are created once and reused, so each load appends the server
-					// entries again; a second appearance of the page adds the same types a second
-					// time.
-					if (_devservtype == null)
-						_devservtype = new DeviceServiceTypeList { RecordCount = sr.RecordCount };
+					// The lists are made anew on each load, so a second appearance of the page does
+					// not add the same types again.
+					_devservtype = new DeviceServiceTypeList { RecordCount = sr.RecordCount };
 
 					foreach (var obj in sr.ServiceMessage)
 						_devservtype!.Add(obj);
@@ -261,8 +259,7 @@ namespace elleDor.Views.Devices
 					{
 						throw new Exception(sr2.ErrorMessage);
 					}
-					if (_devservdays == null)
-						_devservdays = new DeviceServiceIntervalDaysList { RecordCount = sr2.RecordCount };
+					_devservdays = new DeviceServiceIntervalDaysList { RecordCount = sr2.RecordCount };
 					foreach (var obj in sr2.ServiceMessage)
 						_devservdays!.Add(obj);
 
