@@ -81,9 +81,9 @@ namespace elleDor.Views.Support
                 if (result.ResultCode != 0)
                     throw new System.Exception(result.ErrorMessage);
 
-                // A fresh list is built only when the current one is empty, so paged results are
-                // appended and the total count is taken from the first response.
-                if (this.SupportCaseBookings.RecordCount == 0)
+                // A fresh list is built when the current one is empty or a reload is forced, so
+                // paged results are appended and the total count is taken from the first response.
+                if (forceReload || this.SupportCaseBookings.RecordCount == 0)
                     this.SupportCaseBookings = new SupportCaseBookingsList() { RecordCount = result.RecordCount };
 
                 this.SetFilterSortColor(result.CurrentSetFilter, result.CurrentSetOrderBy);
@@ -331,7 +331,7 @@ namespace elleDor.Views.Support
                 // while it is set.
                 IsProgressActive = false;
 
-                if (!onlysave) { await this.LoadData(); }
+                if (!onlysave) { await this.LoadData(true); }
             }
             catch (System.Exception ex)
             {
