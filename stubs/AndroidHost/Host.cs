@@ -85,7 +85,7 @@ namespace AndroidHost
                     case "wait": return Run(() => { }, int.Parse(argument));
                     case "tap": return Run(() => Tap(argument));
                     case "type": return Run(() => TypeText(argument));
-                    case "enter": return Run(() => ((Entry)Find(argument)).SendCompleted());
+                    case "enter": return Run(() => { if (Find(argument) is Editor editor) editor.SendCompleted(); else ((Entry)Find(argument)).SendCompleted(); });
                     case "pick": return Run(() => Pick(argument));
                     case "toggle": return Run(() => Toggle(Find(argument)));
                     case "select": return Run(() => Select(argument));
@@ -272,7 +272,10 @@ namespace AndroidHost
             var picker = (Picker)element;
             var items = ((System.Collections.IEnumerable)picker.ItemsSource ?? picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
+            // The picker's dialog takes the focus while open and gives it back when closed.
+            ((IElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
+            ((IElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         private static void Toggle(Element element)
