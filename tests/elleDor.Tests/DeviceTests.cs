@@ -157,7 +157,7 @@ namespace elleDor.Tests
             Assert.Contains("label: Inspektion nach Störmeldung", app.Output);
             Assert.Contains("label: halbjährlich", app.Output);
             Assert.Contains("list lstDeviceServiceProducts: 2 items", app.Output);
-            Assert.Contains("9001 | SERV-STD aktiv | 0.5 | h | Servicestunde Techniker", app.Output);
+            Assert.Contains("9001 | SERV-STD aktiv | 0,5 | h | Servicestunde Techniker", app.Output);
         }
     }
 }

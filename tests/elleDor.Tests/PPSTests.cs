@@ -247,7 +247,7 @@ namespace elleDor.Tests
             Assert.Contains("label: MUELLER-HT", app.Output);
 
             app.Do("tab EmployeeTimesPage");
-            Assert.Contains("Jonas Weber | 0.50 | Std | FA-00001 Rüsten", app.Output);
+            Assert.Contains("Jonas Weber | 0,50 | Std | FA-00001 Rüsten", app.Output);
         }
 
         [Fact]

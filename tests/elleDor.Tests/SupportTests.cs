@@ -86,7 +86,7 @@ namespace elleDor.Tests
             app.License("DevManag;Support");
             app.Do("menu", "tap Geräte", "select lstDevices 1", "tab 3", "tap cmdAdd");
             Assert.Contains("label: SC-00009", app.Output);
-            Assert.Contains("1 DeviceBaseData", app.Output);
+            Assert.Contains("| DeviceBaseData |", app.Output);
             var created = app.Server.Data["SupportCases"].Find(9);
             Assert.Equal((2, 11), (created.I("DeviceID"), created.I("AddressID")));
         }
@@ -98,7 +98,7 @@ namespace elleDor.Tests
             Assert.Contains("label: SC-00001", app.Output);
             Assert.Contains("picker cboCaseStates: In Bearbeitung", app.Output);
             Assert.Contains("picker cboDepartmentUsers: Demo Benutzer", app.Output);
-            Assert.Contains("tabs: 0 SupportCaseBaseData | 1 DeviceBaseData | 2 CheckListPage | 3 EmployeeTimesPage | 4 MaterialBookingsPage | 5 SupportCaseBookings", app.Output);
+            Assert.Contains("tabs: *SupportCaseBaseData | DeviceBaseData | CheckListPage | EmployeeTimesPage | MaterialBookingsPage | SupportCaseBookings", app.Output);
             Assert.Contains("list lstCheckListStepPos: 3 items", app.Do("tab 2"));
             Assert.Contains("list lstEmployeeTimes: 2 items", app.Do("tab 3"));
             Assert.Contains("list lstMaterialBookings: 2 items", app.Do("tab 4"));
