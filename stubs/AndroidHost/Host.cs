@@ -177,6 +177,8 @@ namespace AndroidHost
             var text = "";
             foreach (var page in VisiblePages().Where(p => p is ContentPage))
                 text += PageText.Show(page);
+            foreach (var tabs in VisiblePages().OfType<TabbedPage>())
+                text += "tabs: " + string.Join(" | ", tabs.Children.Select(p => p == tabs.CurrentPage ? "[" + TabText(p) + "]" : TabText(p))) + Environment.NewLine;
             var owner = VisiblePages().LastOrDefault(p => p.ToolbarItems.Count > 0 && !(p is ContentPage));
             if (owner != null)
                 text += "toolbar: " + string.Join(" | ", owner.ToolbarItems.Select(t => t.Text)) + Environment.NewLine;
@@ -190,14 +192,14 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The last visible element named so (x:Name) or showing this text: the newest box lies
-        /// on top.
+        /// The last visible element named so (x:Name or AutomationId) or showing this text: the
+        /// newest box lies on top.
         /// </summary>
         public Element Find(string nameOrText)
         {
             var pages = VisiblePages().Where(p => p is ContentPage).ToList();
             var all = pages.SelectMany(p => PageText.Elements(p)).ToList();
-            return all.LastOrDefault(e => e.StyleId == nameOrText)
+            return all.LastOrDefault(e => e.StyleId == nameOrText || e.AutomationId == nameOrText)
                 ?? all.LastOrDefault(e => e is Button b && b.Text == nameOrText || e is Cell c && PageText.Texts(c).Contains(nameOrText)
                     || e is View v && v.GestureRecognizers.Count > 0 && PageText.Texts(v).Contains(nameOrText))
                 ?? InputBesideLabel(all, nameOrText)
@@ -221,12 +223,19 @@ namespace AndroidHost
             return inputs.OrderBy(x => Math.Abs(x.i - label)).Select(x => x.e).FirstOrDefault();
         }
 
+        /// <summary>
+        /// A tab shows its page's title, or its icon when the page has none.
+        /// </summary>
+        private static string TabText(Page page) => page.Title ?? (page.IconImageSource as FileImageSource)?.File;
+
         private void Tap(string nameOrText)
         {
             var toolbar = VisiblePages().SelectMany(p => p.ToolbarItems).LastOrDefault(t => t.Text == nameOrText);
+            var tab = VisiblePages().OfType<TabbedPage>().SelectMany(t => t.Children).LastOrDefault(p => TabText(p) == nameOrText);
             Element element;
             try { element = Find(nameOrText); }
             catch (InvalidOperationException) when (toolbar != null) { ((IMenuItemController)toolbar).Activate(); return; }
+            catch (InvalidOperationException) when (tab != null) { ((TabbedPage)tab.Parent).CurrentPage = tab; return; }
             switch (element)
             {
                 case Button button: button.SendClicked(); break;
@@ -263,7 +272,7 @@ namespace AndroidHost
                 return;
             }
             var picker = (Picker)element;
-            var items = (picker.ItemsSource ?? (System.Collections.IList)picker.Items).Cast<object>().ToList();
+            var items = (picker.ItemsSource ?? (System.Collections.IEnumerable)picker.Items).Cast<object>().ToList();
             var index = items.FindIndex(i => PageText.ItemText(picker, i) == value);
             picker.SelectedIndex = index >= 0 ? index : int.Parse(value);
         }

@@ -113,7 +113,7 @@ namespace AndroidHost
 
         private static string Indent(int depth) => new string(' ', depth * 2);
 
-        private static string Name(Element e) => string.IsNullOrEmpty(e.StyleId) ? "" : " " + e.StyleId;
+        private static string Name(Element e) => !string.IsNullOrEmpty(e.StyleId) ? " " + e.StyleId : !string.IsNullOrEmpty(e.AutomationId) ? " " + e.AutomationId : "";
 
         public static bool IsInput(Element e) => e is InputView || e is Picker || e is CheckBox || e is Switch || e is DatePicker || e is TimePicker;
 
@@ -127,7 +127,7 @@ namespace AndroidHost
                 case ImageButton button: return "button" + Name(button) + disabled;
                 case Entry entry: return "entry" + Name(entry) + ": " + (string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.Text) + disabled;
                 case Editor editor: return "editor" + Name(editor) + ": " + (string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text) + disabled;
-                case Picker picker: return "picker" + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", (picker.ItemsSource ?? (IList)picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
+                case Picker picker: return "picker" + Name(picker) + ": " + ItemText(picker, picker.SelectedItem) + " [" + string.Join("; ", (picker.ItemsSource ?? (IEnumerable)picker.Items).Cast<object>().Select(i => ItemText(picker, i))) + "]" + disabled;
                 case DatePicker date: return "date" + Name(date) + ": " + date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + disabled;
                 case TimePicker time: return "time" + Name(time) + ": " + time.Time + disabled;
                 case Switch toggle: return "switch" + Name(toggle) + ": " + (toggle.IsToggled ? "on" : "off") + disabled;
