@@ -233,7 +233,8 @@ namespace elleDor.Views
                 return;
             await _CommonFunctions.ShowListMessage(actionTitle, actionTitleMessage, actionTypes, new AsyncCommand(async action =>
             {
-                actionLastSelected = (string)action;
+                // A colour marker after the option code ("CancelPos;red") is not part of it.
+                actionLastSelected = ((string)action)?.Split(';')[0];
                 returnFromAction = true;
                 await OnViewModelActionChanged(actionLastSelected);
             }));

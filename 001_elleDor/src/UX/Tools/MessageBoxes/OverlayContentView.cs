@@ -75,11 +75,12 @@ namespace elleDor.UX.Tools.MessageBoxes
         }
 
         /// <summary>
-        /// A button that records its result before its own handler runs.
+        /// A button that records its result before its own handler runs. A colour marker after the
+        /// text ("Ja;red") is not shown.
         /// </summary>
         protected Button ResultButton(string text, bool result, EventHandler clicked)
         {
-            var button = new Button { Text = text };
+            var button = new Button { Text = text?.Split(';')[0] };
             button.Clicked += (s, e) => Result = result;
             button.Clicked += clicked;
             return button;
