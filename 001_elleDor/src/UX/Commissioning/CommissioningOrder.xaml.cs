@@ -36,20 +36,22 @@ namespace elleDor.UX.Commissioning
 		private void RegisterNames()
 		{
 			NameScope.SetNameScope(this, new NameScope());
-			INameScope names = NameScope.GetNameScope(this);
-			names.RegisterName(nameof(lblPriority), lblPriority);
-			names.RegisterName(nameof(lblReferenceReceiverMatchCode), lblReferenceReceiverMatchCode);
-			names.RegisterName(nameof(txtSearch), txtSearch);
-			names.RegisterName(nameof(cmdListViewSearch), cmdListViewSearch);
-			names.RegisterName(nameof(cmdListViewFilter), cmdListViewFilter);
-			names.RegisterName(nameof(cmdListViewSort), cmdListViewSort);
-			names.RegisterName(nameof(esbAsyncLoadingBar), esbAsyncLoadingBar);
-			names.RegisterName(nameof(lstCommissioningOrderPos), lstCommissioningOrderPos);
-			names.RegisterName(nameof(cmdStop), cmdStop);
-			names.RegisterName(nameof(cmdPrintReference), cmdPrintReference);
-			names.RegisterName(nameof(cmdPrint), cmdPrint);
-			names.RegisterName(nameof(cmdMemo), cmdMemo);
-			names.RegisterName(nameof(cmdStart), cmdStart);
+			INameScope scope = NameScope.GetNameScope(this);
+			// As x:Name does, the name is also the control's StyleId.
+			void Register(string name, Element element) { scope.RegisterName(name, element); element.StyleId = name; }
+			Register(nameof(lblPriority), lblPriority);
+			Register(nameof(lblReferenceReceiverMatchCode), lblReferenceReceiverMatchCode);
+			Register(nameof(txtSearch), txtSearch);
+			Register(nameof(cmdListViewSearch), cmdListViewSearch);
+			Register(nameof(cmdListViewFilter), cmdListViewFilter);
+			Register(nameof(cmdListViewSort), cmdListViewSort);
+			Register(nameof(esbAsyncLoadingBar), esbAsyncLoadingBar);
+			Register(nameof(lstCommissioningOrderPos), lstCommissioningOrderPos);
+			Register(nameof(cmdStop), cmdStop);
+			Register(nameof(cmdPrintReference), cmdPrintReference);
+			Register(nameof(cmdPrint), cmdPrint);
+			Register(nameof(cmdMemo), cmdMemo);
+			Register(nameof(cmdStart), cmdStart);
 		}
 	}
 }

@@ -213,7 +213,7 @@ namespace elleDor.Views.Commissioning
                 condition += @" AND p.ProductID IN (SELECT DISTINCT y.ProductID FROM tdStockWarehouses sw JOIN tdStockMain y ON y.StockMainID = sw.StockMainID JOIN tdWarehouses w ON w.WarehouseID = sw.WarehouseID JOIN tdWarehouseDivisions wd ON wd.WarehouseID IN (sw.WarehouseID, w.ParentID, w.MainParentID) AND wd.DivisionID=$DivisionNr$ WHERE pv.VariantID = sw.VariantID)";
             }
 
-            await Context.Navigation.PushAsync(new UX.Tools.Products.ProductsPage(Context.CurrentPage, Context.CurrentPage, "", condition));
+            await GetEntityValue("Products", "ProductID", null, "", condition, true);
         }
 
         public async Task DoAddNewProduct()
@@ -511,9 +511,7 @@ namespace elleDor.Views.Commissioning
 
             await TimeFunc.SetEmployeeTime("esbCommissioningOrders", _commorder.CommissioningOrderID.ToString(), true);
 
-            // Calls LoadData directly, so new rows are appended to the list already shown and the
-            // page counter is not reset.
-            await this.LoadData();
+            await this.LoadSearchData();
         }
         private async Task StopEmployeeTime()
         {
@@ -521,7 +519,7 @@ namespace elleDor.Views.Commissioning
 
             await TimeFunc.SetEmployeeTime("esbCommissioningOrders", _commorder.CommissioningOrderID.ToString(), false);
 
-            await this.LoadData();
+            await this.LoadSearchData();
         }
 
         private async Task EditMemoText()
