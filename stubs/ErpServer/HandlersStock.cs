@@ -588,7 +588,7 @@ public sealed partial class Erp
         var option = c.S("Option").Trim();
         if (option is not ("1" or "2")) throw new ErpError($"Inventory option '{option}' is not known (1 = booked stock, 2 = zero).");
         int n = 0;
-        foreach (var p in Db["InventoryPos"].Where("InventoryID", inventory.I("InventoryID")).Where(p => !p.B("Locked")))
+        foreach (var p in Db["InventoryPos"].Where("InventoryID", inventory.I("InventoryID")).Where(p => !p.B("Locked") && !p.B("IsCounted")))
         {
             p.Set("BalanceCount", option == "1" ? StockOf(p.I("ProductID"), p.I("VariantID"), p.I("WarehouseID")) : 0m).Set("IsCounted", true);
             n++;

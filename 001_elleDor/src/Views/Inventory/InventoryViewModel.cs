@@ -103,7 +103,7 @@ namespace elleDor.Views.Inventory
         {
             // Reads the quantity straight from the "txtQuantity" entry on the current page, so the
             // value always reflects what the user typed, not a stored field.
-            get => DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text);
+            get => DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text, jalmerexRES.Culture);
             // The setter does nothing while no position is selected, because the format needs the
             // position's BaseDecimals.
             set
@@ -414,8 +414,7 @@ namespace elleDor.Views.Inventory
                         {
                             throw new Exception(responseresult.ErrorMessage);
                         }
-                        // After closing or cancelling, the page is left, so the progress flag is
-                        // not reset on success.
+                        IsProgressActive = false;
                         await Context.Navigation.PopAsync();  //Navigation ein Seite zurück
                         break;
 
@@ -425,6 +424,7 @@ namespace elleDor.Views.Inventory
                         {
                             throw new Exception(responseresult.ErrorMessage);
                         }
+                        IsProgressActive = false;
                         await Context.Navigation.PopAsync();  //Navigation ein Seite zurück
                         break;
                 }
@@ -564,8 +564,13 @@ namespace elleDor.Views.Inventory
         public async Task LoadData(bool forceReload = false)
         {
             // forceReload lets callers that already set IsProgressActive, like ProcessInventory,
-            // still load; other calls during a load are dropped.
+            // still load, from the first page; other calls during a load are dropped.
             if (IsProgressActive && !forceReload) return;
+            if (forceReload)
+            {
+                currentPage = 1;
+                InventoryPositions = new InventoryPosList();
+            }
 
             IsProgressActive = true;
 

@@ -55,7 +55,7 @@ namespace elleDor.Views.Stock
         /// </summary>
         public decimal CQuantity
         {
-            get { return DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text); }
+            get { return DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text, jalmerexRES.Culture); }
             set {
                 if (_stockpos != null)
                 { ((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text = DataTypeFunctions.gsFormatNumber(value, _stockpos.BaseDecimals); }
@@ -274,6 +274,11 @@ namespace elleDor.Views.Stock
                 if (_stockpos != null && Context.CurrentPage.GetType() == typeof(elleDor.UX.Stock.StockSessionPage))
                 {
                     var page = ((elleDor.UX.Stock.StockSessionPage)Context.CurrentPage);
+                    // The charge and serial number pages hand their selection back through the
+                    // application properties, the variants page through PageResult.
+                    page.PageResult = CommonFunctions.GetApplicationCurrentProperty("SelectedCharges") ?? CommonFunctions.GetApplicationCurrentProperty("SelectedSerials") ?? page.PageResult;
+                    CommonFunctions.ResetApplicationCurrentProperty("SelectedCharges");
+                    CommonFunctions.ResetApplicationCurrentProperty("SelectedSerials");
                     if (page.PageResult == null) { return; }
                     if (page.PageResult.GetType() == typeof(ProductChargesList))
                     {
@@ -289,6 +294,7 @@ namespace elleDor.Views.Stock
                     {
                         _stockpos.Variants = (ProductVariantsList)page.PageResult;
                     }
+                    page.PageResult = null;
                 }
             } catch (Exception e) { await this._CommonFunctions.ShowErrorMessage(e.Message); }
         }
@@ -415,8 +421,8 @@ namespace elleDor.Views.Stock
         /// <summary>
         /// Central dispatcher for all server actions. Any error message from the server is thrown
         /// and then shown in the catch block. IsProgressActive is cleared there on failure. On
-        /// success, the forced LoadData clears it, except for a session delete, which leaves the
-        /// page instead.
+        /// success, the forced LoadData clears it; a session delete clears it before leaving the
+        /// page.
         /// </summary>
         private async Task ProcessStockSession(string type, bool doProcess=true)
         {
@@ -434,7 +440,7 @@ namespace elleDor.Views.Stock
                     case "SaveStockSessionPos":
                         // The quantity is taken from the entry right before sending, so edits made
                         // in the entry are included even without a property change.
-                        _stockpos.Quantity = DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text);
+                        _stockpos.Quantity = DataTypeFunctions.CDec(((Entry)Context.CurrentPage.FindByName("txtQuantity")).Text, jalmerexRES.Culture);
                         sr2 = await WebServiceClient.ExecuteRequestForResult<elleDor.Services.Results.StringResult>(WebServiceRequest.SetProcessStockSessionPos(this._stockpos.PosID, this._stockpos.ToString(true), doProcess));
                         if (!string.IsNullOrEmpty(sr2.ErrorMessage)) { throw new Exception(sr2.ErrorMessage); }
                         // The server returns the saved position's id, which is used to reselect it
@@ -445,6 +451,7 @@ namespace elleDor.Views.Stock
                     case "DeleteStockSession":
                         sr2 = await WebServiceClient.ExecuteRequestForResult<elleDor.Services.Results.StringResult>(WebServiceRequest.SetDeleteStockSession(this._stock.SessionID)); ;
                         if (!string.IsNullOrEmpty(sr2.ErrorMessage)) { throw new Exception(sr2.ErrorMessage); }
+                        IsProgressActive = false;
                         await this.Context.Navigation.PopAsync();
                         break;
                     case "DeleteStockSessionPos":
