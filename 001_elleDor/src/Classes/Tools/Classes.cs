@@ -516,15 +516,14 @@ namespace elleDor.Classes.Tools
 		}
 		public static decimal IncrementNumber(object vntValue, int decimals = 0, Boolean decrease = false)
 		{
-			// Text is read in the app's culture, in which gsFormatNumber writes the quantity fields.
-			decimal myValue = CDec(vntValue, jalmerexRES.Culture);
+			decimal myValue = CDec(vntValue);
 			decimal mmyValue = 1;
 			// A value of 0 or below cannot be decreased, so it is returned as 0. Negative values
 			// are still decreased.
 			if (decrease == true && myValue == 0) { return 0; }
 
 			// Only 1 to 4 decimals change the step; any other count steps by 1. For example,
-			// IncrementNumber("2,5", 1) gives 2.6 (German).
+			// IncrementNumber("2.5", 1) gives 2.6.
 			switch (decimals)
 			{
 				case 1:
