@@ -140,13 +140,13 @@ namespace elleDor.UX.Commissioning
         {
             if (e == null) return;
             // Steps from the text as it stands, so a typed value is the starting point.
-            UpdateOpenQuantity(txtQuantity.Text.IncrementNumber(vm.PosDecimals, true));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantity, vm.PosDecimals, true));
             (0).Vibrate();
         }
         private void IncQuantity(object sender, EventArgs e)
         {
             if (e == null) return;
-            UpdateOpenQuantity(txtQuantity.Text.IncrementNumber(vm.PosDecimals, false));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantity, vm.PosDecimals, false));
             (0).Vibrate();
         }
 

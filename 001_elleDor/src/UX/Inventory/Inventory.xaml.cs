@@ -103,7 +103,7 @@ namespace elleDor.UX.Inventory
             if (e == null) return;
             // The trailing true is the only difference from IncQuantity and selects the downward
             // step.
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._invpos.BaseDecimals, true));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CBalanceCount, vm._invpos.BaseDecimals, true));
             CommonFunctions.Vibrate(0);
         }
 
@@ -114,7 +114,7 @@ namespace elleDor.UX.Inventory
         private void IncQuantity(System.Object sender, System.EventArgs e)
         {
             if (e == null) return;
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._invpos.BaseDecimals));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CBalanceCount, vm._invpos.BaseDecimals));
             CommonFunctions.Vibrate(0);
         }
 

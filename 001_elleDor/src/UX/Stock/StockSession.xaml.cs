@@ -49,14 +49,14 @@ namespace elleDor.UX.Stock
         {           
             if(e == null) return;
             // This needs a selected line, since the step uses that line's BaseDecimals.
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._stockpos.BaseDecimals, true));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantity, vm._stockpos.BaseDecimals, true));
             CommonFunctions.Vibrate();
         }
 
         private void IncQuantity(object sender, EventArgs e)
         {
             if (e == null) return;
-            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(txtQuantity.Text, vm._stockpos.BaseDecimals, false));
+            UpdateOpenQuantity(DataTypeFunctions.IncrementNumber(vm.CQuantity, vm._stockpos.BaseDecimals, false));
             CommonFunctions.Vibrate();
         }
 
