@@ -197,8 +197,8 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The last visible element named so (x:Name) or showing this text: the newest box lies
-        /// on top.
+        /// The last visible element named so (x:Name or AutomationId) or showing this text: the
+        /// newest box lies on top.
         /// </summary>
         public Element Find(string nameOrText)
         {
@@ -228,12 +228,19 @@ namespace AndroidHost
             return inputs.OrderBy(x => Math.Abs(x.i - label)).Select(x => x.e).FirstOrDefault();
         }
 
+        /// <summary>
+        /// A tab shows its page's title, or its icon when the page has none.
+        /// </summary>
+        private static string TabText(Page page) => page.Title ?? (page.IconImageSource as FileImageSource)?.File;
+
         private void Tap(string nameOrText)
         {
             var toolbar = VisiblePages().SelectMany(p => p.ToolbarItems).LastOrDefault(t => t.Text == nameOrText);
+            var tab = VisiblePages().OfType<TabbedPage>().SelectMany(t => t.Children).LastOrDefault(p => TabText(p) == nameOrText);
             Element element;
             try { element = Find(nameOrText); }
             catch (InvalidOperationException) when (toolbar != null) { ((IMenuItemController)toolbar).Activate(); return; }
+            catch (InvalidOperationException) when (tab != null) { ((TabbedPage)tab.Parent).CurrentPage = tab; return; }
             switch (element)
             {
                 case Button button: button.SendClicked(); break;
