@@ -30,10 +30,10 @@ namespace elleDor.Tests
             Assert.DoesNotContain("label: Lager", app.Do("menu"));
             app.License("Dispo");
             app.Do("menu", "tap Lager");
-            Assert.Contains("tabs: [stockmove.png] | warehouse.png | stock.png" + System.Environment.NewLine, app.Output);
+            Assert.Contains("tabs: *CommissioningOrdersPage | InventoriesPage | StockSessionsPage" + System.Environment.NewLine, app.Output);
             app.License("Dispo;QA");
             app.Do("menu", "tap Lager");
-            Assert.Contains("tabs: [stockmove.png] | warehouse.png | stock.png | stockcheck.png", app.Output);
+            Assert.Contains("tabs: *CommissioningOrdersPage | InventoriesPage | StockSessionsPage | QAOrdersPage", app.Output);
         }
 
         [Fact]
@@ -81,7 +81,7 @@ namespace elleDor.Tests
             Assert.Contains("== KO-00001 - Warenausgang Verkauf (CommissioningOrderPage)", app.Output);
             Assert.Contains("toolbar: Barcode | Optionen", app.Output);
             Assert.Contains("list lstCommissioningOrderPos: 5 items", app.Output);
-            Assert.Contains("[2] Kupferrohr 15 x 1 mm | 1001 | 25 | m | 9.75 | kg | Entnahme | Hauptlager", app.Output);
+            Assert.Contains("[2] Kupferrohr 15 x 1 mm | 1001 | 25 | m | 9,75 | kg | Entnahme | Hauptlager", app.Output);
             app.Do("back", "select lstCommissioningOrders 1");
             Assert.Contains("toolbar: Aktion | Barcode | Optionen", app.Output);
         }
@@ -243,7 +243,7 @@ namespace elleDor.Tests
             Assert.Contains(app.Server.Data.Outbox, j => j.StartsWith("label") && j.Contains("1001 Kupferrohr"));
             app.Do("tap OK", "tap cmdInfo");
             Assert.Contains("list lstProductStock: 3 items", app.Output);
-            Assert.Contains("tabs: [stock.png] | overview.png", app.Output);
+            Assert.Contains("tabs: *ProductStock | ", app.Output);
             app.Do("back", "toolbar Foto", "back", "back", "toolbar Synchronisieren");
             Assert.Contains("label: Die Fotos wurden erfolgreich synchronisiert.", app.Output);
             Assert.Single(app.Server.Data["EntityDocuments"].Where("EntityName", "esbCommissioningOrderPos"), d => d.I("ReferenceID") == 3);

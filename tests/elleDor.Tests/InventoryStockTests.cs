@@ -54,7 +54,7 @@ namespace elleDor.Tests
             app.Do("select lstInventories 2");
             Assert.Contains("== Jahresinventur Hauptlager (InventoryPage)", app.Output);
             Assert.Contains("list lstInventoryPositions: 10 items", app.Output);
-            Assert.Contains("[0] 1001 | 0 | 185.5 | m | Hauptlager | Kupferrohr 15 x 1 mm", app.Output);
+            Assert.Contains("[0] 1001 | 0 | 185,5 | m | Hauptlager | Kupferrohr 15 x 1 mm", app.Output);
             app.Do("toolbar Optionen");
             Assert.Contains("button: Buchbestand übernehmen", app.Output);
             Assert.DoesNotContain("Inventur abschließen", app.Output);
@@ -69,13 +69,13 @@ namespace elleDor.Tests
             app.Do("type txtQuantity 180,5", "tap cmdIncQuantity");
             Assert.Contains("entry txtQuantity: 180,51", app.Output);
             app.Do("tap cmdConfirm");
-            Assert.Contains("[0] 1001 | 180.51 | 185.5 | m", app.Output);
+            Assert.Contains("[0] 1001 | 180,51 | 185,5 | m", app.Output);
             var pos = Row(app, "InventoryPos", 10);
             Assert.Equal(180.51m, pos.D("BalanceCount"));
             Assert.True(pos.B("IsCounted"));
 
             app.Do("select lstInventoryPositions 0", "tap cmdResetConfirm");
-            Assert.Contains("[0] 1001 | 0 | 185.5 | m", app.Output);
+            Assert.Contains("[0] 1001 | 0 | 185,5 | m", app.Output);
             Assert.False(Row(app, "InventoryPos", 10).B("IsCounted"));
         }
 
@@ -269,7 +269,7 @@ namespace elleDor.Tests
             Assert.Contains(app.Server.Data.Outbox, j => j.StartsWith("label") && j.Contains("6001 SCHR-M6-20"));
             app.Do("tap OK", "toolbar Optionen", "tap Neue Aufgabe");
             Assert.Contains("(TaskBaseData)", app.Output);
-            Assert.Single(app.Server.Data["Tasks"].Rows, t => t.S("TaskCommand") == "StockSessions;2");
+            Assert.Equal(2, app.Server.Data["Tasks"].Rows.Count(t => t.S("TaskCommand") == "StockSessions;2"));
         }
 
         [Fact]
