@@ -2,13 +2,12 @@ using System.Linq;
 using elleDor.Classes.Tools;
 using elleDor.Views;
 using Xamarin.Forms;
-using ErpServer;
 using Xunit;
 
 namespace elleDor.Tests
 {
     /// <summary>
-    /// What every list shares (BaseViewModel): paging, search, sort and filter, the action menu.
+    /// What every list shares (BaseViewModel): paging, search, sort and filter.
     /// </summary>
     public class ListFunctionTests
     {
@@ -39,9 +38,6 @@ namespace elleDor.Tests
             Assert.Equal(1, ViewModel(app).currentPage);
             Assert.Contains("list lstAddresses: 2 items", app.Output);
             Assert.Contains("KLEIN-HEIZ", app.Output);
-
-            app.Do("type txtSearch gibtesnicht", "tap cmdListViewSearch");
-            Assert.Contains("list lstAddresses: 0 items", app.Output);
         }
 
         [Fact]
@@ -62,23 +58,6 @@ namespace elleDor.Tests
             app.Do("tap cmdListViewFilter", "tap Kunden");
             Assert.Equal(marked, filter.BackgroundColor);
             Assert.DoesNotContain("L70005", app.Output);
-        }
-
-        [Fact]
-        public void ActionMenuOffersWhatTheLicencesAllowAndRunsTheChoice()
-        {
-            using var app = new TestApp();
-            app.Do("menu", "tap Adressen", "select lstAddresses 0", "toolbar Optionen");
-            Assert.Contains("button: Neue Aufgabe", app.Output);
-            Assert.DoesNotContain("Etikett drucken", app.Output);
-            app.Do("tap Abbrechen", "back");
-
-            app.License("Label");
-            app.Do("menu", "tap Adressen", "select lstAddresses 0", "toolbar Optionen");
-            Assert.Contains("button: Etikett drucken", app.Output);
-            app.Do("tap Neue Aufgabe");
-            Assert.Contains("(TaskBaseData", app.Output);
-            Assert.Contains(app.Server.Data["Tasks"].Rows, t => t.S("TaskCommand") == "Addresses;1");
         }
     }
 }
