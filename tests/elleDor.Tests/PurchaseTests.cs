@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ErpServer;
-using Xamarin.Forms;
 using Xunit;
 
 namespace elleDor.Tests
@@ -33,10 +32,7 @@ namespace elleDor.Tests
             Assert.Contains("BE-00002 | WOLF-IND", output);
 
             // The supplier's address page lists only its orders.
-            app.Do("menu", "tap Adressen", "select lstAddresses 4");
-            var tabs = app.Host.VisiblePages().OfType<TabbedPage>().Single();
-            tabs.CurrentPage = tabs.Children.OfType<UX.Purchase.PurchaseOrdersPage>().Single();
-            output = app.Do("show");
+            output = app.Do("menu", "tap Adressen", "select lstAddresses 4", "tab PurchaseOrdersPage");
             Assert.Contains("list lstPurchaseOrders: 2 items", output);
             Assert.Contains("BE-00001 | BECKER-MW", output);
             Assert.Contains("AF-00005 | BECKER-MW", output);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ErpServer;
-using Xamarin.Forms;
 using Xunit;
 
 namespace elleDor.Tests
@@ -33,10 +32,7 @@ namespace elleDor.Tests
             Assert.Contains("AB-00002 | MUELLER-HT | 6.829,20 | EUR | Auftragsbestätigung | K10001", output);
 
             // The address page's sales tab shows only the orders of that address.
-            app.Do("menu", "tap Adressen", "select lstAddresses 0");
-            var tabs = app.Host.VisiblePages().OfType<TabbedPage>().Single();
-            tabs.CurrentPage = tabs.Children.OfType<UX.Sales.SalesOrdersPage>().Single();
-            output = app.Do("show");
+            output = app.Do("menu", "tap Adressen", "select lstAddresses 0", "tab SalesOrdersPage");
             Assert.Contains("list lstSalesOrders: 1 items", output);
             Assert.Contains("AB-00002 | MUELLER-HT", output);
         }

@@ -150,11 +150,6 @@ namespace elleDor.Views
         {
         }
 
-        public virtual Task<bool> OnCurrentScroll(int lastVisibleItemIndex)
-        {
-            return Task.FromResult(false);
-        }
-
         public virtual Task OnOpenDetailPage(object o)
         {
             return Task.CompletedTask;
@@ -186,31 +181,22 @@ namespace elleDor.Views
 
         #region Sort, filter and action menu
         /// <summary>
-        /// The chosen sort is stored on the server for the view; the list then reloads.
+        /// The chosen sort or filter is stored on the server for the view; the list then reloads.
         /// </summary>
-        private async Task Sort()
-        {
-            if (sortTypes == null || sortTypes.Count == 0)
-                return;
-            await _CommonFunctions.ShowListMessage(jalmerexRES.ListViewSort, string.Empty, sortTypes, new AsyncCommand(async sort =>
-            {
-                var result = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetViewSortString(sortTarget, (string)sort));
-                if (result.ResultCode != 0)
-                    await _CommonFunctions.ShowErrorMessage(result.ErrorMessage);
-                await OnViewModelSortedChanged((string)sort);
-            }));
-        }
+        private Task Sort() => ChooseViewSetting(jalmerexRES.ListViewSort, sortTypes, sort => WebServiceRequest.SetViewSortString(sortTarget, sort));
 
-        private async Task Filter()
+        private Task Filter() => ChooseViewSetting(jalmerexRES.ListViewFilter, filterTypes, filter => WebServiceRequest.SetViewFilterString(filterTarget, filter));
+
+        private async Task ChooseViewSetting(string title, Dictionary<string, string> choices, Func<string, WebServiceRequest> request)
         {
-            if (filterTypes == null || filterTypes.Count == 0)
+            if (choices == null || choices.Count == 0)
                 return;
-            await _CommonFunctions.ShowListMessage(jalmerexRES.ListViewFilter, string.Empty, filterTypes, new AsyncCommand(async filter =>
+            await _CommonFunctions.ShowListMessage(title, string.Empty, choices, new AsyncCommand(async choice =>
             {
-                var result = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetViewFilterString(filterTarget, (string)filter));
+                var result = await WebServiceClient.ExecuteRequestForResult<StringResult>(request((string)choice));
                 if (result.ResultCode != 0)
                     await _CommonFunctions.ShowErrorMessage(result.ErrorMessage);
-                await OnViewModelSortedChanged((string)filter);
+                await OnViewModelSortedChanged((string)choice);
             }));
         }
 

@@ -138,15 +138,11 @@ namespace elleDor.Classes.Tools
         }
 
         /// <summary>
-        /// type is "error", "warn" or "info"; okText runs the command.
+        /// A message (the only caller shows type "info") whose okText button runs the command.
         /// </summary>
         public async Task ShowMessage(string type, string message, string title, string okText, string cancelText, int duration, ICommand command)
         {
-            OverlayContentView box = new InfoBoxView(message, title, okText, cancelText.IsNoE() ? null : cancelText);
-            if (type == "error")
-                box = new ErrorBoxView(message, title);
-            else if (type == "warn")
-                box = new WarningBoxView(message, title);
+            var box = new InfoBoxView(message, title, okText, cancelText.IsNoE() ? null : cancelText);
             await ShowBox(box, duration, ok => ok ? Run(command) : Task.CompletedTask);
         }
 
