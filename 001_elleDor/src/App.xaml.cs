@@ -34,10 +34,12 @@ namespace elleDor
 
 		public App()
 		{
+            Settings = AppSettings.LoadOrCreate(0);
+            SetLanguage();
+
 			InitializeComponent();
 
 			Services = new ServicesContainer();
-            Settings = AppSettings.LoadOrCreate(0);
 
             var c = new WebServiceClientSoap();
             Services.ConfigureService<IWebServiceClient>(c);
@@ -58,7 +60,6 @@ namespace elleDor
             }
 
             SetTheme();
-            SetLanguage();
 
             // The theme and culture are set before the main page is built, so it resolves its
             // resources and strings with them.

@@ -212,12 +212,12 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// An unnamed input is found by the label shown beside it: in the same grid row, else the
-        /// nearest input.
+        /// An unnamed input is found by the label shown beside it (its trimmed text): in the same
+        /// grid row, else the nearest input.
         /// </summary>
         private static Element InputBesideLabel(List<Element> all, string text)
         {
-            var label = all.FindLastIndex(e => e is Label l && PageText.Texts(l).Contains(text));
+            var label = all.FindLastIndex(e => e is Label l && PageText.Texts(l).Any(t => t.Trim() == text));
             if (label < 0)
                 return null;
             var inputs = all.Select((e, i) => (e, i)).Where(x => PageText.IsInput(x.e)).ToList();
@@ -274,6 +274,11 @@ namespace AndroidHost
             if (element is DatePicker date)
             {
                 date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
+            if (element is TimePicker time)
+            {
+                time.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture);
                 return;
             }
             var picker = (Picker)element;

@@ -1,6 +1,5 @@
 // Stand-in for the ERP server: one request as the app sends it (SOAP operation, connection data,
-// ServiceMethod, the ServiceParams fragment) and the ServiceResult it gets back
-// (server-contract.md §1-2).
+// ServiceMethod, the ServiceParams fragment) and the ServiceResult it gets back.
 using System.Xml.Linq;
 
 namespace ErpServer;

@@ -1,4 +1,4 @@
-// Stand-in for the ERP server: the generic GET (server-contract.md §6.1-6.2). Every list and
+// Stand-in for the ERP server: the generic GET. Every list and
 // single-record read goes through GenericGet: Clause fields, ID elements, ReferenceEntity,
 // AddClause tokens, SearchValue, the user's stored view filter and sort, paging, and RecordCount =
 // all matches. GetDefs says per ServiceMethod which table it reads and what is special about it.
@@ -268,7 +268,7 @@ public sealed partial class Erp
         ["SupportCases"] = new[] { "SupportCaseID", "CaseID" },
     };
 
-    /// <summary>The AddClause SQL fragments the stand-in honours (server-contract.md §6.1 item 3).</summary>
+    /// <summary>The AddClause SQL fragments the stand-in honours.</summary>
     IEnumerable<Func<XElement, bool>> AddClauseRules(Call c, Table t, string sql)
     {
         if (string.IsNullOrWhiteSpace(sql)) yield break;

@@ -1,7 +1,6 @@
 // Stand-in for the ERP server: the value formats of the wire. The app sends decimals in its device
 // culture ("1,5" or "1.5"), dates as DateTime.ToString() ("13.12.2024 00:00:00"), bools as -1/0
-// or True/False; the stand-in stores and answers ISO dates, invariant decimals and -1/0 bools
-// (server-contract.md §2, §2a).
+// or True/False; the stand-in stores and answers ISO dates, invariant decimals and -1/0 bools.
 using System.Globalization;
 using System.Xml.Linq;
 

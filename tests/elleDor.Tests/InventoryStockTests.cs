@@ -233,6 +233,18 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void AWarehousePickedForAPositionIsWrittenIntoItAlone()
+        {
+            using var app = Warehouse("stock.png");
+            app.Do("select lstStockSessions 1", "select lstStockSessionPositions 1", "tap cmdSelectSource", "select lstWarehouses 2", "type txtQuantity 2", "tap cmdSavePos");
+            Assert.Contains("[1] 6001 | 2 | VPE | 6,40 | Servicefahrzeug M-SV 101", app.Output);
+            app.Do("select lstStockSessionPositions 2", "tap cmdInfo", "back");
+            Assert.Contains("entry txtSourceWarehouse: Hauptlager", app.Output);
+            app.Do("tap cmdSavePos");
+            Assert.Equal((1, 5), (Row(app, "StockSessionPos", 6).I("SourceWarehouseID"), Row(app, "StockSessionPos", 5).I("SourceWarehouseID")));
+        }
+
+        [Fact]
         public void ChargesPickedForAPositionAreSavedWithIt()
         {
             using var app = Warehouse("stock.png");

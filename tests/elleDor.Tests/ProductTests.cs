@@ -131,6 +131,7 @@ namespace elleDor.Tests
             Assert.DoesNotContain("Optionen", app.Output);
             OpenProduct(app, 10, "Dispo");
             app.Do("toolbar Optionen");
+            Assert.DoesNotContain("button: Empty", app.Output);
             Assert.DoesNotContain("Etikett drucken", app.Output);
             Assert.DoesNotContain("Produktionsauftrag anlegen", app.Output);
             OpenProduct(app, 0, "Dispo;AddPPS;Label");
@@ -155,12 +156,12 @@ namespace elleDor.Tests
         {
             using var app = new TestApp();
             OpenProduct(app, 10, "Dispo;AddPPS");
-            app.Do("toolbar Optionen", "tap Produktionsauftrag anlegen", "type InfoViewEntry 2", "tap OK");
+            app.Do("toolbar Optionen", "tap Produktionsauftrag anlegen", "type InfoViewEntry 2,5", "tap OK");
             Assert.Contains("== PPSOrderPage", app.Output);
             Assert.Contains("[0] Gehäuse vorbereiten", app.Output);
             var order = Last(app, "PPSOrders");
             Assert.Equal(11, order.I("ProductID"));
-            Assert.Equal(2, order.D("OrderQuantity"));
+            Assert.Equal(2.5m, order.D("OrderQuantity"));
         }
 
         [Fact]

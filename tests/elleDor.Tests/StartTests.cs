@@ -112,6 +112,17 @@ namespace elleDor.Tests
             output = host.Execute("menu");
             Assert.Contains("label: Addresses", output);
             Assert.Contains("label: Settings", output);
+            // The texts of App.xaml's styles follow the stored language too, either way.
+            output = host.Execute("tap Addresses");
+            Assert.Contains("entry txtSearch: (Search...)", output);
+            Assert.Contains("button cmdListViewFilter: Filter" + System.Environment.NewLine + "button cmdListViewSort: Sort" + System.Environment.NewLine, output);
+            settings.AppLanguage = "Deutsch";
+            settings.Save();
+            host = new Host();
+            host.Start();
+            output = host.Execute("menu") + host.Execute("tap Adressen");
+            Assert.Contains("entry txtSearch: (Suchen...)", output);
+            Assert.Contains("button cmdListViewFilter: Filtern" + System.Environment.NewLine + "button cmdListViewSort: Sortieren" + System.Environment.NewLine, output);
         }
 
         [Fact]

@@ -161,9 +161,10 @@ namespace elleDor.Tests
             app.Do("tab 5");
             Assert.Contains("list lstSupportCaseBookings: 4 items", app.Output);
             Assert.Contains("[1] [ ] | Fahrzeit", app.Output);
-            app.Do("toggle Fahrzeit Demo Benutzer SC-00001 Anfahrt Fahrzeit", "pick cboInvoiceType Kundendienst", "toggle chkSupportCaseObligingness");
+            app.Do("toggle Fahrzeit Demo Benutzer SC-00001 Anfahrt Fahrzeit", "toggle Gewindedichtfaden 55", "pick cboInvoiceType Kundendienst", "toggle chkSupportCaseObligingness");
+            Assert.Contains("[3] [x] | Gewindedichtfaden 55", app.Output);
             var saved = app.Server.Data["SupportCases"].Find(1);
-            Assert.Equal("Z1;Z2;M1", saved.S("CheckedInvoicePositions"));
+            Assert.Equal("Z1;Z2;M1;M2", saved.S("CheckedInvoicePositions"));
             Assert.Equal(3, saved.I("InvoiceType"));
             Assert.True(saved.B("IsObligingness"));
         }

@@ -58,8 +58,16 @@ namespace elleDor.Tests
             Assert.Equal(1, time.I("EntityDataID"));
             app.Do("select lstEmployeeTimes 3");
             Assert.Contains("button cmdStart: Start (disabled)", app.Output);
-            app.Do("tap cmdStop");
+
+            // Each button stays as the page sets it; a tap on the disabled one changes nothing.
+            app.Do("tap cmdStop", "tap cmdStop");
             Assert.False(time.B("StopWatchActive"));
+            Assert.Contains("button cmdStart: Start" + System.Environment.NewLine, app.Output);
+            Assert.Contains("button cmdStop: Ende (disabled)", app.Output);
+            app.Do("tap cmdStart", "tap cmdStart");
+            Assert.True(time.B("StopWatchActive"));
+            Assert.Contains("button cmdStart: Start (disabled)", app.Output);
+            Assert.Contains("button cmdStop: Ende" + System.Environment.NewLine, app.Output);
         }
 
         [Fact]
@@ -68,11 +76,12 @@ namespace elleDor.Tests
             using var app = OpenProjectTab("EmployeeTimesPage");
             app.Do("tap cmdAdd");
             Assert.Contains("(EmployeeTimePage)", app.Output);
-            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "type txtDescription Leitungen verlegt", "tap cmdSave");
+            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "pick txtTimeFrom 07:30", "pick txtTimeTo 10:00", "type txtDescription Leitungen verlegt", "tap cmdSave");
             Assert.Contains("list lstEmployeeTimes: 4 items", app.Output);
             Assert.Contains("Leitungen verlegt | Montage", app.Output);
             var time = app.Server.Data["EmployeeTime"].Rows.Single(t => t.S("Description") == "Leitungen verlegt");
             Assert.Equal(("Projects", 1, 1, 2), (time.S("EntityName"), time.I("EntityDataID"), time.I("ActivityID"), time.I("WageTypeID")));
+            Assert.Equal(("07:30", "10:00"), (time.S("TimeFrom")[..5], time.S("TimeTo")[..5]));
         }
 
         [Fact]

@@ -5,15 +5,15 @@ using System.Windows.Input;
 namespace Infrastructure
 {
     /// <summary>
-    /// A command over an async method, with or without the command parameter. While it runs it
-    /// cannot be executed again.
+    /// A command over an async method, with or without the command parameter. While it runs a
+    /// second execution is ignored; a bound button's enabled state stays what the page sets.
     /// </summary>
     public class AsyncCommand : ICommand
     {
         private readonly Func<object, Task> _execute;
         private bool _isExecuting;
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
         public AsyncCommand(Func<Task> execute) : this(o => execute())
         {
@@ -26,7 +26,7 @@ namespace Infrastructure
 
         public bool CanExecute(object parameter)
         {
-            return !_isExecuting;
+            return true;
         }
 
         public async void Execute(object parameter)
@@ -39,7 +39,6 @@ namespace Infrastructure
             if (_isExecuting)
                 return;
             _isExecuting = true;
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
             try
             {
                 await _execute(parameter);
@@ -47,7 +46,6 @@ namespace Infrastructure
             finally
             {
                 _isExecuting = false;
-                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
             }
         }
     }

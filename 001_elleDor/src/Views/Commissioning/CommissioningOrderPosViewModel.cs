@@ -142,6 +142,7 @@ namespace elleDor.Views.Commissioning {
                     _commpos.DestinationWarehouseDesc = searchLastFoundExt.CStr();
                 }
                 await SaveCommissioningOrderPos(returnFromSearchElementName, false);
+                EntitySearchResetInteraction();
             }
 
             // Picker results for charges, serials and variants come in through shared application

@@ -294,7 +294,7 @@ namespace elleDor.Views.Commissioning
             {
                 IsProgressActive = true;
 
-                decimal qtyvalue = DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry"));
+                decimal qtyvalue = DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry"), jalmerexRES.Culture);
 
                 // Zero is rejected. This also covers input that CDec does not turn into a number,
                 // if it returns zero for that.

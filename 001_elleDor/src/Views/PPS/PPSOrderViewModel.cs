@@ -781,7 +781,7 @@ namespace elleDor.Views.PPS
                 // The entered quantity is read only once and kept in the field while warehouses,
                 // charges and serials are collected. ResetSelection and the final request set it
                 // back to 0.
-                if (quantity == 0) quantity = DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry"));
+                if (quantity == 0) quantity = DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry"), jalmerexRES.Culture);
                 ProductUnitVO pu = (ProductUnitVO)CommonFunctions.GetApplicationCurrentProperty("TargetUnit");
                 if (pu != null)
                 {

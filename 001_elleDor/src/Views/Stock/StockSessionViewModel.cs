@@ -238,6 +238,7 @@ namespace elleDor.Views.Stock
                         _stockpos.TargetWarehouseID = DataTypeFunctions.CInt(searchLastFound);
                         _stockpos.TargetWarehouseDesc = DataTypeFunctions.CStr(searchLastFoundExt);
                     }
+                    EntitySearchResetInteraction();
                 }
 
                 // Rückkehr aus ScanBarCodeInteraction

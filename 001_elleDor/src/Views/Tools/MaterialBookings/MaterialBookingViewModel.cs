@@ -235,8 +235,8 @@ namespace elleDor.Views.Tools.MaterialBookings
 
         protected override async void CurrentPageOnAppearing(object sender, EventArgs eventArgs)
         {
-            // Runs before the init check, so values chosen on a warehouse search page are applied
-            // each time this page appears again.
+            // Runs before the init check, so a value chosen on a warehouse search page is applied
+            // once when this page appears again.
             if (EntitySearchInteraction())
             {
                 if (returnFromSearchElementName == "txtSourceWarehouse" && _mat != null)
@@ -249,6 +249,7 @@ namespace elleDor.Views.Tools.MaterialBookings
                     _mat.TargetWarehouseID = DataTypeFunctions.CInt(searchLastFound);
                     _mat.TargetWarehouseDesc = DataTypeFunctions.CStr(searchLastFoundExt);
                 }
+                EntitySearchResetInteraction();
             }
             // After the first successful load, a later appearance only applies search results and
             // reloads nothing.

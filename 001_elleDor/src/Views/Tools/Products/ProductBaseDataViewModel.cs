@@ -44,7 +44,7 @@ namespace elleDor.Views.Tools.Products
                 {jalmerexRES.ProductsActionStockAdd, "StockAdd"},
                 {jalmerexRES.ProductsActionStockRemove, "StockRemove"},
                 {jalmerexRES.ProductsActionStockChange, "StockChange"},
-                {"Empty", "Empty1"},
+                {"Empty1", "Empty"},
                 {jalmerexRES.ProductsActionFastInventory, "FastInventory"},
             };
             // Label printing and production orders show only when their modules are licensed;
@@ -126,7 +126,7 @@ namespace elleDor.Views.Tools.Products
             var pf = new PPSFunctions(WebServiceClient, Context);
             // The quantity comes from the text entry dialog through the shared InfoViewEntry
             // property, so the dialog must be confirmed before this runs.
-            var ppsOrder = await pf.PPSOrderCreate(_product.ProductID, 0, DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry")));
+            var ppsOrder = await pf.PPSOrderCreate(_product.ProductID, 0, DataTypeFunctions.CDec(CommonFunctions.GetApplicationCurrentProperty("InfoViewEntry"), jalmerexRES.Culture));
             if (ppsOrder != null)
                 await pf.OpenPPSOrder(ppsOrder);
 
