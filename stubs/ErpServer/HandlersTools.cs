@@ -478,7 +478,8 @@ public sealed partial class Erp
         var wage = Db["WageTypes"].Find(time.I("WageTypeID"));
         if (wage != null) time.Set("WageTypeDesc", wage.S("WageTypeDesc"));
         if (time.S("Unit").Length == 0) time.Set("Unit", "Std");
-        if (!time.B("ManualQuantity") && !time.B("StopWatchActive") && time.S("TimeFrom").Length > 0 && time.S("TimeTo").Length > 0)
+        // The quantity the app sends is kept; only a time without one gets To − From − Break.
+        if (time.D("Quantity") == 0 && !time.B("ManualQuantity") && !time.B("StopWatchActive") && time.S("TimeFrom").Length > 0 && time.S("TimeTo").Length > 0)
         {
             var hours = (decimal)(Val.Date(time.S("TimeTo")).TimeOfDay - Val.Date(time.S("TimeFrom")).TimeOfDay).TotalHours - time.D("BreakTime");
             time.Set("Quantity", Math.Round(Math.Max(0, hours), 2));

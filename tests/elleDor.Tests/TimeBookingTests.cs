@@ -68,11 +68,12 @@ namespace elleDor.Tests
             using var app = OpenProjectTab("EmployeeTimesPage");
             app.Do("tap cmdAdd");
             Assert.Contains("(EmployeeTimePage)", app.Output);
-            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "type txtDescription Leitungen verlegt", "tap cmdSave");
+            Assert.Contains("entry txtQuantity: 1,00", app.Output);
+            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "type txtQuantity 2,5", "type txtDescription Leitungen verlegt", "tap cmdSave");
             Assert.Contains("list lstEmployeeTimes: 4 items", app.Output);
-            Assert.Contains("Leitungen verlegt | Montage", app.Output);
+            Assert.Contains("| 2,50 | Std | Leitungen verlegt | Montage", app.Output);
             var time = app.Server.Data["EmployeeTime"].Rows.Single(t => t.S("Description") == "Leitungen verlegt");
-            Assert.Equal(("Projects", 1, 1, 2), (time.S("EntityName"), time.I("EntityDataID"), time.I("ActivityID"), time.I("WageTypeID")));
+            Assert.Equal(("Projects", 1, 1, 2, 2.5m), (time.S("EntityName"), time.I("EntityDataID"), time.I("ActivityID"), time.I("WageTypeID"), time.D("Quantity")));
         }
 
         [Fact]
