@@ -92,7 +92,8 @@ public sealed partial class Erp
         switch (option)
         {
             case "CommissioningOrderNew":
-                var order = NewCommissioningOrder(c, 5, "Neuer Kommissionierauftrag", "", "");
+                // A goods-in order: the app lets the user add products only to inbound types.
+                var order = NewCommissioningOrder(c, 1, "Neuer Kommissionierauftrag", "", "");
                 return Reply.Text(order.I("CommissioningOrderID"), order.I("CommissioningOrderID"));
             case "ProductStockTargetStocks":
                 var product = ProductRow(id);

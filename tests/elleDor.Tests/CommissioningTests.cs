@@ -52,10 +52,13 @@ namespace elleDor.Tests
         {
             using var app = Warehouse();
             app.Do("toolbar Aktion", "tap Neuer Kommissionierauftrag");
-            Assert.Contains("== KO-00007 - Lagerbuchung (CommissioningOrderPage)", app.Output);
+            Assert.Contains("== KO-00007 - Wareneingang Einkauf (CommissioningOrderPage)", app.Output);
             Assert.Equal("Neuer Kommissionierauftrag", Row(app, "CommissioningOrders", 7).S("Description"));
+            app.Do("toolbar Aktion", "select lstProducts 2");
+            Assert.Contains("label: Kugelhahn DN20", app.Output);
+            Assert.Single(app.Server.Data["CommissioningOrderPos"].Where("CommissioningOrderID", 7), p => p.I("ProductID") == 3);
 
-            app.Do("back", "toolbar Aktion", "tap Sollbestand nach Artikel", "select lstProducts 1", "show");
+            app.Do("back", "back", "toolbar Aktion", "tap Sollbestand nach Artikel", "select lstProducts 1", "show");
             Assert.Contains("== KO-00008 - Sollbestand auffüllen (CommissioningOrderPage)", app.Output);
             Assert.Contains("label: Sollbestände 1002 PF-BOGEN-15", app.Output);
             Assert.Contains("list lstCommissioningOrderPos: 2 items", app.Output);
