@@ -277,8 +277,8 @@ public sealed partial class Erp
             yield return r => r.I("VariantID") == 0;
         if (Regex.IsMatch(sql, @"IsStock\s*=\s*-1", RegexOptions.IgnoreCase) && t.HasField("IsStock"))
             yield return r => r.B("IsStock");
-        if (Regex.IsMatch(sql, @"tdStockTargetStocks", RegexOptions.IgnoreCase) && t.Name == "Products")
-            yield return r => Db["TargetStocks"].Rows.Any(x => x.I("ProductID") == r.I("ProductID"));
+        if (Regex.IsMatch(sql, @"tdStockTargetStocks", RegexOptions.IgnoreCase) && t.Name is "Products" or "Warehouses")
+            yield return r => Db["TargetStocks"].Rows.Any(x => x.I(t.Key) == r.I(t.Key));
         if ((m = Regex.Match(sql, @"\bw\.WarehouseType\s*=\s*(\d+)", RegexOptions.IgnoreCase)).Success && t.HasField("WarehouseType"))
         {
             var type = int.Parse(m.Groups[1].Value);

@@ -64,6 +64,9 @@ namespace elleDor.Tests
             Assert.Contains("list lstCommissioningOrderPos: 2 items", app.Output);
             var targets = app.Server.Data["CommissioningOrderPos"].Where("CommissioningOrderID", 8).Select(p => p.I("DestinationWarehouseID"));
             Assert.Equal(new[] { 5, 6 }, targets);
+
+            app.Do("back", "toolbar Aktion", "tap Sollbestand nach Lager");
+            Assert.Contains("list lstWarehouses: 3 items", app.Output);
         }
 
         [Fact]
