@@ -206,6 +206,12 @@ namespace elleDor.Tests
             app.Do("select lstWarehouses 0");
             Assert.Contains("entry txtSourceWarehouse: Außenlager Nord", app.Output);
             Assert.Equal(2, Row(app, "CommissioningOrderPos", 3).I("SourceWarehouseID"));
+
+            app.Do("back", "back", "select lstCommissioningOrders 1", "select lstCommissioningOrderPos 1", "type txtTargetWarehouseDevice Servicefahrzeug", "enter txtTargetWarehouseDevice");
+            Assert.Contains("list lstWarehouses: 1 items", app.Output);
+            app.Do("select lstWarehouses 0");
+            Assert.Contains("entry txtTargetWarehouseDevice: Servicefahrzeug M-SV 103", app.Output);
+            Assert.Equal(12, Row(app, "CommissioningOrderPos", 7).I("DestinationWarehouseDeviceID"));
         }
 
         [Fact]
