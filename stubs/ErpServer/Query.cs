@@ -89,7 +89,13 @@ public sealed partial class Erp
         ["PurchaseOrderTypes"] = new() { Table = "PurchaseOrderTypes", Where = (c, r) => c.I("OrderType") == 0 || r.I("OrderType") != c.I("OrderType") },
 
         ["PPSOrders"] = new() { Table = "PPSOrders", View = "PPSOrders", Params = new[] { ("PPSOrderID", "PPSOrderID") } },
-        ["PPSOrderPos"] = new() { Table = "PPSOrderPos", View = "PPSOrderPos" },
+        ["PPSOrderPos"] = new()
+        {
+            Table = "PPSOrderPos", View = "PPSOrderPos",
+            // State1–5: the quantity that reached recorded, planned, released, started, finished. An order is
+            // released whole when it is created; a booking starts and finishes its quantity at once.
+            Decorate = (c, r) => r.Set("State1", r.D("PosQuantity")).Set("State2", r.D("PosQuantity")).Set("State3", r.D("PosQuantity")).Set("State4", r.D("State5")),
+        },
         ["PPSOrderWorkPlans"] = new() { Table = "PPSOrderWorkPlans", View = "PPSOrderWorkPlans" },
         ["PPSOrderPositionProtocolBreakTypes"] = new() { Table = "PPSOrderPositionProtocolBreakTypes" },
 

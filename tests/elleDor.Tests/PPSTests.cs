@@ -72,6 +72,7 @@ namespace elleDor.Tests
             using var app = Production();
             app.Do("select lstPPSOrders 0");
             Assert.Contains("list lstPPSOrderPos: 6 items", app.Output);
+            Assert.Contains("[1] Gehäuse Stahlblech 400 x 300 | 20 | 5101 | 5 | 3 | Stk", app.Output);
             Assert.Contains("button cmdConfirm: Übernehmen (disabled)", app.Output);
 
             app.Do("select lstPPSOrderPos 1");
@@ -95,6 +96,7 @@ namespace elleDor.Tests
             Assert.Equal("Markus Müller", pos.S("BookedBy"));
             Assert.Equal(24.5m - 1.19m, Stock(app, 14, 4));
             Assert.Contains("entry txtQuantity: 0,01", app.Output);
+            Assert.Contains("[2] Hutschiene 35 mm | 30 | 5102 | 3,00 | 2,99 | m", app.Output);
         }
 
         [Fact]
