@@ -173,7 +173,9 @@ public sealed partial class Erp
                 break;
             case "OrderQuantity;OrderUnit":
                 if (!Val.TryDec(data.S("OrderQuantity"), out var oq) || oq <= 0) throw new ErpError($"'{data.S("OrderQuantity")}' is not a quantity.");
-                p.Set("OrderQuantity", oq).Set("OrderUnit", data.S("OrderUnit").Trim().Length > 0 ? data.S("OrderUnit").Trim() : p.S("OrderUnit"));
+                var orderUnit = data.S("OrderUnit").Trim().Length > 0 ? data.S("OrderUnit").Trim() : p.S("OrderUnit");
+                // A material request: the requested quantity is what the position moves.
+                p.Set("OrderQuantity", oq).Set("OrderUnit", orderUnit).Set("Quantity", oq).Set("Unit", orderUnit);
                 break;
             case "cmdDelete":
                 Db["CommissioningOrderPos"].Delete(p);

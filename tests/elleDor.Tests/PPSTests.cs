@@ -205,6 +205,12 @@ namespace elleDor.Tests
             Assert.Contains("Wärmeleitpaste | 3002 | 2 | Tube", app.Output);
             Assert.True(Row(app, "PPSOrderPos", 7).B("IsCommissioned"));
             Assert.Equal(4, Row(app, "PPSOrders", 2).I("CommissionWarehouseID"));
+
+            // The order is a request: a product added to it asks for the quantity, which the position then moves.
+            app.Do("toolbar Aktion", "select lstProducts 2", "type InfoViewEntry 5", "tap OK", "back");
+            Assert.Contains("Kugelhahn DN20 | 1003 | 5 | Stk", app.Output);
+            app.Do("select lstCommissioningOrderPos 2", "tap cmdStart");
+            Assert.Equal(34m - 5m, Stock(app, 3, 1));
         }
 
         [Fact]
