@@ -66,6 +66,7 @@ namespace elleDor.Tests
         {
             using var app = OpenProject();
             Assert.Contains("label: NEUBAU-FREISING", app.Output);
+            Assert.Contains("editor MemoEditor: Neubau Bürogebäude: Heizung, Sanitär und Elektro in drei Geschossen.", app.Output);
             Assert.Contains("map 48.4002,11.7587 PR-00001 - NEUBAU-FREISING", app.Do("tap cmdProjectLocation"));
             Assert.Contains("Lageplan Baustelle", app.Do("tap cmdDocuments"));
             app.Do("back", "tap cmdMemo");
