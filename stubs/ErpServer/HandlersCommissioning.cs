@@ -220,7 +220,7 @@ public sealed partial class Erp
         int target = pos.I("DestinationWarehouseDeviceID") > 0 ? pos.I("DestinationWarehouseDeviceID") : pos.I("DestinationWarehouseID");
         var movement = new Movement
         {
-            ProductID = pos.I("ProductID"), VariantID = pos.I("VariantID"), Quantity = qty,
+            ProductID = pos.I("ProductID"), VariantID = pos.I("VariantID"), Quantity = qty * UnitFactor(pos.I("ProductID"), pos.S("Unit")),
             Source = pos.I("SourceWarehouseID"), Target = target,
             RefEntity = "esbCommissioningOrderPos", RefInfo = pos.S("CommissioningOrderPosID"),
         };

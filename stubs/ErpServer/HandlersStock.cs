@@ -40,6 +40,11 @@ public sealed partial class Erp
         Db["ProductStock"].Rows.Where(r => r.I("ProductID") == productId && (variantId < 0 || r.I("VariantID") == variantId)
                                            && (warehouseId <= 0 || r.I("WarehouseID") == warehouseId)).Sum(r => r.D("Quantity"));
 
+    /// <summary>Stock units in one unit of a product (its Factor); 1 for a unit the product does not list.</summary>
+    decimal UnitFactor(int productId, string unit) =>
+        Db["ProductUnits"].Where("ProductID", productId).FirstOrDefault(u => string.Equals(u.S("UnitName"), unit.Trim(), StringComparison.OrdinalIgnoreCase))
+            is { } row && row.D("Factor") > 0 ? row.D("Factor") : 1;
+
     /// <summary>Where a product is normally taken from / put to.</summary>
     int DefaultWarehouse(XElement product) => product.I("DefaultWarehouseID") > 0 ? product.I("DefaultWarehouseID") : 1;
 
@@ -352,7 +357,7 @@ public sealed partial class Erp
     {
         Movement New(int variant, decimal qty) => new()
         {
-            ProductID = pos.I("ProductID"), VariantID = variant, Quantity = qty, SessionID = sessionId,
+            ProductID = pos.I("ProductID"), VariantID = variant, Quantity = qty * UnitFactor(pos.I("ProductID"), pos.S("Unit")), SessionID = sessionId,
             Source = pos.I("SourceWarehouseID"), Target = pos.I("TargetWarehouseID"),
             RefEntity = pos.S("ReferenceEntity").Length > 0 ? pos.S("ReferenceEntity") : "StockSessions",
             RefInfo = pos.S("ReferenceInfo").Length > 0 ? pos.S("ReferenceInfo") : sessionId.ToString(),

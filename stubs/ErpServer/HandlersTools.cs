@@ -651,7 +651,8 @@ public sealed partial class Erp
         {
             var movement = new Movement
             {
-                ProductID = booking.I("ProductID"), VariantID = booking.I("VariantID"), Quantity = booking.D("Quantity"),
+                ProductID = booking.I("ProductID"), VariantID = booking.I("VariantID"),
+                Quantity = booking.D("Quantity") * UnitFactor(booking.I("ProductID"), booking.S("StockUnit")),
                 Source = add ? 0 : booking.I("SourceWarehouseID"), Target = add ? booking.I("TargetWarehouseID") : 0,
                 RefEntity = booking.S("EntityName"), RefInfo = booking.S("EntityDataID"),
             };

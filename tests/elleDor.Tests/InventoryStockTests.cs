@@ -230,6 +230,9 @@ namespace elleDor.Tests
             app.Do("select lstStockSessionPositions 2", "tap cmdDeletePos", "tap Löschen");
             Assert.Contains("list lstStockSessionPositions: 2 items", app.Output);
             Assert.Null(Row(app, "StockSessionPos", 6));
+            // 10 Stk of KB-200 are a tenth of its stock unit VPE 100.
+            app.Do("toolbar Optionen", "tap Lagerbuchung verbuchen", "tap Ja");
+            Assert.Equal(130.1m, app.Server.Data["ProductStock"].Rows.Single(r => r.I("ProductID") == 20 && r.I("WarehouseID") == 1).D("Quantity"));
         }
 
         [Fact]

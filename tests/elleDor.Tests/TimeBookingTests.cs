@@ -154,6 +154,8 @@ namespace elleDor.Tests
             Assert.Contains("| Steigleitung | Außenlager Nord", app.Output);
             var booking = app.Server.Data["MaterialBooking"].Rows.Last();
             Assert.Equal(("Stg", 2m, "Außenlager Nord", false), (booking.S("StockUnit"), booking.D("Quantity"), booking.S("SourceWarehouseDesc"), booking.B("Processed")));
+            app.Do("select lstMaterialBookings 2", "tap cmdEdit", "tap cmdBook");
+            Assert.Equal(60m - 2 * 5m, app.Server.Data["ProductStock"].Rows.Single(r => r.I("ProductID") == 1 && r.I("WarehouseID") == 2).D("Quantity"));
         }
 
         [Fact]
