@@ -186,7 +186,8 @@ public sealed partial class Erp
         sc.Set("InvoiceTypeDesc", sc.I("InvoiceType") switch { 3 => "Kulanz", 8 => "Garantie", _ => "Rechnung" });
         if (data.S("CustomerSignatureName").Trim().Length > 0) sc.Set("esbSignatureName", data.S("CustomerSignatureName").Trim());
         var image = data.S("CustomerSignatureImage");
-        if (image.Contains("base64,"))
+        // Until the customer signs, the app sends a blank image; HasCustomerSignature says whether the pad holds strokes.
+        if (data.B("HasCustomerSignature") && image.Contains("base64,"))
             AddDocument(c, "SupportCases", sc.I("CaseID"), $"Unterschrift {sc.S("CaseNumber")}.png", image[(image.IndexOf("base64,") + 7)..]);
         int orderId = c.I("BookedOrderID");
         if (c.B("CreateOrder"))

@@ -207,6 +207,10 @@ namespace elleDor.Tests
             Assert.Contains("(SupportCaseBookings)", app.Output);
             Assert.Contains("button cmdConfirm: Speichern" + System.Environment.NewLine, app.Output);
             Assert.Equal("Florian Ernst", app.Server.Data["SupportCases"].Find(1).S("esbSignatureName"));
+            bool Signature(System.Xml.Linq.XElement d) => d.S("EntityName") == "SupportCases" && d.S("DocumentDesc") == "Unterschrift SC-00001";
+            Assert.DoesNotContain(app.Server.Data["EntityDocuments"].Rows, Signature);
+            app.Do("tap cmdConfirm");
+            Assert.Single(app.Server.Data["EntityDocuments"].Rows, Signature);
         }
 
         [Fact]
