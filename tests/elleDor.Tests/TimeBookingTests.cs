@@ -68,12 +68,11 @@ namespace elleDor.Tests
             using var app = OpenProjectTab("EmployeeTimesPage");
             app.Do("tap cmdAdd");
             Assert.Contains("(EmployeeTimePage)", app.Output);
-            Assert.Contains("entry txtQuantity: 1,00", app.Output);
-            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "type txtQuantity 2,5", "type txtDescription Leitungen verlegt", "tap cmdSave");
+            app.Do("pick cboActivity Montage", "pick cboWageType Überstunde 25 %", "type txtDescription Leitungen verlegt", "tap cmdSave");
             Assert.Contains("list lstEmployeeTimes: 4 items", app.Output);
-            Assert.Contains("| 2,50 | Std | Leitungen verlegt | Montage", app.Output);
+            Assert.Contains("Leitungen verlegt | Montage", app.Output);
             var time = app.Server.Data["EmployeeTime"].Rows.Single(t => t.S("Description") == "Leitungen verlegt");
-            Assert.Equal(("Projects", 1, 1, 2, 2.5m), (time.S("EntityName"), time.I("EntityDataID"), time.I("ActivityID"), time.I("WageTypeID"), time.D("Quantity")));
+            Assert.Equal(("Projects", 1, 1, 2), (time.S("EntityName"), time.I("EntityDataID"), time.I("ActivityID"), time.I("WageTypeID")));
         }
 
         [Fact]
@@ -92,11 +91,12 @@ namespace elleDor.Tests
             using var app = OpenProjectTab("EmployeeTimesPage");
             app.Do("select lstEmployeeTimes 1", "tap cmdEdit");
             Assert.Contains("picker cboActivity: Montage [", app.Output);
-            app.Do("pick cboActivity Prüfung", "pick cboWageType Nachtzuschlag 50 %", "tap cmdSave");
+            Assert.Contains("entry txtQuantity: 4,00", app.Output);
+            app.Do("pick cboActivity Prüfung", "pick cboWageType Nachtzuschlag 50 %", "type txtQuantity 2,5", "tap cmdSave");
             Assert.Contains("(EmployeeTimesPage)", app.Output);
-            Assert.Contains("PR-00001 Montage Verteilung EG | Prüfung", app.Output);
+            Assert.Contains("| 2,50 | Std | PR-00001 Montage Verteilung EG | Prüfung", app.Output);
             var time = app.Server.Data["EmployeeTime"].Find(6);
-            Assert.Equal((6, 3), (time.I("ActivityID"), time.I("WageTypeID")));
+            Assert.Equal((6, 3, 2.5m), (time.I("ActivityID"), time.I("WageTypeID"), time.D("Quantity")));
         }
 
         [Fact]
