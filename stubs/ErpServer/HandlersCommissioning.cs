@@ -92,7 +92,8 @@ public sealed partial class Erp
         switch (option)
         {
             case "CommissioningOrderNew":
-                var order = NewCommissioningOrder(c, 5, "Neuer Kommissionierauftrag", "", "");
+                // A goods-in order: the app lets the user add products only to inbound types.
+                var order = NewCommissioningOrder(c, 1, "Neuer Kommissionierauftrag", "", "");
                 return Reply.Text(order.I("CommissioningOrderID"), order.I("CommissioningOrderID"));
             case "ProductStockTargetStocks":
                 var product = ProductRow(id);
@@ -172,7 +173,9 @@ public sealed partial class Erp
                 break;
             case "OrderQuantity;OrderUnit":
                 if (!Val.TryDec(data.S("OrderQuantity"), out var oq) || oq <= 0) throw new ErpError($"'{data.S("OrderQuantity")}' is not a quantity.");
-                p.Set("OrderQuantity", oq).Set("OrderUnit", data.S("OrderUnit").Trim().Length > 0 ? data.S("OrderUnit").Trim() : p.S("OrderUnit"));
+                var orderUnit = data.S("OrderUnit").Trim().Length > 0 ? data.S("OrderUnit").Trim() : p.S("OrderUnit");
+                // A material request: the requested quantity is what the position moves.
+                p.Set("OrderQuantity", oq).Set("OrderUnit", orderUnit).Set("Quantity", oq).Set("Unit", orderUnit);
                 break;
             case "cmdDelete":
                 Db["CommissioningOrderPos"].Delete(p);
@@ -217,7 +220,7 @@ public sealed partial class Erp
         int target = pos.I("DestinationWarehouseDeviceID") > 0 ? pos.I("DestinationWarehouseDeviceID") : pos.I("DestinationWarehouseID");
         var movement = new Movement
         {
-            ProductID = pos.I("ProductID"), VariantID = pos.I("VariantID"), Quantity = qty,
+            ProductID = pos.I("ProductID"), VariantID = pos.I("VariantID"), Quantity = qty * UnitFactor(pos.I("ProductID"), pos.S("Unit")),
             Source = pos.I("SourceWarehouseID"), Target = target,
             RefEntity = "esbCommissioningOrderPos", RefInfo = pos.S("CommissioningOrderPosID"),
         };

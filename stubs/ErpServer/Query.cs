@@ -89,7 +89,13 @@ public sealed partial class Erp
         ["PurchaseOrderTypes"] = new() { Table = "PurchaseOrderTypes", Where = (c, r) => c.I("OrderType") == 0 || r.I("OrderType") != c.I("OrderType") },
 
         ["PPSOrders"] = new() { Table = "PPSOrders", View = "PPSOrders", Params = new[] { ("PPSOrderID", "PPSOrderID") } },
-        ["PPSOrderPos"] = new() { Table = "PPSOrderPos", View = "PPSOrderPos" },
+        ["PPSOrderPos"] = new()
+        {
+            Table = "PPSOrderPos", View = "PPSOrderPos",
+            // State1–5: the quantity that reached recorded, planned, released, started, finished. An order is
+            // released whole when it is created; a booking starts and finishes its quantity at once.
+            Decorate = (c, r) => r.Set("State1", r.D("PosQuantity")).Set("State2", r.D("PosQuantity")).Set("State3", r.D("PosQuantity")).Set("State4", r.D("State5")),
+        },
         ["PPSOrderWorkPlans"] = new() { Table = "PPSOrderWorkPlans", View = "PPSOrderWorkPlans" },
         ["PPSOrderPositionProtocolBreakTypes"] = new() { Table = "PPSOrderPositionProtocolBreakTypes" },
 
@@ -277,8 +283,8 @@ public sealed partial class Erp
             yield return r => r.I("VariantID") == 0;
         if (Regex.IsMatch(sql, @"IsStock\s*=\s*-1", RegexOptions.IgnoreCase) && t.HasField("IsStock"))
             yield return r => r.B("IsStock");
-        if (Regex.IsMatch(sql, @"tdStockTargetStocks", RegexOptions.IgnoreCase) && t.Name == "Products")
-            yield return r => Db["TargetStocks"].Rows.Any(x => x.I("ProductID") == r.I("ProductID"));
+        if (Regex.IsMatch(sql, @"tdStockTargetStocks", RegexOptions.IgnoreCase) && t.Name is "Products" or "Warehouses")
+            yield return r => Db["TargetStocks"].Rows.Any(x => x.I(t.Key) == r.I(t.Key));
         if ((m = Regex.Match(sql, @"\bw\.WarehouseType\s*=\s*(\d+)", RegexOptions.IgnoreCase)).Success && t.HasField("WarehouseType"))
         {
             var type = int.Parse(m.Groups[1].Value);

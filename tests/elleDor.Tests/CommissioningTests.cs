@@ -52,15 +52,21 @@ namespace elleDor.Tests
         {
             using var app = Warehouse();
             app.Do("toolbar Aktion", "tap Neuer Kommissionierauftrag");
-            Assert.Contains("== KO-00007 - Lagerbuchung (CommissioningOrderPage)", app.Output);
+            Assert.Contains("== KO-00007 - Wareneingang Einkauf (CommissioningOrderPage)", app.Output);
             Assert.Equal("Neuer Kommissionierauftrag", Row(app, "CommissioningOrders", 7).S("Description"));
+            app.Do("toolbar Aktion", "select lstProducts 2");
+            Assert.Contains("label: Kugelhahn DN20", app.Output);
+            Assert.Single(app.Server.Data["CommissioningOrderPos"].Where("CommissioningOrderID", 7), p => p.I("ProductID") == 3);
 
-            app.Do("back", "toolbar Aktion", "tap Sollbestand nach Artikel", "select lstProducts 1", "show");
+            app.Do("back", "back", "toolbar Aktion", "tap Sollbestand nach Artikel", "select lstProducts 1", "show");
             Assert.Contains("== KO-00008 - Sollbestand auffüllen (CommissioningOrderPage)", app.Output);
             Assert.Contains("label: Sollbestände 1002 PF-BOGEN-15", app.Output);
             Assert.Contains("list lstCommissioningOrderPos: 2 items", app.Output);
             var targets = app.Server.Data["CommissioningOrderPos"].Where("CommissioningOrderID", 8).Select(p => p.I("DestinationWarehouseID"));
             Assert.Equal(new[] { 5, 6 }, targets);
+
+            app.Do("back", "toolbar Aktion", "tap Sollbestand nach Lager");
+            Assert.Contains("list lstWarehouses: 3 items", app.Output);
         }
 
         [Fact]
@@ -200,6 +206,12 @@ namespace elleDor.Tests
             app.Do("select lstWarehouses 0");
             Assert.Contains("entry txtSourceWarehouse: Außenlager Nord", app.Output);
             Assert.Equal(2, Row(app, "CommissioningOrderPos", 3).I("SourceWarehouseID"));
+
+            app.Do("back", "back", "select lstCommissioningOrders 1", "select lstCommissioningOrderPos 1", "type txtTargetWarehouseDevice Servicefahrzeug", "enter txtTargetWarehouseDevice");
+            Assert.Contains("list lstWarehouses: 1 items", app.Output);
+            app.Do("select lstWarehouses 0");
+            Assert.Contains("entry txtTargetWarehouseDevice: Servicefahrzeug M-SV 103", app.Output);
+            Assert.Equal(12, Row(app, "CommissioningOrderPos", 7).I("DestinationWarehouseDeviceID"));
         }
 
         [Fact]

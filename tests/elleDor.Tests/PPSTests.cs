@@ -72,6 +72,7 @@ namespace elleDor.Tests
             using var app = Production();
             app.Do("select lstPPSOrders 0");
             Assert.Contains("list lstPPSOrderPos: 6 items", app.Output);
+            Assert.Contains("[1] Gehäuse Stahlblech 400 x 300 | 20 | 5101 | 5 | 3 | Stk", app.Output);
             Assert.Contains("button cmdConfirm: Übernehmen (disabled)", app.Output);
 
             app.Do("select lstPPSOrderPos 1");
@@ -95,6 +96,7 @@ namespace elleDor.Tests
             Assert.Equal("Markus Müller", pos.S("BookedBy"));
             Assert.Equal(24.5m - 1.19m, Stock(app, 14, 4));
             Assert.Contains("entry txtQuantity: 0,01", app.Output);
+            Assert.Contains("[2] Hutschiene 35 mm | 30 | 5102 | 3,00 | 2,99 | m", app.Output);
         }
 
         [Fact]
@@ -203,6 +205,12 @@ namespace elleDor.Tests
             Assert.Contains("Wärmeleitpaste | 3002 | 2 | Tube", app.Output);
             Assert.True(Row(app, "PPSOrderPos", 7).B("IsCommissioned"));
             Assert.Equal(4, Row(app, "PPSOrders", 2).I("CommissionWarehouseID"));
+
+            // The order is a request: a product added to it asks for the quantity, which the position then moves.
+            app.Do("toolbar Aktion", "select lstProducts 2", "type InfoViewEntry 5", "tap OK", "back");
+            Assert.Contains("Kugelhahn DN20 | 1003 | 5 | Stk", app.Output);
+            app.Do("select lstCommissioningOrderPos 2", "tap cmdStart");
+            Assert.Equal(34m - 5m, Stock(app, 3, 1));
         }
 
         [Fact]

@@ -100,11 +100,12 @@ namespace elleDor.Tests
             using var app = OpenProjectTab("EmployeeTimesPage");
             app.Do("select lstEmployeeTimes 1", "tap cmdEdit");
             Assert.Contains("picker cboActivity: Montage [", app.Output);
-            app.Do("pick cboActivity Prüfung", "pick cboWageType Nachtzuschlag 50 %", "tap cmdSave");
+            Assert.Contains("entry txtQuantity: 4,00", app.Output);
+            app.Do("pick cboActivity Prüfung", "pick cboWageType Nachtzuschlag 50 %", "type txtQuantity 2,5", "tap cmdSave");
             Assert.Contains("(EmployeeTimesPage)", app.Output);
-            Assert.Contains("PR-00001 Montage Verteilung EG | Prüfung", app.Output);
+            Assert.Contains("| 2,50 | Std | PR-00001 Montage Verteilung EG | Prüfung", app.Output);
             var time = app.Server.Data["EmployeeTime"].Find(6);
-            Assert.Equal((6, 3), (time.I("ActivityID"), time.I("WageTypeID")));
+            Assert.Equal((6, 3, 2.5m), (time.I("ActivityID"), time.I("WageTypeID"), time.D("Quantity")));
         }
 
         [Fact]
@@ -162,6 +163,8 @@ namespace elleDor.Tests
             Assert.Contains("| Steigleitung | Außenlager Nord", app.Output);
             var booking = app.Server.Data["MaterialBooking"].Rows.Last();
             Assert.Equal(("Stg", 2m, "Außenlager Nord", false), (booking.S("StockUnit"), booking.D("Quantity"), booking.S("SourceWarehouseDesc"), booking.B("Processed")));
+            app.Do("select lstMaterialBookings 2", "tap cmdEdit", "tap cmdBook");
+            Assert.Equal(60m - 2 * 5m, app.Server.Data["ProductStock"].Rows.Single(r => r.I("ProductID") == 1 && r.I("WarehouseID") == 2).D("Quantity"));
         }
 
         [Fact]
