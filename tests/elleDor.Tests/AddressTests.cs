@@ -106,6 +106,11 @@ namespace elleDor.Tests
             Assert.Contains("map 48.1632,11.5862 K10001 - MUELLER-HT", app.Do("tap cmdAddressLocation"));
             app.Do("select lstContacts 0");
             Assert.DoesNotContain("cmdAddressLocation", app.Output);
+
+            // A western longitude keeps its sign.
+            app.Server.Data["Addresses"].Find(1).SetElementValue("MapLng", "-11.5862");
+            OpenAddress(app, 0);
+            Assert.Contains("map 48.1632,-11.5862 K10001 - MUELLER-HT", app.Do("tap cmdAddressLocation"));
         }
 
         [Fact]

@@ -473,8 +473,8 @@ namespace elleDor.Classes.Tools
 				string input = CStr(vntValue);
 				// trim input and remove whitespace in the string
 				input = input?.Trim().Replace(" ", "");
-				// Prüfung, ob der String ziffern, Kommas oder Punkte enthält.
-				if (string.IsNullOrEmpty(input) || !input.All(c => char.IsDigit(c) || c == '.' || c == ','))
+				// Prüfung, ob der String (nach einem optionalen führenden Minuszeichen) ziffern, Kommas oder Punkte enthält.
+				if (string.IsNullOrEmpty(input) || !(input[0] == '-' ? input.Substring(1) : input).All(c => char.IsDigit(c) || c == '.' || c == ','))
 				{
 					return 0M;
 				}
