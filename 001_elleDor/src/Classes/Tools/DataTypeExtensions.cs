@@ -32,7 +32,7 @@ namespace elleDor.Classes.Tools
         public static string gsClauseAnd(this string sString, string subclause)
         {
             if (sString.IsNNoE() & subclause.IsNNoE()) return sString = sString + " AND " + subclause;
-            else return sString = subclause;
+            else return sString = sString.IsNNoE() ? sString : subclause;
         }
         public static string gs2FullDateString(this DateTime dt)
         {
