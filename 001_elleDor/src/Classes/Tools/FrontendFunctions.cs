@@ -115,7 +115,7 @@ namespace elleDor.Classes.Tools
                     }
                     else
                     {
-                        await oBar.ProgressTo(progress, 100, animation).ConfigureAwait(false);
+                        await oBar.ProgressTo(progress, 100, animation);
                     }
 
                     barcolor = DataTypeFunctions.GetRandomInt(0, 5);
