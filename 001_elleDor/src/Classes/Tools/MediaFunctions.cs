@@ -202,9 +202,12 @@ namespace elleDor.Classes.Tools
                 else
                 {
                     var request = WebServiceRequest.SetEntityPrint(EntityName, entityDataID, formID, printCount, download);
-                    // The result of a plain print is not checked, so the success message appears
-                    // whatever ResultCode the server returns.
-                    await webservice.ExecuteRequestForResult<StringResult>(request);
+                    // A non-zero ResultCode of a plain print raises the server's error message.
+                    var result = await webservice.ExecuteRequestForResult<StringResult>(request);
+                    if (result.ResultCode != 0)
+                    {
+                        throw new Exception(result.ErrorMessage);
+                    }
                 }
                 await oComm.ShowInfoMessage(jalmerexRES.MediaFunctionsPrintSuccess, jalmerexRES.MediaFunctionsPrint, 1000);
             }
@@ -235,9 +238,12 @@ namespace elleDor.Classes.Tools
             try
             {
                 var request = WebServiceRequest.SetEntityLabelPrint(EntityName, entityDataID, formID, referenceEntityName, referenceEntityDataID, printCount);
-                // The result code is not checked here, so success is reported unless the call
-                // throws.
-                await webservice.ExecuteRequestForResult<StringResult>(request);
+                // A non-zero result code raises the server's error message.
+                var result = await webservice.ExecuteRequestForResult<StringResult>(request);
+                if (result.ResultCode != 0)
+                {
+                    throw new Exception(result.ErrorMessage);
+                }
                 await oComm.ShowInfoMessage(jalmerexRES.MediaFunctionsPrintSuccess, jalmerexRES.PrintLabel, 1000);
             }
             catch (Exception ex)
