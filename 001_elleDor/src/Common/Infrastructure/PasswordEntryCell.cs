@@ -43,15 +43,25 @@ namespace elleDor.Common.Infrastructure
 			{
 				if (e.PropertyName == "Text")
 				{
-					// Edits are read from the change in length alone. A longer text appends its
-					// last character, and a shorter one keeps the first textLength characters of
-					// Value. Pasting several characters at once keeps only the last one.
+					// Edits are read from the change in length. A longer text keeps Value's
+					// characters in place of the dots, in order, and stores every other character
+					// where it was typed or pasted. A shorter one keeps the first textLength
+					// characters of Value.
 					int textLength = this.Text.Length;
 					string newText = this.Text;
 					int valueLength = Value.Length;
 					if (textLength > valueLength)
 					{
-						Value += newText.Substring(textLength - 1);
+						string rebuilt = "";
+						int used = 0;
+						foreach (char c in newText)
+						{
+							if (c == '●' && used < valueLength)
+								rebuilt += Value[used++];
+							else
+								rebuilt += c;
+						}
+						Value = rebuilt;
 					}
 					else
 					{
