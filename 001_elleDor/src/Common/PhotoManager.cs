@@ -74,8 +74,8 @@ namespace elleDor.Common
 
         /// <summary>
         /// This is a looser match than the count above. With entityDataID 1, the search string
-        /// "Entity_1" also matches "Entity_12", and an ID of 0 or less matches every photo of the
-        /// entity.
+        /// "Entity_1_" matches photos with any reference, and an ID of 0 or less matches every
+        /// photo of the entity.
         /// </summary>
         public static List<PhotoFile> GetEntityPhotos(string EntityName, bool resize = false, int entityDataID = 0)
         {
@@ -83,7 +83,7 @@ namespace elleDor.Common
             List<PhotoFile> photoFiles = new List<PhotoFile>();
             string searchString = EntityName ?? "";
 
-            if (entityDataID > 0) searchString = searchString + "_" + entityDataID.CStr();
+            if (entityDataID > 0) searchString = searchString + "_" + entityDataID.CStr() + "_";
 
             if (Directory.Exists(photosPath))
             {
