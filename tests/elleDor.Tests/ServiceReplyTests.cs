@@ -61,9 +61,10 @@ namespace elleDor.Tests
             Assert.Equal(-1000, text.ResultCode);
             Assert.Equal("Service unavailable", text.ErrorMessage);
 
-            // Without ServiceMessage the list cannot be read: the client reports the failure.
+            // Without ServiceMessage the list is not read: the client reports the warning.
             var missing = Reply<DeviceList>("<ServiceResult><ResultCode>0</ResultCode></ServiceResult>");
-            Assert.Equal(-1000, missing.ResultCode);
+            Assert.Equal(1, missing.ResultCode);
+            Assert.Equal("WARNUNG: Keine Servicerückgabe gefunden!", missing.ErrorMessage);
 
             var otherRoot = Reply<StringResult>("<Other/>");
             Assert.Equal(-1000, otherRoot.ResultCode);

@@ -42,14 +42,17 @@ namespace elleDor.Interfaces
             }
 
             // A fresh T is built on every call, so an earlier message never leaks into this
-            // result. Parse gets the element even when it is null.
+            // result. Parse is called only when the element is present.
             ServiceMessage = new T();
-            ServiceMessage.Parse(element);
+            if (element != null)
+            {
+                ServiceMessage.Parse(element);
 
-            // These three values are read inside ServiceMessage, not from the top-level reply.
-            CurrentSetFilter = element.GetElementValueString("CurrentFilterSet");
-            CurrentSetOrderBy = element.GetElementValueString("CurrentOrderBySet");
-            CurrentScanRecordID = element.GetElementValueInt("CurrentScanRecordID");
+                // These three values are read inside ServiceMessage, not from the top-level reply.
+                CurrentSetFilter = element.GetElementValueString("CurrentFilterSet");
+                CurrentSetOrderBy = element.GetElementValueString("CurrentOrderBySet");
+                CurrentScanRecordID = element.GetElementValueInt("CurrentScanRecordID");
+            }
         }
         public override string ToString()
         {
