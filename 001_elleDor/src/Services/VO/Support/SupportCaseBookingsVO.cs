@@ -52,20 +52,22 @@ namespace elleDor.Services.VO.Support
         /// The backing field alone does not decide the visible state; see the getter.
         /// </summary>
         private bool _selected;
+        private bool _selectedAssigned;
         public bool Selected
         {
             get
             {
-                // When not explicitly selected, types 2 and 3 still read as selected. Setting
-                // false therefore cannot clear them.
+                // Until a value is set, type 2 reads as selected; type 3 always reads as
+                // selected, so setting false cannot clear it.
                 if (!_selected)
-                    return (OptionalSupportProduct == 2 || OptionalSupportProduct == 3);
+                    return (OptionalSupportProduct == 3 || (OptionalSupportProduct == 2 && !_selectedAssigned));
                 else
                     return _selected;
             }
             set
             {
                 _selected = value;
+                _selectedAssigned = true;
             }
         }
         /// <summary>
