@@ -94,6 +94,8 @@ namespace elleDor.UX.Commissioning
             lstCommissioningOrderPos.ItemTemplate = new DataTemplate(LoadCommissioningOrderPosTemplate);
 
             var refreshView = new RefreshView { Content = lstCommissioningOrderPos };
+            refreshView.SetBinding(RefreshView.CommandProperty, "SearchCommand");
+            refreshView.Refreshing += (sender, e) => refreshView.IsRefreshing = false;
             Place(root, refreshView, 8, 0, 5);
 
             // Commands
