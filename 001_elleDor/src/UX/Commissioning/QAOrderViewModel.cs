@@ -59,7 +59,8 @@ namespace elleDor.UX.Commissioning
             {
                 if (_selectedCheckListStep != value)
                 {
-                    _selectedCheckListStep = value;
+                    SetValue(ref _selectedCheckListStep, value);
+                    _ = LoadData(value);
                 }
             }
         }
