@@ -55,7 +55,15 @@ namespace elleDor.UX.Tools.Debug
         /// </summary>
         private async void OpenSignature(string path)
         {
-            var page = new ImagePage(path);
+            ImagePage page;
+            try
+            {
+                page = new ImagePage(path);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             await this.Get<IPageInteractionContext>().Navigation.PushAsync(page);
         }
     }
