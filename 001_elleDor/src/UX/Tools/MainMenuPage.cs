@@ -45,9 +45,9 @@ namespace elleDor.UX.Tools
             if (CommonFunctions.IsiOS())
                 this.Padding = new Thickness(0, 30, 0, 0);
 
-            // Rows start at 1, so row 0 stays empty. Every optional entry adds one Auto row and
+            // Rows start at 0, which Start takes. Every optional entry adds one Auto row and
             // then takes the current index, which keeps row definitions and children in step.
-            int CurrentRow = 1;
+            int CurrentRow = 0;
             // Set Grid
             Grid grid = new Grid();
             grid.ColumnDefinitions.Add(new ColumnDefinition
