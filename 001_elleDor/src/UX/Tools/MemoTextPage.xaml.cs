@@ -4,6 +4,7 @@ using elleDor.Interfaces;
 using Infrastructure;
 using elleDor.Views.Tools;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
@@ -63,9 +64,11 @@ namespace elleDor.UX.Tools
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // SetResult throws if called twice, so this assumes the page disappears only once per
-            // instance.
-            _taskCompletionSource.SetResult(_result);
+            // The page may disappear more than once, e.g. when covered by another page; only
+            // complete the wait once the page has left the modal stack.
+            if (Navigation.ModalStack.Contains(this))
+                return;
+            _taskCompletionSource.TrySetResult(_result);
         }
         /// <summary>
         /// Callers await this after pushing the page modally; it completes when the page
