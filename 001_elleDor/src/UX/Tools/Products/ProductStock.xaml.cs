@@ -65,10 +65,11 @@ namespace elleDor.UX.Tools.Products
                                 {
                                     if (f.GetType() == _PageNavigateFrom.GetType())
                                     {
-                                        // The origin page is removed before the matched target
-                                        // page is pushed.
-                                        Navigation.RemovePage(f);
+                                        // The matched target page is moved to the top, then the
+                                        // origin page is removed unless it is the target itself.
+                                        Navigation.RemovePage(o);
                                         await Navigation.PushAsync(o);
+                                        if (f != o) Navigation.RemovePage(f);
                                         break;
                                     }
                                 }
