@@ -85,7 +85,7 @@ namespace elleDor.UX.Tools.Products
                     // being walked.
                     foreach (var page in Navigation.NavigationStack.ToList())
                     {
-                        if (page.GetType() == this.GetType())
+                        if (page == this)
                         {
                             var pageToGo = _PageNavigateTo;
                             pageToGo.PageVO = (ProductVO)lstProducts.SelectedItem;
