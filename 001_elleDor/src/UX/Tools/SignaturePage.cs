@@ -112,7 +112,7 @@ namespace elleDor.UX.Tools
             base.OnDisappearing();
             MessagingCenter.Send(this, "preventLandScape");
             // for the ResultWaiter:
-            _taskCompletionSource.SetResult(_savedCompletedPolylines);
+            _taskCompletionSource.TrySetResult(_savedCompletedPolylines);
         }
         protected override void OnSizeAllocated(double width, double height)
         {
