@@ -59,7 +59,7 @@ namespace elleDor.UX.Tools.Warehouses
                             // When the target page is also the page that opened this one, it is
                             // already on the stack, so removing this page is enough to return to
                             // it with PageVO set.
-                            if (_PageNavigateTo != _PageNavigateFrom)
+                            if (_PageNavigateTo != _PageNavigateFrom && !Navigation.NavigationStack.Contains(mp))
                                 await Navigation.PushAsync(mp);
                             Navigation.RemovePage(p);
                         }
