@@ -46,6 +46,12 @@ namespace elleDor.Tests
             Assert.Contains("launch tel:0911 6581200", app.Do("tap cmdPhoneCall"));
             Assert.Contains("launch mailto:info@hoffmann.example.de?subject=GER-1001%3A%20W%C3%A4rmepumpe%20Halle%203", app.Do("tap cmdMail"));
             Assert.Contains("map 49.4472,11.0361 GER-1001 - Wärmepumpe Halle 3", app.Do("tap cmdDeviceLocation"));
+
+            // Coordinates with a negative sum, west of Greenwich, are navigated to as well.
+            app.Server.Data["Devices"].Find(1).SetElementValue("AddressMapLat", "40.7128");
+            app.Server.Data["Devices"].Find(1).SetElementValue("AddressMapLng", "-74.006");
+            app.Do("back", "select lstDevices 0");
+            Assert.Contains("map 40.7128,-74.006 GER-1001 - Wärmepumpe Halle 3", app.Do("tap cmdDeviceLocation"));
         }
 
         [Fact]

@@ -287,8 +287,8 @@ namespace elleDor.Views.Devices
 
                     // The page gets a new view model built from the loaded data. Because it
                     // receives a device, it starts with init set and does not load again. The
-                    // empty reference resets its photo target to the device.
-                    Context.CurrentPage.BindingContext = new DeviceBaseDataViewModel(this.App, Context, this._dev, this._devserv, this.DeviceServiceProducts, 0, "", 0);
+                    // reference entity is passed on so photos and reloads keep using it.
+                    Context.CurrentPage.BindingContext = new DeviceBaseDataViewModel(this.App, Context, this._dev, this._devserv, this.DeviceServiceProducts, this._devid, this._referenceEntity, this._referenceEntityID);
                 }
                 // Reached without a connection too, so the buttons reflect the device passed in.
                 RefreshButtonState();
@@ -306,8 +306,8 @@ namespace elleDor.Views.Devices
         private void RefreshButtonState()
         {
             // The location button follows the same zero-sum coordinate rule as the navigation
-            // handler, but here only a positive sum enables it.
-            Context.CurrentPage.FindByName<Button>("cmdDeviceLocation").IsEnabled = (_dev.AddressMapLat + _dev.AddressMapLng) > decimal.Zero;
+            // handler: any non-zero sum enables it.
+            Context.CurrentPage.FindByName<Button>("cmdDeviceLocation").IsEnabled = (_dev.AddressMapLat + _dev.AddressMapLng) != decimal.Zero;
             Context.CurrentPage.FindByName<Button>("cmdPhoneCall").IsEnabled = !string.IsNullOrEmpty(_dev.CustomerPhoneNr);
             Context.CurrentPage.FindByName<Button>("cmdMail").IsEnabled = !string.IsNullOrEmpty(_dev.CustomerEMail);
             FrontendFunctions.SetMemoButton(Context.CurrentPage.FindByName<Button>("cmdMemo"), _dev.MemoText);
