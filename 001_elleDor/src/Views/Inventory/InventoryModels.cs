@@ -25,6 +25,7 @@ namespace elleDor.Views.Inventory
     public class InventoriesViewModel : BaseViewModel
     {
         private InventoryList _inventory;
+        private bool lastLoadOk;
 
         public InventoryList Inventories
         {
@@ -188,6 +189,7 @@ namespace elleDor.Views.Inventory
             // catch, so it is reset on failure too.
             if (IsProgressActive) return;
             IsProgressActive = true;
+            lastLoadOk = false;
             try
             {
                 if (CommonFunctions.IsInternetConnected())
@@ -208,6 +210,7 @@ namespace elleDor.Views.Inventory
                         Inventories.Add(Inventory);
                     }
                     SetFilterSortColor(result.CurrentSetFilter, result.CurrentSetOrderBy);
+                    lastLoadOk = true;
                 }
                 // The search text is cleared even when offline, so a search typed without a
                 // connection is not kept for the next load.
@@ -224,10 +227,12 @@ namespace elleDor.Views.Inventory
         public async Task LoadMoreData()
         {
             if (IsProgressActive) return;
-            // The page is advanced before the request and is not rolled back if it fails, so a
-            // failed load skips that page on the next call.
+            // The page is advanced before the request and rolled back if it fails, so a
+            // failed load retries that page on the next call.
+            var pageBefore = currentPage;
             currentPage += 1;
             await LoadData(false);
+            if (!lastLoadOk) currentPage = pageBefore;
         }
 
         public async Task LoadSearchData()
