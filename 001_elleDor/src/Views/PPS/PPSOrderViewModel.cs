@@ -487,8 +487,14 @@ namespace elleDor.Views.PPS
         public async Task LoadMoreData()
         {
             if (IsProgressActive) { return; }
+            PPSOrderPosList loaded = PPSOrderPos;
             currentPage += 1;
             await LoadData(false);
+            if (loaded != null && PPSOrderPos != null && !ReferenceEquals(loaded, PPSOrderPos))
+            {
+                foreach (PPSOrderPosVO pposline in PPSOrderPos) loaded.Add(pposline);
+                PPSOrderPos = loaded;
+            }
         }
         public async Task LoadSearchData()
         {
@@ -514,7 +520,7 @@ namespace elleDor.Views.PPS
         {
             IsProgressActive = true;
             ServiceResult<PPSOrdersList> order = await WebServiceClient.ExecuteRequestForResult<PPSOrdersList>(WebServiceRequest.GetPPSOrder(_ppsorder.PPSOrderID));
-            if (order.ResultCode != 0) { throw new Exception(order.ErrorMessage); }
+            if (order.ResultCode != 0) { IsProgressActive = false; throw new Exception(order.ErrorMessage); }
             // Only the first returned order is opened. If the result is empty, nothing is shown.
             foreach (PPSOrderVO ppsOrder in order.ServiceMessage)
             {
@@ -878,6 +884,8 @@ namespace elleDor.Views.PPS
                 // after the call, even when the server sends a warning.
                 ServiceResult<StringResult> result = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetPPSOrderState(_ppsorder.PPSOrderID, 5, quantity, _ppsorder.WarehouseIn, _ppsorder.WarehouseDeviceIn, _ppsorder.OrderUnit, selectedUser, _ppsorder.ToString(true)));
                 quantity = 0;
+                selectedUser = "";
+                _confirmPPSOrder = false;
                 if (!string.IsNullOrEmpty(result.WarnMessage)) { throw new Exception(result.WarnMessage); }
 
                 await _CommonFunctions.ShowInfoMessage(jalmerexRES.BookingSuccessful, jalmerexRES.PPSSetStatus5, 2000);
@@ -895,6 +903,7 @@ namespace elleDor.Views.PPS
             EntitySearchResetInteraction();
             _confirmPPSOrder = false;
             quantity = 0;
+            selectedUser = "";
             // WarehouseDeviceIn goes back to 0, so the device warehouse is asked for again.
             // WarehouseIn is not reset and is reused on the next booking.
             _ppsorder.WarehouseDeviceIn = 0;
