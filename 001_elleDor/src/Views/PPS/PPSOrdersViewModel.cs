@@ -191,6 +191,12 @@ namespace elleDor.Views.PPS
 
 			IsProgressActive = true;
 
+			if (forceReload)
+			{
+				currentPage = 1;
+				PPSOrders = new PPSOrdersList();
+			}
+
 			var cview = Context.CurrentPage.FindByName<CollectionView>("lstPPSOrders");
 
 			try
