@@ -196,7 +196,7 @@ namespace elleDor.Views.Projects
 
         private void RefreshButtonState()
         {
-            ((Button)Context.CurrentPage.FindByName("cmdProjectLocation")).IsEnabled = _project.ProjectAddressMapLat + _project.ProjectAddressMapLng > 0;
+            ((Button)Context.CurrentPage.FindByName("cmdProjectLocation")).IsEnabled = _project.ProjectAddressMapLat + _project.ProjectAddressMapLng != 0;
             FrontendFunctions.SetMemoButton(((Button)Context.CurrentPage.FindByName("cmdMemo")),_project.MemoText);
         }
     }
