@@ -75,6 +75,7 @@ namespace elleDor.Tests
             var output = app.Do("tap cmdDelete", "tap Löschen");
             Assert.Contains("list lstSalesOrderPos: 2 items", output);
             Assert.DoesNotContain("5103", output);
+            Assert.Contains("button cmdDelete: Abbrechen (disabled)", output);
             Assert.Null(app.Server.Data["SalesOrderPos"].Find(5));
         }
 
@@ -83,7 +84,8 @@ namespace elleDor.Tests
         {
             using var app = new TestApp();
             OpenOrder(app, 3, "FastSale;Dispo");
-            app.Do("toolbar Optionen", "tap Buchen");
+            Assert.Contains("Möchten Sie den Beleg jetzt buchen?", app.Do("toolbar Optionen", "tap Buchen"));
+            app.Do("tap Ja");
             Assert.Contains("Zu diesem Beleg gibt es einen Kommissionierauftrag. Möchten Sie ihn öffnen?", app.Output);
             Assert.Equal("1", Order(app, 4, "OrderState"));
             var commissioning = app.Server.Data["CommissioningOrders"].Find(int.Parse(Order(app, 4, "CommissioningOrderID")));
@@ -126,7 +128,7 @@ namespace elleDor.Tests
             OpenOrder(app, 1);
             var output = app.Do("toolbar Optionen", "tap Unterschrift", "type InfoViewEntry Hans Müller", "tap OK");
             Assert.Contains("== Hans Müller (SignaturePage)", output);
-            app.Do("draw 10,10 50,50 90,20", "toolbar Speichern", "toolbar Optionen", "tap Buchen");
+            app.Do("draw 10,10 50,50 90,20", "toolbar Speichern", "toolbar Optionen", "tap Buchen", "tap Ja");
             Assert.Equal("Hans Müller", Order(app, 2, "esbSignatureName"));
             Assert.Equal("1", Order(app, 2, "OrderState"));
             Assert.Contains(app.Server.Data["EntityDocuments"].Rows, d => d.S("DocumentPath") == "Unterschrift AB-00002.png" && d.S("EntityName") == "SalesOrders");

@@ -240,7 +240,7 @@ namespace elleDor.Views.Sales
                         await ConfirmSignature();
                         break;
                     case "SalesOrderProcess":
-                        await DoSalesOrderProcess();
+                        await SalesOrderProcess();
                         break;
                     case "SalesOrderTransform":
                         await SalesOrderTransform();
@@ -327,6 +327,7 @@ namespace elleDor.Views.Sales
                 SetFilterSortColor(ret.CurrentSetFilter, ret.CurrentSetOrderBy);
 
                 CurrSalesOrderPosID = 0;
+                _SalesOrderPos = null;
                 // No break: with duplicate IDs the last match becomes the selection.
                 foreach (SalesOrderPosVO obj in SalesOrderPos)
                 {
