@@ -114,7 +114,7 @@ namespace elleDor.Views.Stock
 
 			try
             {
-                // Without an internet connection nothing is created, and the progress flag is not
+                // Without an internet connection nothing is created, and the progress flag is
                 // cleared on that path.
                 if (CommonFunctions.IsInternetConnected())
                 {
@@ -125,6 +125,7 @@ namespace elleDor.Views.Stock
 
 					IsProgressActive = false;
 				}
+				else { IsProgressActive = false; }
 			}
 			catch (System.Exception ex)
             {
