@@ -337,8 +337,9 @@ namespace elleDor.Views.Support
             ((Entry)Context.CurrentPage.FindByName("txtCaseDesc")).IsEnabled = state;
             ((Editor)Context.CurrentPage.FindByName("txtMemoEditor")).IsEnabled = state;
 
-            ((Button)Context.CurrentPage.FindByName("cmdDeviceLocation")).IsEnabled = _case.AddressMapLat + _case.AddressMapLng > decimal.Zero;
-            ((Button)Context.CurrentPage.FindByName("cmdPhoneCall")).IsEnabled = !string.IsNullOrEmpty(_case.PhoneNr) ||!string.IsNullOrEmpty(_case.ContactPhoneNr);
+            ((Button)Context.CurrentPage.FindByName("cmdDeviceLocation")).IsEnabled = _case.AddressMapLat + _case.AddressMapLng != decimal.Zero;
+            ((Button)Context.CurrentPage.FindByName("cmdPhoneCall")).IsEnabled = !string.IsNullOrEmpty(_case.PhoneNr) ||!string.IsNullOrEmpty(_case.ContactPhoneNr)
+                || !string.IsNullOrEmpty(_case.AddressPhoneNr) || !string.IsNullOrEmpty(_case.ReferencePhoneNr) || !string.IsNullOrEmpty(_case.ContactMobilePhoneNr);
             ((Button)Context.CurrentPage.FindByName("cmdMail")).IsEnabled = !string.IsNullOrEmpty(_case.ContactEMail);
 
             elleDor.Classes.Tools.FrontendFunctions.SetMemoButton((Button)Context.CurrentPage.FindByName("cmdMemo"), _case.MemoText);
