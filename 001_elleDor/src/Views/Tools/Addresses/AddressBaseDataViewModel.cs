@@ -125,9 +125,8 @@ namespace elleDor.Views.Tools.Addresses
                     ServiceResult<AddressContactsList> oResult = await WebServiceClient.ExecuteRequestForResult<AddressContactsList>(
                         WebServiceRequest.GetAddressContacts(_addressID));
                     if (oResult.ResultCode != 0) { throw new Exception(oResult.ErrorMessage); }
-                    // A fresh list is created only while the current one is empty; otherwise
-                    // results are appended, so calling this twice duplicates contacts.
-                    if (Contacts.RecordCount == 0) Contacts = new AddressContactsList() { RecordCount = oResult.RecordCount };
+                    // A fresh list is created on every load, so earlier results are replaced.
+                    Contacts = new AddressContactsList() { RecordCount = oResult.RecordCount };
                     foreach (AddressContactVO oEntry in oResult.ServiceMessage)
                     {
                         Contacts.Add(oEntry);
