@@ -107,6 +107,10 @@ namespace elleDor.Tests
             app.Do("back", "select lstSupportCases 5");
             Assert.Contains("label: SC-00006", app.Output);
             Assert.DoesNotContain("DeviceBaseData", app.Output);
+
+            // A completed case shows its times read-only, whichever booking is chosen.
+            app.Do("back", "select lstSupportCases 0", "pick cboCaseStates Erledigt", "back", "select lstSupportCases 0", "tab 3", "select lstEmployeeTimes 0");
+            Assert.Contains("button cmdDelete: Abbrechen (disabled)", app.Output);
         }
 
         [Fact]

@@ -202,7 +202,7 @@ namespace elleDor.Views.Tools.EmployeeTimes
         }
 
         /// <summary>
-        /// The selected booking's IsReadOnly overrides the screen-wide read-only flag. Start and
+        /// The selected booking's IsReadOnly adds to the screen-wide read-only flag. Start and
         /// Stop are exclusive and follow StopWatchActive. Delete is enabled only with a writable
         /// selection.
         /// </summary>
@@ -211,7 +211,7 @@ namespace elleDor.Views.Tools.EmployeeTimes
             var page = Context.CurrentPage;
 
             bool IsRBE = _readOnly;
-            if (_emp != null) IsRBE = _emp.IsReadOnly;
+            if (_emp != null) IsRBE = _readOnly || _emp.IsReadOnly;
 
             var CmdStart = page.FindByName<Button>("cmdStart");
             var CmdStop = page.FindByName<Button>("cmdStop");
