@@ -165,6 +165,9 @@ namespace elleDor.Views.Tools.Products
         {
             // The next page is appended to the current list; LoadSearchData starts again at page 1
             // with an empty list.
+            if (IsProgressActive)
+                return;
+
             currentPage += 1;
 
             await LoadData(false);
