@@ -23,6 +23,7 @@ namespace elleDor.Views.Tools.Products
     {
         private string _addClause;
         private bool _autoClose;
+        private bool _loadSucceeded;
         private ProductsList _prods;
         public ProductsList Products
         {
@@ -105,6 +106,7 @@ namespace elleDor.Views.Tools.Products
         {
             if (IsProgressActive) return;
 
+            _loadSucceeded = false;
             IsProgressActive = true;
             try
             {
@@ -142,6 +144,7 @@ namespace elleDor.Views.Tools.Products
                         Products.Add(proj);
                     }
                     SetFilterSortColor(runResult.CurrentSetFilter, runResult.CurrentSetOrderBy);
+                    _loadSucceeded = true;
                 }
 
                 // This is set even when offline or when nothing came back, so the appearing
@@ -163,6 +166,8 @@ namespace elleDor.Views.Tools.Products
             // advance it.
             currentPage++;
             await LoadData();
+            if (!_loadSucceeded)
+                currentPage--;
         }
 
         public async Task LoadSearchData()
