@@ -95,8 +95,8 @@ namespace Infrastructure.Droid.Effects.Entry
                         {
                             bool isClearButtonClicked = false;
                             // The hit area runs from the view's right edge back by the icon width;
-                            // e.g. Right 1000 and icon width 48 match RawX 952 and above.
-                            if (e.RawX >= (editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width()))
+                            // e.g. Width 1000 and icon width 48 match X 952 and above.
+                            if (e.GetX() >= (editText.Width - editText.GetCompoundDrawables()[2].Bounds.Width()))
                             {
                                 isClearButtonClicked = true;
                             }
