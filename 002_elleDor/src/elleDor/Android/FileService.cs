@@ -30,6 +30,7 @@ namespace elleDor.Android
         {
             var sdCard = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             var _exportDir = System.IO.Path.Combine(sdCard, directory);
+            Directory.CreateDirectory(_exportDir);
             Java.IO.File _file = new Java.IO.File(_exportDir, FileName);
 
             FileName = System.IO.Path.Combine(_exportDir, FileName);
