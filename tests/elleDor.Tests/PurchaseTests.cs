@@ -81,7 +81,8 @@ namespace elleDor.Tests
         {
             using var app = new TestApp();
             OpenOrder(app, 2, "FastPurch;Dispo");
-            app.Do("toolbar Optionen", "tap Buchen");
+            Assert.Contains("Möchten Sie den Beleg jetzt buchen?", app.Do("toolbar Optionen", "tap Buchen"));
+            app.Do("tap Ja");
             Assert.Contains("Zu diesem Beleg gibt es einen Kommissionierauftrag. Möchten Sie ihn öffnen?", app.Output);
             Assert.Equal("1", Order(app, 3, "OrderState"));
             var commissioning = app.Server.Data["CommissioningOrders"].Find(int.Parse(Order(app, 3, "CommissioningOrderID")));

@@ -217,7 +217,7 @@ namespace elleDor.Views.Purchase
                         await OpenDocuments();
                         break;
                     case "PurchaseOrderProcess":
-                        await DoPurchaseOrderProcess();
+                        await PurchaseOrderProcess();
                         break;
                     case "PurchaseOrderTransform":
                         await PurchaseOrderTransform();
@@ -311,6 +311,7 @@ namespace elleDor.Views.Purchase
                 // If the remembered position is not on the reloaded page, the ID stays 0 and
                 // nothing in the list is selected.
                 CurrPurchaseOrderPosID = 0;
+                _PurchaseOrderPos = null;
                 foreach (var element in PurchaseOrderPos)
                 {
                     if (element.OrderPosID == LastPurchaseOrderPosID)
