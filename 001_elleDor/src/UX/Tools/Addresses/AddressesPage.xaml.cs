@@ -90,7 +90,7 @@ namespace elleDor.UX.Tools.Addresses
                     var pages = Navigation.NavigationStack.ToList();
                     foreach (var page in pages)
                     {
-                        if (page.GetType() == this.GetType())
+                        if (page == this)
                         { 
                             var pageTo = _PageNavigateTo;
                             // Set before the push so the target already holds the picked address
@@ -100,8 +100,6 @@ namespace elleDor.UX.Tools.Addresses
                             // so removing this page is enough to return to it.
                             if (this._PageNavigateTo != this._PageNavigateFrom)
                                 await Navigation.PushAsync(pageTo);
-                            // Every page of this type on the stack is removed, not only the
-                            // current one.
                             Navigation.RemovePage(page);
                         }
                     }                    

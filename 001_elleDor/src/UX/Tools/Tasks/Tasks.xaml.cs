@@ -86,7 +86,7 @@ namespace elleDor.UX.Tools.Tasks
 					var exitingItem = Navigation.NavigationStack.ToList();
 					foreach (var item in exitingItem)
 					{
-						if (item.GetType() == GetType())
+						if (item == this)
 						{
 							var param = _PageNavigateTo;
 							param.PageVO = (TaskVO)lstTasks.SelectedItem;
