@@ -53,6 +53,15 @@ namespace Infrastructure
         }
 
         /// <summary>
+        /// Pulling a list down runs the view model's search again; the spinner stops at once.
+        /// </summary>
+        public void RefreshViewRefreshing(object sender, EventArgs e)
+        {
+            ((RefreshView)sender).IsRefreshing = false;
+            (BindingContext as BaseViewModel)?.SearchCommand?.Execute(null);
+        }
+
+        /// <summary>
         /// Opens the detail page of the selected item through the view model and clears the
         /// selection, so the same row can be chosen again.
         /// </summary>
