@@ -9,7 +9,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Addresses, their contacts, documents and memos (jobs A1–A10, D1–D3, G10, G11).
+    /// Addresses, their contacts, documents and memos.
     /// </summary>
     public class AddressTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Checklists (jobs C1–C7), reached as the checklist of a production order (module AddPPS).
+    /// Checklists, reached as the checklist of a production order (module AddPPS).
     /// </summary>
     public class CheckListTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Warehouse: commissioning orders and QA orders (jobs W1–W14, Q1–Q2).
+    /// Warehouse: commissioning orders and QA orders.
     /// </summary>
     public class CommissioningTests
     {

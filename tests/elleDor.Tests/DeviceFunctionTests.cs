@@ -10,7 +10,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Camera, photo sync, scanner, position, signature and file viewer (G2, G6, G7, issue 7).
+    /// Camera, photo sync, scanner, position, signature and file viewer.
     /// </summary>
     public class DeviceFunctionTests
     {

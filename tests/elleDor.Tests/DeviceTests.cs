@@ -7,7 +7,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Devices and their services (jobs E1–E9, module DevManag).
+    /// Devices and their services (module DevManag).
     /// </summary>
     public class DeviceTests
     {

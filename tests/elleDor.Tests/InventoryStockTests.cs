@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Warehouse: inventories and stock sessions (jobs I1–I8, T1–T8).
+    /// Warehouse: inventories and stock sessions.
     /// </summary>
     public class InventoryStockTests
     {

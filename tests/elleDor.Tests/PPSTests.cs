@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Production orders (module AddPPS, jobs F1–F16): list, positions and their bookings by a
+    /// Production orders (module AddPPS): list, positions and their bookings by a
     /// terminal user, the order's finishing, commissioning, options and details.
     /// </summary>
     public class PPSTests

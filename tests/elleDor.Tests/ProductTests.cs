@@ -9,7 +9,7 @@ namespace elleDor.Tests
 {
     /// <summary>
     /// Products: list, product page and its tabs, options, and the pickers other pages open
-    /// (stock, charges, serial numbers, variants, warehouses) (jobs P1–P17).
+    /// (stock, charges, serial numbers, variants, warehouses).
     /// </summary>
     public class ProductTests
     {
@@ -35,7 +35,7 @@ namespace elleDor.Tests
         private static XElement Last(TestApp app, string table) => app.Server.Data[table].Rows.Last();
 
         [Fact]
-        public void P1_SearchListsTheHitsAndAScannedCodeOpensItsProduct()
+        public void SearchListsTheHitsAndAScannedCodeOpensItsProduct()
         {
             using var app = new TestApp();
             app.Do("menu", "tap Artikel");
@@ -58,7 +58,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P2_ProductOpensWithItsDataTabsAndMainPicture()
+        public void ProductOpensWithItsDataTabsAndMainPicture()
         {
             using var app = new TestApp();
             OpenProduct(app, 0);
@@ -69,7 +69,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P3_MemoIsStoredOnTheServer()
+        public void MemoIsStoredOnTheServer()
         {
             using var app = new TestApp();
             OpenProduct(app, 0);
@@ -79,7 +79,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P4_PhotoIsKeptAndSentWithTheSync()
+        public void PhotoIsKeptAndSentWithTheSync()
         {
             using var app = new TestApp();
             OpenProduct(app, 1);
@@ -93,7 +93,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P5_StockBookingsGoIntoTheStockSessionOfTheDay()
+        public void StockBookingsGoIntoTheStockSessionOfTheDay()
         {
             using var app = new TestApp();
             Book(app, 0, "Lagerzugang");
@@ -141,7 +141,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P6_QuickInventoryOpensTheNewInventory()
+        public void QuickInventoryOpensTheNewInventory()
         {
             using var app = new TestApp();
             OpenProduct(app, 0, "Dispo");
@@ -152,7 +152,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P7_ProductionOrderIsCreatedAndOpened()
+        public void ProductionOrderIsCreatedAndOpened()
         {
             using var app = new TestApp();
             OpenProduct(app, 10, "Dispo;AddPPS");
@@ -165,7 +165,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P8_LabelIsPrintedAndTaskCreated()
+        public void LabelIsPrintedAndTaskCreated()
         {
             using var app = new TestApp();
             OpenProduct(app, 0, "Dispo;Label");
@@ -179,7 +179,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P9_StockTabShowsTheStockPerWarehouse()
+        public void StockTabShowsTheStockPerWarehouse()
         {
             using var app = new TestApp();
             OpenProduct(app, 0);
@@ -203,7 +203,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P10_PlanningShowsTheSumsAndARowOpensItsOrder()
+        public void PlanningShowsTheSumsAndARowOpensItsOrder()
         {
             using var app = new TestApp();
             OpenProduct(app, 10, "AddPPS");
@@ -218,7 +218,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P11_PickedChargesGoBackToTheStockPosition()
+        public void PickedChargesGoBackToTheStockPosition()
         {
             using var app = new TestApp();
             Book(app, 6, "Lagerabgang");
@@ -232,7 +232,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P12_ChargeIsCreatedAndEdited()
+        public void ChargeIsCreatedAndEdited()
         {
             using var app = new TestApp();
             Book(app, 6, "Lagerzugang");
@@ -255,7 +255,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P13_PickedSerialNumbersGoBackAndComeCheckedAgain()
+        public void PickedSerialNumbersGoBackAndComeCheckedAgain()
         {
             using var app = new TestApp();
             Book(app, 4, "Lagerabgang");
@@ -273,7 +273,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P14_CreatedSerialNumbersComeBackChecked()
+        public void CreatedSerialNumbersComeBackChecked()
         {
             using var app = new TestApp();
             Book(app, 4, "Lagerzugang");
@@ -293,7 +293,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P15_PickedVariantsGoBackToTheStockPosition()
+        public void PickedVariantsGoBackToTheStockPosition()
         {
             using var app = new TestApp();
             Book(app, 8, "Lagerabgang");
@@ -305,7 +305,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P16_StockMovementsOfAProductionPosition()
+        public void StockMovementsOfAProductionPosition()
         {
             using var app = new TestApp();
             app.License("AddPPS");
@@ -315,7 +315,7 @@ namespace elleDor.Tests
         }
 
         [Fact]
-        public void P17_PickedWarehouseBecomesTheSourceOfTheStockPosition()
+        public void PickedWarehouseBecomesTheSourceOfTheStockPosition()
         {
             using var app = new TestApp();
             Book(app, 0, "Lagerabgang");

@@ -5,7 +5,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Projects and their activities (jobs R1–R8), licensed by the add-in module PrjAcc.
+    /// Projects and their activities, licensed by the add-in module PrjAcc.
     /// </summary>
     public class ProjectTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Purchase orders (jobs U1–U10), licensed by the add-in module FastPurch.
+    /// Purchase orders, licensed by the add-in module FastPurch.
     /// </summary>
     public class PurchaseTests
     {

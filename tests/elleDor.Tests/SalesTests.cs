@@ -6,7 +6,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Sales orders (jobs V1–V11), licensed by the add-in module FastSale.
+    /// Sales orders, licensed by the add-in module FastSale.
     /// </summary>
     public class SalesTests
     {

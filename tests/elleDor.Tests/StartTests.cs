@@ -7,7 +7,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// The start, the settings and the connection to the ERP server (jobs S1–S4, the menu).
+    /// The start, the settings, the connection to the ERP server and the menu.
     /// </summary>
     public class StartTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Support cases and their service report (jobs C-S1–C-S11, module Support).
+    /// Support cases and their service report (module Support).
     /// </summary>
     public class SupportTests
     {

@@ -7,8 +7,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Tasks: list, create, edit, open the referred record, photo, new task from a record (jobs
-    /// K1–K5, G9).
+    /// Tasks: list, create, edit, open the referred record, photo, new task from a record.
     /// </summary>
     public class TaskTests
     {

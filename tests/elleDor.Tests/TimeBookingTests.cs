@@ -5,7 +5,7 @@ using Xunit;
 namespace elleDor.Tests
 {
     /// <summary>
-    /// Employee times (jobs Z1–Z5, module EmpTimes) and material bookings (jobs M1–M5, module
+    /// Employee times (module EmpTimes) and material bookings (module
     /// MatBook), from the menu and as tabs of a project. Numbers are typed the German way, as
     /// the app reads them in its language.
     /// </summary>
