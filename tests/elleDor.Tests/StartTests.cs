@@ -26,7 +26,7 @@ namespace elleDor.Tests
             using var app = new TestApp(connected: false);
             Assert.Contains("button: Zu den Einstellungen", app.Output);
             app.Do("tap Zu den Einstellungen");
-            Assert.Contains("== Einstellungen (AppSettingsBage)", app.Output);
+            Assert.Contains("== Einstellungen (AppSettingsPage)", app.Output);
             Assert.Contains("entry txtServer: (", app.Output);
             app.Do("toolbar Demo");
             Assert.Contains("entry txtServer: cloud1.demo-server.example", app.Output);
@@ -66,7 +66,7 @@ namespace elleDor.Tests
         {
             using var app = new TestApp(connected: false);
             EnterSettings(app, "falsch");
-            Assert.Contains("== Einstellungen (AppSettingsBage)", app.Output);
+            Assert.Contains("== Einstellungen (AppSettingsPage)", app.Output);
             Assert.Contains("Wrong password", app.Output);
             Assert.Empty(app.Host.App.Settings.Permissions);
         }
@@ -129,7 +129,7 @@ namespace elleDor.Tests
         public void TheMenuOpensEachPageItShows()
         {
             using var app = new TestApp();
-            foreach (var (entry, page) in new[] { ("Adressen", "AddressesPage"), ("Artikel", "ProductsPage"), ("Aufgaben", "TasksPage"), ("Einstellungen", "AppSettingsBage"), ("Start", "StartPage") })
+            foreach (var (entry, page) in new[] { ("Adressen", "AddressesPage"), ("Artikel", "ProductsPage"), ("Aufgaben", "TasksPage"), ("Einstellungen", "AppSettingsPage"), ("Start", "StartPage") })
             {
                 app.Do("menu", "tap " + entry);
                 Assert.Contains("(" + page + ")", app.Output);

@@ -10,11 +10,11 @@ using elleDor.Views.Tools;
 namespace elleDor.UX.Base
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class AppSettingsBage : Infrastructure.BaseContentPage
+    public partial class AppSettingsPage : Infrastructure.BaseContentPage
     {
         AppSettingsViewModel vm;
 
-        public AppSettingsBage ()
+        public AppSettingsPage ()
         {
             Title = jalmerexRES.MainMenuSettings;
 

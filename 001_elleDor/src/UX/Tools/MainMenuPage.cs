@@ -219,7 +219,7 @@ namespace elleDor.UX.Tools
 
             // Settings is always shown, last, with no permission check. CurrentRow is not raised
             // again because no row follows.
-            button = NavigationCell<AppSettingsBage>(jalmerexRES.MainMenuSettings, "settings.png");
+            button = NavigationCell<AppSettingsPage>(jalmerexRES.MainMenuSettings, "settings.png");
             Grid.SetRow(button, CurrentRow);
             grid.Children.Add(button);
 

@@ -35,7 +35,7 @@ namespace elleDor.Views.Tools
 
         private async Task OpenSettings()
         {
-            await Context.Navigation.PushAsync(new AppSettingsBage());
+            await Context.Navigation.PushAsync(new AppSettingsPage());
         }
         /// <summary>
         /// Runs on each appearing while check is true; it is async void, so any failure is caught
