@@ -32,7 +32,7 @@ namespace elleDor.UX.Commissioning
                 this.Children.Add(new ProductSerialNumbersPage(pos.ProductID, pos.VariantID, (int)EntityType.CommissioningOrderPos, pos.CommissioningOrderPosID, pos.SerialNumbers, pageParent, pageParent, pos.CommissioningType == (int)CommissionOrderVO.CommissioningTypes.StockRemoval));
 
             if (pos.HasCharges)
-                this.Children.Add(new ProductChargesPage(pos.ProductID, pos.VariantID, 0, pos.Quantity, pos.Charges, (Infrastructure.BaseContentPage)pageParent, (Infrastructure.BaseContentPage)pageParent, pos.Unit, "esbCommissioningOrderPos", pos.CommissioningOrderPosID, false));
+                this.Children.Add(new ProductChargesPage(pos.ProductID, pos.VariantID, 0, pos.Quantity, pos.Charges, pageParent, pageParent, pos.Unit, "esbCommissioningOrderPos", pos.CommissioningOrderPosID, false));
             this.Children.Add(new ProductStock(pos.ProductID, pos.VariantID, (int)EntityType.CommissioningOrderPos, pos.CommissioningOrderPosID, pageParent, pageParent));
             this.Children.Add(new EntityDocuments("Products", pos.ProductID));
         }

@@ -224,7 +224,7 @@ namespace elleDor.Views.Commissioning
 
                 // Read before the result code is checked, so ServiceMessage has to be set even
                 // when the call fails.
-                int commorderposid = (int)response.ServiceMessage.Value;
+                int commorderposid = response.ServiceMessage.Value;
 
                 // A call that fails but still returns a position ID is treated as a success.
                 if (response.ResultCode != 0 && commorderposid == 0)

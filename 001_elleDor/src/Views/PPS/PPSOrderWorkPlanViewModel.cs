@@ -81,7 +81,7 @@ namespace elleDor.Views.PPS
 					if (PPSOrderWorkPlan.RecordCount == 0)
 						PPSOrderWorkPlan = new PPSOrderWorkPlanList() { RecordCount = result.RecordCount };
 
-					foreach (PPSOrderWorkPlanVO ppspos in (PPSOrderWorkPlanList)result.ServiceMessage)
+					foreach (PPSOrderWorkPlanVO ppspos in result.ServiceMessage)
 					{
 						PPSOrderWorkPlan.Add(ppspos);
 					}

@@ -164,7 +164,7 @@ namespace elleDor.Views.PPS
 						throw new Exception(result.ErrorMessage);
 
 					// One detail page is pushed per returned picking order, in list order.
-					foreach (var commissionOrder in (CommissionOrderList)result.ServiceMessage)
+					foreach (var commissionOrder in result.ServiceMessage)
 						await Context.Navigation.PushAsync(new CommissioningOrderPage(commissionOrder), true);
 				} 
 				else
@@ -214,7 +214,7 @@ namespace elleDor.Views.PPS
 					if (PPSOrders.RecordCount == 0)
 						PPSOrders = new PPSOrdersList() { RecordCount = result.RecordCount };
 
-					foreach (PPSOrderVO pps in (PPSOrdersList)result.ServiceMessage)
+					foreach (PPSOrderVO pps in result.ServiceMessage)
 					{
 						PPSOrders.Add(pps);
 					}
