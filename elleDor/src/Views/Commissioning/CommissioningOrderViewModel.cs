@@ -245,8 +245,7 @@ namespace elleDor.Views.Commissioning
                     // returned position. Every other case opens the first position and stops.
                     foreach (CommissionOrderPosVO commpos in getresponse.ServiceMessage)
                     {
-                        // Type 6 matches PlanningTypes.Production.
-                        if (_commorder.CommissioningType == 6)
+                        if (_commorder.CommissioningType == (int)CommissionOrderVO.CommissioningTypes.lPPSOrderCommissions)
                         {
                             if (_commorder.PPSRequestInsteadCommission)
                             {
