@@ -21,6 +21,13 @@ namespace elleDor.Tests
             app.Server.RequestLogged += line => requests += line.Contains(" Addresses") ? 1 : 0;
             app.Do("menu", "tap Adressen");
             Assert.Contains("list lstAddresses: 50 items", app.Output);
+
+            // A page that fails to load is asked for again by the next scroll.
+            app.Server.Stop();
+            app.Do("scroll lstAddresses");
+            Assert.Equal(1, ViewModel(app).currentPage);
+            app.Server.Start(app.Server.Port);
+
             app.Do("scroll lstAddresses");
             Assert.Contains("list lstAddresses: 64 items", app.Output);
             Assert.Equal(2, ViewModel(app).currentPage);

@@ -292,8 +292,11 @@ namespace elleDor.UX.Commissioning
 
             // The page number is raised before loading. For example, after page 1 the next request
             // asks for page 2.
+            int loaded = this.CommissioningOrders.Count;
             this.currentPage++;
             await this.LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (this.CommissioningOrders.Count == loaded) this.currentPage--;
         }
 
         public async System.Threading.Tasks.Task LoadSearchData()

@@ -616,8 +616,11 @@ namespace elleDor.Views.Commissioning
             {
                 return;
             }
+            int loaded = CommissioningOrderPos.Count;
             currentPage = currentPage + 1;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (CommissioningOrderPos.Count == loaded) currentPage--;
         }
 
         /// <summary>

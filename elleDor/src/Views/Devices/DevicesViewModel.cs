@@ -134,9 +134,11 @@ namespace elleDor.Views.Devices
         public async Task LoadMoreData()
         {
             if (IsProgressActive) return;
-            // The page is advanced before loading and is not rolled back if the request fails.
+            int loaded = Devices.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Devices.Count == loaded) currentPage--;
         }
 
 

@@ -635,8 +635,11 @@ namespace elleDor.Views.Inventory
             // Skipped while a load runs, so the page number is not increased twice for one page.
             if (IsProgressActive) return;
 
+            int loaded = InventoryPositions.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (InventoryPositions.Count == loaded) currentPage--;
         }
 
         /// <summary>

@@ -235,8 +235,11 @@ namespace elleDor.Views.PPS
 
 			// The page counter moves up before loading, so LoadData fetches the next page, for
 			// example page 3 after pages 1 and 2.
+			int loaded = PPSOrders.Count;
 			currentPage++;
 			await LoadData();
+			// Nothing added means the load failed or had no connection; that page is asked for again.
+			if (PPSOrders.Count == loaded) currentPage--;
 		}
 		public async Task LoadSearchData()
 		{

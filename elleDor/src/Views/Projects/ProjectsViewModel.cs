@@ -162,10 +162,11 @@ namespace elleDor.Views.Projects
                 return;
             }
 
-            // The page number is advanced before loading; if that load fails, the page is not
-            // retried by the next call.
+            int loaded = Projects.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Projects.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

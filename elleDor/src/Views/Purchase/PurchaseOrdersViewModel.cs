@@ -135,10 +135,11 @@ namespace elleDor.Views.Purchase
         {
             if (IsProgressActive) return;
 
-            // The page number advances before the request and is not rolled back if it fails, so a
-            // failed page is skipped on the next scroll.
+            int loaded = PurchaseOrders.Count;
             currentPage += 1;
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (PurchaseOrders.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

@@ -124,8 +124,11 @@ namespace elleDor.Views.Sales
         public async Task LoadMoreData()
         {
             if (IsProgressActive) { return; }
+            int loaded = SalesOrders.Count;
             currentPage += 1;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (SalesOrders.Count == loaded) currentPage--;
         }
 
         /// <summary>

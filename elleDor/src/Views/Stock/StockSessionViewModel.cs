@@ -579,8 +579,11 @@ namespace elleDor.Views.Stock
         public async Task LoadMoreData()
         {
             if (IsProgressActive) { return; }
+            int loaded = StockSessionPositions.Count;
             currentPage = currentPage + 1;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (StockSessionPositions.Count == loaded) currentPage--;
         }
 
         /// <summary>

@@ -174,8 +174,11 @@ namespace elleDor.Views.Stock
 		public async System.Threading.Tasks.Task LoadMoreData()
         {
 			if (IsProgressActive) { return; }
+			int loaded = StockSessions.Count;
 			currentPage = currentPage + 1;
 			await LoadData();
+			// Nothing added means the load failed or had no connection; that page is asked for again.
+			if (StockSessions.Count == loaded) currentPage--;
 		}
 
 		public async System.Threading.Tasks.Task LoadSearchData()

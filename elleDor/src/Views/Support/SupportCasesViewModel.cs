@@ -245,8 +245,11 @@ namespace elleDor.Views.Support
         {
             if (IsProgressActive) { return; }
 
+            int loaded = SupportCases.Count;
             currentPage += 1;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (SupportCases.Count == loaded) currentPage--;
         }
 
         /// <summary>

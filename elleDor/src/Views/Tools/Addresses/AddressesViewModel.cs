@@ -139,8 +139,11 @@ namespace elleDor.Views.Tools.Addresses
             if (IsProgressActive) { return; }
             // The page is advanced before the guard inside LoadData, but the check here keeps a
             // busy load from skipping a page.
+            int loaded = Addresses.Count;
             currentPage += 1;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Addresses.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

@@ -128,8 +128,11 @@ namespace elleDor.Views.Tools.Documents
         public async Task LoadMoreData()
         {
             if (IsProgressActive) return;
+            int loaded = Documents.Count;
             currentPage += 1;
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Documents.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

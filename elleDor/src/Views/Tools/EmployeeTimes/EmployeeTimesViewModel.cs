@@ -183,8 +183,11 @@ namespace elleDor.Views.Tools.EmployeeTimes
         {
             if (IsProgressActive) return;
 
+            int loaded = EmployeeTimes.Count;
             currentPage += 1;
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (EmployeeTimes.Count == loaded) currentPage--;
         }
 
         /// <summary>

@@ -157,8 +157,11 @@ namespace elleDor.Views.Tools.MaterialBookings
         {
             if (IsProgressActive) return;
             // Page numbers start at 1 in LoadSearchData, so the first call here asks for page 2.
+            int loaded = MaterialBookings.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (MaterialBookings.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

@@ -330,8 +330,11 @@ namespace elleDor.Views.Tools.Products
                 return;
             // The page number goes up before loading, and later results are appended to the
             // existing list.
+            int loaded = Charges.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Charges.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

@@ -209,8 +209,11 @@ namespace elleDor.Views.Tools.Products
         {
             if (IsProgressActive) return;
 
+            int loaded = SerialNumbers.Count;
             currentPage++;
             await LoadData();
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (SerialNumbers.Count == loaded) currentPage--;
         }
 
         public async Task LoadSearchData()

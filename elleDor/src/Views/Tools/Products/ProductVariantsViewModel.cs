@@ -168,9 +168,12 @@ namespace elleDor.Views.Tools.Products
             if (IsProgressActive)
                 return;
 
+            int loaded = Variants.Count;
             currentPage += 1;
 
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Variants.Count == loaded) currentPage--;
 
         }
 

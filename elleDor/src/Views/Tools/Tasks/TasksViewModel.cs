@@ -175,8 +175,11 @@ namespace elleDor.Views.Tools.Tasks
         {
             if (IsProgressActive)
                 return;
+            int loaded = Tasks.Count;
             currentPage++;
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Tasks.Count == loaded) currentPage--;
         }
 
         /// <summary>

@@ -156,8 +156,11 @@ namespace elleDor.Views.Tools.Warehouses
         {
             if (IsProgressActive)
                 return;
+            int loaded = Warehouses.Count;
             currentPage++;
             await LoadData(false);
+            // Nothing added means the load failed or had no connection; that page is asked for again.
+            if (Warehouses.Count == loaded) currentPage--;
         }
         
         /// <summary>
