@@ -94,8 +94,7 @@ namespace elleDor.UX.Commissioning
             lstCommissioningOrderPos.ItemTemplate = new DataTemplate(LoadCommissioningOrderPosTemplate);
 
             var refreshView = new RefreshView { Content = lstCommissioningOrderPos };
-            refreshView.SetBinding(RefreshView.CommandProperty, "SearchCommand");
-            refreshView.Refreshing += (sender, e) => refreshView.IsRefreshing = false;
+            refreshView.Refreshing += RefreshViewRefreshing;
             Place(root, refreshView, 8, 0, 5);
 
             // Commands
