@@ -90,6 +90,7 @@ namespace AndroidHost
                     case "toggle": return Run(() => Toggle(Find(argument)));
                     case "select": return Run(() => Select(argument));
                     case "scroll": return Run(() => Scroll(argument));
+                    case "pull": return Run(() => Pull(argument));
                     case "toolbar": return Run(() => ToolbarItem(argument));
                     case "tab": return Run(() => SelectTab(argument));
                     case "menu": return Run(() => ((FlyoutPage)App.MainPage).IsPresented = true);
@@ -326,6 +327,22 @@ namespace AndroidHost
             var list = (CollectionView)Find(name);
             var last = PageText.Rows(list).Count() - 1;
             list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = Math.Max(0, last - 5), CenterItemIndex = Math.Max(0, last - 2), LastVisibleItemIndex = last, VerticalDelta = 100 });
+        }
+
+        /// <summary>
+        /// Pulls a list down, as a finger does: the RefreshView that holds it starts refreshing,
+        /// which raises its Refreshing event and runs its command.
+        /// </summary>
+        private void Pull(string name)
+        {
+            var list = Find(name);
+            for (var parent = list is ItemsView || list is ListView ? list.Parent : null; parent != null; parent = parent.Parent)
+                if (parent is RefreshView refresh)
+                {
+                    refresh.IsRefreshing = true;
+                    return;
+                }
+            throw new InvalidOperationException("no list " + name + " in a refresh view");
         }
 
         /// <summary>

@@ -48,6 +48,18 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void PullingAListLoadsItAgainWithTheSearchKept()
+        {
+            using var app = new TestApp();
+            app.Do("menu", "tap Adressen", "type txtSearch Hamburg", "enter txtSearch");
+            app.Server.Data["Addresses"].Find(2).SetElementValue("Matchcode", "SCHNEIDER-NEU");
+            app.Do("pull lstAddresses");
+            Assert.Contains("list lstAddresses: 6 items", app.Output);
+            Assert.Contains("[0] K10002 | SCHNEIDER-NEU", app.Output);
+            Assert.False(((RefreshView)app.Host.Find("lstAddresses").Parent).IsRefreshing);
+        }
+
+        [Fact]
         public void SortAndFilterAreStoredAndMarkTheirButtons()
         {
             using var app = new TestApp();
