@@ -215,6 +215,21 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void AStockPickedInTheDetailsBecomesTheSourceAndLowersTheQuantity()
+        {
+            using var app = Warehouse();
+            decimal Stock(int warehouse) => app.Server.Data["ProductStock"].Rows.Where(r => r.I("ProductID") == 1 && r.I("WarehouseID") == warehouse).Sum(r => r.D("Quantity"));
+            app.Do("select lstCommissioningOrders 0", "select lstCommissioningOrderPos 2", "tap cmdInfo", "select lstProductStock 1");
+            Assert.Contains("entry txtSourceWarehouse: Außenlager Nord", app.Output);
+            app.Do("tap cmdStart");
+            Assert.Equal((185.5m, 35m), (Stock(1), Stock(2)));
+
+            app.Do("back", "select lstCommissioningOrderPos 1", "tap cmdInfo", "tab stock", "select lstProductStock 1");
+            Assert.Contains("entry txtSourceWarehouse: Servicefahrzeug M-SV 101", app.Output);
+            Assert.Contains("entry txtQuantity: 1 (disabled)", app.Output);
+        }
+
+        [Fact]
         public void APositionsUnitIsChanged()
         {
             using var app = Warehouse();
