@@ -172,6 +172,16 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void AReloadOfTheContactsForgetsTheChosenContact()
+        {
+            using var app = new TestApp();
+            app.Do("menu", "tap Adressen", "type txtSearch SW-ROSENHEIM", "enter txtSearch", "select lstContacts 1", "pull lstContacts", "tap cmdMemo");
+            Assert.Contains("editor MemoEditor: Zufahrt über Tor 3.", app.Output);
+            app.Do("tap Abbrechen", "select lstContacts 1", "tap cmdMemo");
+            Assert.Contains("editor MemoEditor: Bevorzugt Kontakt per E-Mail.", app.Output);
+        }
+
+        [Fact]
         public void PhotoIsTakenForTheAddress()
         {
             using var app = new TestApp();

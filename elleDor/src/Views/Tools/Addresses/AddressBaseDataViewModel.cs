@@ -125,8 +125,10 @@ namespace elleDor.Views.Tools.Addresses
                     ServiceResult<AddressContactsList> oResult = await WebServiceClient.ExecuteRequestForResult<AddressContactsList>(
                         WebServiceRequest.GetAddressContacts(_addressID));
                     if (oResult.ResultCode != 0) { throw new Exception(oResult.ErrorMessage); }
-                    // A fresh list is created on every load, so earlier results are replaced.
+                    // A fresh list is created on every load, so earlier results are replaced and
+                    // no contact stays chosen.
                     Contacts = new AddressContactsList() { RecordCount = oResult.RecordCount };
+                    _currContact = null;
                     foreach (AddressContactVO oEntry in oResult.ServiceMessage)
                     {
                         Contacts.Add(oEntry);
