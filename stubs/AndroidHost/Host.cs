@@ -335,14 +335,8 @@ namespace AndroidHost
         /// </summary>
         private void Pull(string name)
         {
-            var list = Find(name);
-            for (var parent = list is ItemsView || list is ListView ? list.Parent : null; parent != null; parent = parent.Parent)
-                if (parent is RefreshView refresh)
-                {
-                    refresh.IsRefreshing = true;
-                    return;
-                }
-            throw new InvalidOperationException("no list " + name + " in a refresh view");
+            var refresh = Find(name) is ItemsView list ? list.Parent as RefreshView : null;
+            (refresh ?? throw new InvalidOperationException("no list " + name + " in a refresh view")).IsRefreshing = true;
         }
 
         /// <summary>
