@@ -232,6 +232,28 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void ALoneChargeComesCheckedAndStaysCheckedWhenThePageIsBack()
+        {
+            using var app = new TestApp();
+            Book(app, 11, "Lagerabgang");
+            app.Do("tap cmdVariants", "tap cmdEditCharge", "tap Neue Charge", "back");
+            Assert.Contains("[0] [x] | FA-00004-1", app.Output);
+            app.Do("tap cmdConfirm");
+            Assert.Contains("entry txtQuantity: 1", app.Output);
+        }
+
+        [Fact]
+        public void ChargesTheServerMarkedComeCheckedAndCounted()
+        {
+            using var app = new TestApp();
+            app.Server.Data["ProductCharges"].Find(1).Set("IsChecked", true);
+            app.Server.Data["ProductCharges"].Find(3).Set("IsChecked", true);
+            Book(app, 6, "Lagerabgang");
+            app.Do("tap cmdVariants", "tap cmdConfirm");
+            Assert.Contains("entry txtQuantity: 2", app.Output);
+        }
+
+        [Fact]
         public void ChargeIsCreatedAndEdited()
         {
             using var app = new TestApp();

@@ -265,11 +265,13 @@ namespace elleDor.Views.Tools.Products
                     // When the total is exactly one, that single charge is checked as it arrives,
                     // so a lone batch needs no tap.
                     var setvalue = Charges.RecordCount == 1;
+                    // Decided once for the page, since the loop below adds to SelectedCharges.
+                    var preselected = SelectedCharges.Count > 0;
                     foreach (var vo in results.ServiceMessage)
                     {
                         // A selection passed in keeps its quantities: a loaded charge with the
                         // same position id takes the selected quantity and shows as checked.
-                        if (SelectedCharges.Count > 0)
+                        if (preselected)
                         {
                             //wir haben bereits gewählte Chargen vorgeladen, ermitteln wir ob diese noch auf der Seite vorkommen
                             foreach (var selectedVo in SelectedCharges)
@@ -291,19 +293,22 @@ namespace elleDor.Views.Tools.Products
                         Charges.Add(vo);
                         if (setvalue)
                         {
-                            SetCharge(vo, true);
+                            // One already checked stays so; the charge only becomes current.
+                            SetCharge(vo, !vo.IsChecked);
                         }
                     }
 
-                    // When no selection came in, the selection, count and requested quantity are
-                    // rebuilt from charges the server already marked as checked.
-                    if (SelectedCharges.Count == 0)
+                    // When no selection came in and no lone charge was counted above, the
+                    // selection, count and requested quantity are rebuilt from charges the server
+                    // already marked as checked.
+                    if (!preselected && SelectedCount == 0)
                     {
                         foreach (var vo in Charges)
                         {
                             if (vo.IsChecked)
                             {
-                                SelectedCharges.Add(vo);
+                                if (!SelectedCharges.Contains(vo))
+                                    SelectedCharges.Add(vo);
                                 SelectedCount = SelectedCount + vo.Quantity;
                                 Quantity = SelectedCount;
                             }
