@@ -174,6 +174,18 @@ namespace elleDor.Tests
         }
 
         [Fact]
+        public void APositionIsMarkedOnlyByItsWholeID()
+        {
+            using var app = new TestApp();
+            app.License("DevManag;Support");
+            app.Server.Data["EmployeeTime"].Find(12).Set("EntityName", "SupportCases").Set("EntityDataID", 1);
+            app.Server.Data["SupportCases"].Find(1).Set("CheckedInvoicePositions", "Z12");
+            app.Do("menu", "tap Service", "select lstSupportCases 0", "tab 5", "tap cmdHideUnselected");
+            Assert.Contains("list lstSupportCaseBookings: 1 items", app.Output);
+            Assert.Equal("Z12", app.Server.Data["SupportCases"].Find(1).S("CheckedInvoicePositions"));
+        }
+
+        [Fact]
         public void UnselectedPositionsAreHiddenAndShownAgain()
         {
             using var app = OpenReport();

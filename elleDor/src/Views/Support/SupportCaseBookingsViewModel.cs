@@ -94,9 +94,9 @@ namespace elleDor.Views.Support
 					// loop.
 					if (!hasOrder) { hasOrder = t.OrderID > 0; }
 					t.ShowBookingPrices = SCase.ShowBookingPrices;
-					// A booking counts as selected when its ID is found in the ';'-separated list
-					// of marked positions.
-					t.Selected = StringFunctions.InStr(-1, SCase.CheckedInvoicePositions, t.SupportCaseBookingID) > 0;
+					// A booking counts as selected when its whole ID is found in the ';'-separated
+					// list of marked positions.
+					t.Selected = StringFunctions.InStr(-1, ";" + SCase.CheckedInvoicePositions + ";", ";" + t.SupportCaseBookingID + ";") > 0;
 
 					if (t.Selected || !SCase.ShowOnlyCheckedInvoicePositions)
 					{
