@@ -100,8 +100,9 @@ namespace elleDor.Tests
             Assert.Contains("[1] 20 | Sabine Schmidt | 40,00 | 12,00 | Std | Montage | Montage Verteilung EG", app.Output);
             Assert.DoesNotContain("Demontage Altanlage", app.Output);
             Assert.DoesNotContain("cmdSupport", app.Output);
-            app.Do("type txtSearch Bauherr", "enter txtSearch");
+            app.Do("select lstProjectActivities 1", "type txtSearch Bauherr", "enter txtSearch");
             Assert.Contains("list lstProjectActivities: 1 items", app.Output);
+            Assert.Contains("button cmdConfirm: Übernehmen (disabled)", app.Output);
         }
 
         [Fact]

@@ -168,9 +168,10 @@ namespace elleDor.Views.Projects
                 ProjectActivities = result.ServiceMessage;
                 SetFilterSortColor(result.CurrentSetFilter, result.CurrentSetOrderBy);
 
-                // If the previous activity is no longer in the result, CurrActivityID stays 0;
-                // _act is not cleared and keeps the old object.
+                // If the previous activity is no longer in the result, CurrActivityID stays 0 and
+                // _act is cleared.
                 CurrActivityID = 0;
+                _act = null;
                 foreach (var act in ProjectActivities)
                 {
                     if (act.ProjectActivityID == LastActivityID)
