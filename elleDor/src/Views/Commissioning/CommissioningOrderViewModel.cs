@@ -281,6 +281,7 @@ namespace elleDor.Views.Commissioning
             catch (Exception ex)
             {
                 await _CommonFunctions.ShowErrorMessage(ex.Message);
+                IsProgressActive = false;
             }
         }
 
@@ -369,8 +370,11 @@ namespace elleDor.Views.Commissioning
                 Label priorityColor = Context.CurrentPage.FindByName<Label>("lblPriority");
 
                 var priResult = await WebServiceClient.ExecuteRequestForResult<StringResult>(WebServiceRequest.SetCommissioningOrderPriority(_commorder.CommissioningOrderID, priority));
-                // The request counts as failed only when it carries a warning text. ResultCode is
-                // not checked here.
+                // The request fails with a result code or a warning text.
+                if (priResult.ResultCode != 0)
+                {
+                    throw new Exception(priResult.ErrorMessage);
+                }
                 if (!string.IsNullOrEmpty(priResult.WarnMessage))
                 {
                     throw new Exception(priResult.WarnMessage);
