@@ -183,10 +183,9 @@ namespace elleDor.UX.Commissioning
 
                     // Show the commissioning order...
                     await commFunctions.OpenCommissioningOrder(commorder, null);
-
-
-                    this.IsProgressActive = false;
                 }
+                // Cleared without a connection too, so later loads are not blocked.
+                this.IsProgressActive = false;
             }
 
             catch (System.Exception ex)
