@@ -385,9 +385,10 @@ namespace elleDor.Services
         #endregion
 
         #region QA orders
-        public static WebServiceRequest GetQAOrders(string searchValue)
+        public static WebServiceRequest GetQAOrders(string searchValue, int currentPage)
         {
             var parameters = "<SearchValue>" + XmlText(searchValue) + "</SearchValue>" +
+                             "<RecordPage>" + currentPage + "</RecordPage>" +
                              "<ReturnValue>*</ReturnValue>";
 
             return new WebServiceRequest(GET, "QAOrders", parameters);
@@ -777,12 +778,13 @@ namespace elleDor.Services
             return new WebServiceRequest(GET, "PPSOrderPos", parameters);
         }
 
-        public static WebServiceRequest GetPPSOrderWorkPlans(int ppsorderid, string searchValue)
+        public static WebServiceRequest GetPPSOrderWorkPlans(int ppsorderid, string searchValue, int currentPage)
         {
             var parameters = "<Clause>"+
                              "<Field><Name>PPSOrderID</Name><DataType>int</DataType><Operator>equal</Operator><Value>" + ppsorderid + "</Value></Field>" +
                              "</Clause>" +
                              "<SearchValue>" + XmlText(searchValue) + "</SearchValue>" +
+                             "<RecordPage>" + currentPage + "</RecordPage>" +
                              "<ReturnValue>*</ReturnValue>";
 
             return new WebServiceRequest(GET, "PPSOrderWorkPlans", parameters);

@@ -116,8 +116,7 @@ namespace elleDor.Views.Commissioning
         }
 
         /// <summary>
-        /// Appends one page of orders. The request sends only the search text; the page number is
-        /// not passed.
+        /// Appends one page of orders: the request sends the search text and the page number.
         /// </summary>
         public async Task LoadData(bool forceReload = false)
         {
@@ -131,7 +130,7 @@ namespace elleDor.Views.Commissioning
             try
             {
                 var response = await WebServiceClient.ExecuteRequestForResult<QAOrderList>(
-                    WebServiceRequest.GetQAOrders(SearchText));
+                    WebServiceRequest.GetQAOrders(SearchText, currentPage));
                 if (response.ResultCode != 0)
                 {
                     throw new Exception(response.ErrorMessage);

@@ -69,9 +69,9 @@ namespace elleDor.Views.PPS
 				// Proceed with our own webservice
 				if (CommonFunctions.IsInternetConnected())
 				{
-					// The request sends the order ID and search text but not currentPage, so
-					// LoadMoreData asks for the same rows again.
-					var result = await WebServiceClient.ExecuteRequestForResult<PPSOrderWorkPlanList>(GetPPSOrderWorkPlans(_pps.PPSOrderID, SearchText));
+					// The request sends the order ID, search text and currentPage, so
+					// LoadMoreData asks for the next rows.
+					var result = await WebServiceClient.ExecuteRequestForResult<PPSOrderWorkPlanList>(GetPPSOrderWorkPlans(_pps.PPSOrderID, SearchText, currentPage));
 
 					if (result.ResultCode != 0)
 						throw new Exception(result.ErrorMessage);
