@@ -79,6 +79,8 @@ namespace elleDor.Tests
             Assert.Contains("entry txtSourceWarehouse: Produktionslager Halle 2", app.Output);
             Assert.Contains("entry txtQuantity: 2", app.Output);
             Assert.Contains("button cmdConfirm: Übernehmen" + System.Environment.NewLine, app.Output);
+            app.Do("type txtSearch Hutschiene", "enter txtSearch");
+            Assert.Contains("button cmdConfirm: Übernehmen (disabled)", app.Output);
         }
 
         [Fact]

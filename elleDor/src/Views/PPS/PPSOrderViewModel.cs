@@ -438,8 +438,8 @@ namespace elleDor.Views.PPS
                 CollectionView cv = (CollectionView)Context.CurrentPage.FindByName("lstPPSOrderPos");
 
                 // The current position ID is remembered before the reload. Only a row with the
-                // same ID is selected again. If none is found, CurrPPSOrderPosID stays 0 while
-                // _PPSOrderPos keeps the old object.
+                // same ID is selected again. If none is found, CurrPPSOrderPosID stays 0 and
+                // _PPSOrderPos is cleared.
                 LastPPSOrderPosID = CurrPPSOrderPosID;
                 ServiceResult<PPSOrderPosList> result = await WebServiceClient.ExecuteRequestForResult<PPSOrderPosList>(WebServiceRequest.GetPPSOrderPositions(_ppsorder.PPSOrderID, SearchText, currentPage));
                 if (result.ResultCode != 0) { throw new Exception(result.ErrorMessage); }
@@ -448,6 +448,7 @@ namespace elleDor.Views.PPS
                 SetFilterSortColor(result.CurrentSetFilter, result.CurrentSetOrderBy);
 
                 CurrPPSOrderPosID = 0;
+                _PPSOrderPos = null;
                 foreach (PPSOrderPosVO pposline in PPSOrderPos)
                 {
                     if (pposline.PPSOrderPosID == LastPPSOrderPosID)
